@@ -2,9 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 
 using UnityEngine;
-using UnityEngine.Assertions;
 
-using P31RestKit.PSM;
 
 namespace SolvoTix
 {

@@ -6,9 +6,7 @@ using System.IO;
 using UnityEngine;
 using CodeStage.AntiCheat.ObscuredTypes;
 
-using P31RestKit;
 
-using RotaryHeart.Lib.SerializableDictionary;
 
 namespace SolvoTix
 {

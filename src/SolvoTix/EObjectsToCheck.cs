@@ -1,0 +1,8 @@
+namespace SolvoTix
+{
+	// Which objects CAssert.AutoCheck inspects.
+	public enum EObjectsToCheck
+	{
+		All,
+	}
+}

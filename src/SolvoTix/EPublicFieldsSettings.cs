@@ -1,0 +1,8 @@
+namespace SolvoTix
+{
+	// Which public fields CAssert.AutoCheck inspects.
+	public enum EPublicFieldsSettings
+	{
+		All,
+	}
+}
