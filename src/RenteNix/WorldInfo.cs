@@ -1,7 +1,6 @@
 #pragma warning disable 414
 
 using System.Xml.Linq;
-using P31RestKit;
 
 namespace RenteNix
 {

@@ -3,7 +3,6 @@
 using System.Collections.Generic;
 using System.Xml.Linq;
 using SolvoTix;
-using P31RestKit;
 
 namespace RenteNix
 {

@@ -115,6 +115,12 @@ namespace UnityEngine
 
 	public sealed class WaitForEndOfFrame : YieldInstruction { }
 
+	// An engine job that is done by the time it is handed back; as a yield it waits one frame.
+	public class AsyncOperation : YieldInstruction
+	{
+		public bool isDone { get { return true; } }
+	}
+
 	public sealed class WaitForFixedUpdate : YieldInstruction { }
 
 	public abstract class CustomYieldInstruction : IEnumerator

@@ -189,7 +189,16 @@ namespace UnityEngine
 
 		public static T[] FindObjectsOfTypeAll<T>() where T : Object { return Engine.AllObjects<T>().ToArray(); }
 
-		public static void UnloadUnusedAssets() { }
+		// The array's element type is the asked type, so callers can cast it to that type's array.
+		public static Object[] FindObjectsOfTypeAll(Type type)
+		{
+			Object[] found = Engine.AllObjects<Object>().Where(type.IsInstanceOfType).ToArray();
+			Object[] result = (Object[])Array.CreateInstance(type, found.Length);
+			found.CopyTo(result, 0);
+			return result;
+		}
+
+		public static AsyncOperation UnloadUnusedAssets() { return new AsyncOperation(); }
 	}
 
 	// Serialises public and [SerializeField] fields, as Unity's JsonUtility does.

@@ -1,0 +1,80 @@
+using System.Xml.Linq;
+using SolvoTix;
+using UnityEngine;
+
+namespace Libs
+{
+	// The game's extension methods.
+	public static class Exts
+	{
+		#region XElement
+
+		public static int IntAttribute(this XElement node, string name, int def)
+		{
+			int value;
+			XAttribute a = node.Attribute(name);
+			return a != null && int.TryParse(a.Value, out value) ? value : def;
+		}
+
+		public static bool BoolAttribute(this XElement node, string name, bool def)
+		{
+			XAttribute a = node.Attribute(name);
+			if (a == null)
+			{
+				return def;
+			}
+			return a.Value == "1" || a.Value.ToLowerInvariant() == "true";
+		}
+
+		public static string StringAttribute(this XElement node, string name, string def)
+		{
+			XAttribute a = node.Attribute(name);
+			return a != null ? a.Value : def;
+		}
+
+		#endregion
+
+		#region GameObject
+
+		public static void Activate(this GameObject go)
+		{
+			go.SetActive(true);
+		}
+
+		public static void Deactivate(this GameObject go)
+		{
+			go.SetActive(false);
+		}
+
+		public static void SetLocalPositionX(this GameObject go, float x)
+		{
+			Vector3 p = go.transform.localPosition;
+			p.x = x;
+			go.transform.localPosition = p;
+		}
+
+		#endregion
+
+		#region tk2d
+
+		// Sets the text mesh's scale from its default scale as the translation's show modifier asks:
+		// scale by value percent, or shrink the text to value units wide.
+		public static void RefreshByTranslationShowModifier(this tk2dTextMesh textMesh, CTranslation.ShowModifier modifier, Vector3 defaultScale)
+		{
+			float factor = 1f;
+			if (modifier.modifier == CTranslation.TextShowModifier.scale)
+			{
+				factor = modifier.value / 100f;
+			}
+			else if (modifier.modifier == CTranslation.TextShowModifier.scaleToWidth && textMesh.font != null && !string.IsNullOrEmpty(textMesh.text))
+			{
+				// A character is about half a line high wide.
+				float width = textMesh.text.Length * textMesh.font.lineHeight * 0.5f * defaultScale.x;
+				factor = Mathf.Min(1f, modifier.value / width);
+			}
+			textMesh.scale = defaultScale * factor;
+		}
+
+		#endregion
+	}
+}

@@ -1,0 +1,72 @@
+using System.Collections;
+using UnityEngine;
+
+namespace RenteNix
+{
+	// The home screen (tag "homeController"): shows the player's level and credits and opens the
+	// window asked for before the scene loaded.
+	public class HomeController : MonoBehaviourGM
+	{
+		public Windows windows;
+		public tk2dTextMesh levelText;
+		public tk2dTextMesh creditsText;
+
+		void Start()
+		{
+			Libs.Assert.IsAssigned(windows);
+			RefreshCredits();
+			if (GameManagerStatics.openWindowAtSceneStart != WindowType.none)
+			{
+				windows.ShowWindow(GameManagerStatics.openWindowAtSceneStart);
+				GameManagerStatics.openWindowAtSceneStart = WindowType.none;
+			}
+		}
+
+		public void RefreshCredits()
+		{
+			if (levelText)
+				levelText.text = gm.ActualLevel.ToString();
+			if (creditsText)
+				creditsText.text = gm.ActualCredits.ToString();
+		}
+	}
+
+	// The loading screen (tag "loading"), shown until a loader tells it that its scene is in.
+	public class LoadingController : MonoBehaviour
+	{
+		public static bool LoadingVisible = true;
+
+		public GameObject screen;
+
+		public void LevelWasLoaded(string levelName)
+		{
+			LoadingVisible = false;
+			if (screen)
+				screen.SetActive(false);
+		}
+	}
+
+	// The game scene's controller.
+	public class GameController : MonoBehaviourGM
+	{
+		// Leaves the machine for the home screen.
+		public void GoHome()
+		{
+			GameManagerStatics.sceneMode = SceneMode.home;
+			LoadingController.LoadingVisible = true;
+			Application.LoadLevel("loaderhome");
+		}
+	}
+
+	// A slot machine in the game scene (tag "machine").
+	public class Machine : MonoBehaviourGM
+	{
+		// Takes the machine chosen to load as the game's current machine.
+		public IEnumerator PrepareMachine()
+		{
+			gm.machine = this;
+			gm.machineInfo = gm.GetMachineInfo(GameManagerStatics.machineToLoad);
+			yield return null;
+		}
+	}
+}

@@ -1,0 +1,58 @@
+using System;
+using System.Xml.Linq;
+
+namespace RenteNix
+{
+	// A slot machine as the config describes it.
+	public class MachineInfo : IXmlInfo
+	{
+		public int num;
+		public int world;
+		public int unlockLevel;
+		public int assetNum;
+		public string name;
+		public bool comingSoon;
+		public SpecialGameType specialGameType;
+
+		public MachineInfo(XElement xel)
+		{
+			Load(xel);
+		}
+
+		public void Load(XElement node)
+		{
+			num = node.IntAttribute("num", 0);
+			world = node.IntAttribute("world", 0);
+			unlockLevel = node.IntAttribute("unlockLevel", 1);
+			assetNum = node.IntAttribute("assetNum", num);
+			name = node.StringAttribute("name", "");
+			comingSoon = node.BoolAttribute("comingSoon", false);
+			specialGameType = (SpecialGameType)Enum.Parse(typeof(SpecialGameType), node.StringAttribute("specialGameType", "none"));
+		}
+	}
+
+	// The game's links, by key.
+	public class Urls : IXmlInfo
+	{
+		private readonly System.Collections.Generic.Dictionary<string, string> urls = new System.Collections.Generic.Dictionary<string, string>();
+
+		public Urls(XElement xel)
+		{
+			Load(xel);
+		}
+
+		public void Load(XElement node)
+		{
+			foreach (XElement url in node.Elements("url"))
+			{
+				urls[url.StringAttribute("key", "")] = url.StringAttribute("value", "");
+			}
+		}
+
+		public string Get(string key)
+		{
+			string url;
+			return urls.TryGetValue(key, out url) ? url : null;
+		}
+	}
+}
