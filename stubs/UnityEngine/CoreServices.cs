@@ -93,7 +93,8 @@ namespace UnityEngine
 			}
 		}
 
-		public static string streamingAssetsPath { get { return Path.Combine(persistentDataPath, "StreamingAssets"); } }
+		// The build's StreamingAssets folder, which a player always has.
+		public static string streamingAssetsPath { get { return Directory.CreateDirectory(Path.Combine(persistentDataPath, "StreamingAssets")).FullName; } }
 
 		public static void OpenURL(string url) { Host.OpenedUrls.Add(url); }
 
@@ -199,10 +200,11 @@ namespace UnityEngine
 
 		public static string ToJson(object obj, bool prettyPrint)
 		{
-			return ToNode(obj).ToJsonString(new JsonSerializerOptions { WriteIndented = prettyPrint });
+			return ToNode(obj).ToJsonString(new JsonSerializerOptions(JsonSerializerOptions.Default) { WriteIndented = prettyPrint });
 		}
 
-		public static T FromJson<T>(string json) { return (T)FromNode(JsonNode.Parse(json), typeof(T)); }
+		// As in Unity, null or empty text gives null; other text that is not JSON throws.
+		public static T FromJson<T>(string json) { return string.IsNullOrEmpty(json) ? default(T) : (T)FromNode(JsonNode.Parse(json), typeof(T)); }
 
 		private static IEnumerable<FieldInfo> Fields(Type type)
 		{
@@ -242,7 +244,8 @@ namespace UnityEngine
 			return node;
 		}
 
-		private static object FromNode(JsonNode node, Type type)
+		// A nested object that the field already holds is filled in place, as Unity's serializer does.
+		private static object FromNode(JsonNode node, Type type, object existing = null)
 		{
 			if (node == null)
 			{
@@ -272,14 +275,14 @@ namespace UnityEngine
 				list.CopyTo(a, 0);
 				return a;
 			}
-			object obj = Activator.CreateInstance(type, true);
+			object obj = existing ?? Activator.CreateInstance(type, true);
 			JsonObject o = node.AsObject();
 			foreach (FieldInfo f in Fields(type))
 			{
 				JsonNode value;
 				if (o.TryGetPropertyValue(f.Name, out value))
 				{
-					f.SetValue(obj, FromNode(value, f.FieldType));
+					f.SetValue(obj, FromNode(value, f.FieldType, f.GetValue(obj)));
 				}
 			}
 			return obj;
