@@ -17,9 +17,12 @@ public class UnbiasedTime
 		}
 	}
 
+	// Stand-in only: a host or test may set the clock to move time; null is the machine's clock.
+	public static DateTime? HostNow;
+
 	// Here the machine's own clock is trusted as it is.
 	public DateTime Now()
 	{
-		return DateTime.Now;
+		return HostNow ?? DateTime.Now;
 	}
 }
