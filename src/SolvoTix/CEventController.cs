@@ -35,7 +35,7 @@ namespace SolvoTix
 			}
 		}
 
-		private void Awake()
+		protected virtual void Awake()
 		{
 			// With nothing saved, the first countdown starts now and runs a full interval.
 			eventStartTime = ReadTimestamp(eventTimeData, UnbiasedTime.Instance.Now());

@@ -44,6 +44,14 @@ namespace SolvoTix
     [SerializeField]
     private bool showSeconds = true;
 
+    protected override void Awake()
+    {
+      // An empty key falls back to a shared default, so such buttons share one countdown.
+      if (eventTimeData.Length == 0)
+        eventTimeData = "hourButton";
+      base.Awake();
+    }
+
     protected void OnEnable()
     {
       #region Components
@@ -59,13 +67,9 @@ namespace SolvoTix
       // Read each time the object is enabled so the text follows the current language.
       finalText = CSingleton<CTranslation>.Instance.GetText(finalTextId);
 
-      // An empty key falls back to a shared default, so such buttons share one countdown.
-      if (eventTimeData.Length == 0)
-        eventTimeData = "hourButton";
-
       // A countdown that already ran out while disabled is finished at once instead of starting a
       // new timer.
-      if (GetRemainingTime < 0L)
+      if (GetRemainingTime <= 0L)
         OnCountdownFinished();
       else
         StartEventTimer(OnCountdownFinished, true);

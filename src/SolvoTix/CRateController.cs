@@ -53,11 +53,12 @@ namespace SolvoTix
 		#endregion
 
 		#region UnityFunctions
-		protected void Awake()
+		protected override void Awake()
 		{
 			CAssert.AutoCheck(this);
 			waitForMenuActionEnd = false;
 			eventTimeData = rateTimeDataX;
+			base.Awake();
 		}
 
 		protected void OnDestroy()
