@@ -150,7 +150,9 @@ namespace UnityEngine
 		public static Quaternion LookRotation(Vector3 forward, Vector3 upwards)
 		{
 			N.Vector3 f = N.Vector3.Normalize(forward.Num);
-			N.Vector3 r = N.Vector3.Normalize(N.Vector3.Cross(upwards.Num, f));
+			N.Vector3 c = N.Vector3.Cross(upwards.Num, f);
+			// Looking along upwards, Unity keeps the world x axis as right (straight down is pitch 90).
+			N.Vector3 r = c.LengthSquared() < 1e-12f ? N.Vector3.UnitX : N.Vector3.Normalize(c);
 			N.Vector3 u = N.Vector3.Cross(f, r);
 			var m = new N.Matrix4x4(r.X, r.Y, r.Z, 0f, u.X, u.Y, u.Z, 0f, f.X, f.Y, f.Z, 0f, 0f, 0f, 0f, 1f);
 			return From(N.Quaternion.Normalize(N.Quaternion.CreateFromRotationMatrix(m)));
