@@ -57,9 +57,6 @@ namespace SolvoTix
 			activeCamera.transform.LookAt( pObj.transform.position );
 			activeCamera.Render();
 			RenderTexture.active = renderTexture;
-			// The target texture is detached after one render, so later calls render to the screen
-			// rather than the texture.
-			activeCamera.targetTexture = null;
 			RenderTexture.active = null; // added to avoid errors
 		}
 	}

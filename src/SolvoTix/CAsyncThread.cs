@@ -100,9 +100,10 @@ namespace SolvoTix
 							queueEmpty();
 						}
 
+						// Checked before waiting too, so a stop sent while a task ran is not missed.
+						if (!asyncThreadRunning)
+							return;
 						Monitor.Wait(asyncThreadQueue);
-						// The stop flag is checked only after a wait, so tasks still queued at
-						// stop are run before the worker exits.
 						if (!asyncThreadRunning)
 							return;
 					}
