@@ -51,6 +51,13 @@ namespace UnityEngine
 
 		public static void Step(float dt) { Engine.Step(dt); }
 
+		// Draws the scene view's gizmos as the editor does: OnDrawGizmos on every live component.
+		public static void DrawGizmos()
+		{
+			Gizmos.drawnSpheres.Clear();
+			Engine.Broadcast("OnDrawGizmos");
+		}
+
 		// Quits the application: OnApplicationQuit, then PlayerPrefs are saved.
 		public static void Quit()
 		{

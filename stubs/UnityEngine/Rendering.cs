@@ -358,12 +358,14 @@ namespace UnityEngine
 		}
 	}
 
-	// Editor drawing only: nothing is drawn or recorded.
+	// Editor drawing: nothing is drawn; the spheres of the last Host.DrawGizmos pass are kept for the host to read.
 	public static class Gizmos
 	{
 		public static Color color;
+		// Stand-in only: each sphere drawn, with the colour it was drawn in.
+		public static readonly List<(Vector3 center, float radius, Color color)> drawnSpheres = new List<(Vector3, float, Color)>();
 
-		public static void DrawSphere(Vector3 center, float radius) { }
+		public static void DrawSphere(Vector3 center, float radius) { drawnSpheres.Add((center, radius, color)); }
 	}
 
 	public struct Keyframe
