@@ -392,6 +392,8 @@ namespace UnityEngine
 			axes.Clear();
 			currentTouches = new Touch[0];
 			mousePosition = Vector3.zero;
+			Cursor.lockState = CursorLockMode.None;
+			Cursor.visible = true;
 		}
 
 		public static bool GetKey(KeyCode key) { return held.Contains(key); }
