@@ -34,7 +34,7 @@ namespace SolvoTix
 
         public void Start()
         {
-            this.cameraTargetRotation = this.GetCameraTransform().rotation;
+            this.cameraTargetRotation = this.GetCameraTransform().localRotation;
         }
 
         protected abstract Transform GetCameraTransform();
