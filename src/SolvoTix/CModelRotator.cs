@@ -260,7 +260,7 @@ namespace SolvoTix
             if (isDragging)
             {
                 // Worked example: press at x=100, then a drag event at x=150 with touchSensitivity
-                // 0.1 gives -(150-100)*0.1 = -5, which is applied as -5 degrees on each fixed
+                // 0.1 gives -(100-150)*0.1 = 5, which is applied as 5 degrees on each fixed
                 // step.
                 switch (controlAxis1)
                 {
@@ -300,13 +300,12 @@ namespace SolvoTix
         /// </summary>
         protected virtual void FixedUpdate()
         {
-            if (axis1.IsAutoRotate || axis2.IsAutoRotate || isDragging)
+            // Without a drag, smoothMoving turns the model below, so it is turned once per step.
+            if (isDragging || (!smoothMoving && (axis1.IsAutoRotate || axis2.IsAutoRotate)))
             {
                 RotateModel();
             }
-            // When an axis is auto-rotating, smoothMoving is on and there is no drag, RotateModel
-            // runs twice in one fixed step. The first of these two calls uses the speed from
-            // before this step's decay.
+            // Coasting uses the speed from before this step's decay.
             if (smoothMoving && (!isDragging))
             {
                 RotateModel();
@@ -340,9 +339,7 @@ namespace SolvoTix
             if (d != null)
             {
                 var touch = Input.GetTouch(0);
-                // Only lastPosNew follows the finger. actualPosNew keeps the press position for
-                // the whole drag.
-                lastPosNew = touch.position;
+                actualPosNew = touch.position;
             }
             else
             {
@@ -382,6 +379,7 @@ namespace SolvoTix
             // used for both directions.
             axis1Autorotate = pValue;
             axis1.Value = pValue;
+            axis1.ComputeDirection();
         }
 
         public void StartAutoRotateAxis2(float pValue)
@@ -389,6 +387,7 @@ namespace SolvoTix
             axis2.IsAutoRotate = true;
             axis2Autorotate = pValue;
             axis2.Value = pValue;
+            axis2.ComputeDirection();
         }
 
         public void EndAutoRotate1()
