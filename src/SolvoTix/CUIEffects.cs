@@ -340,8 +340,9 @@ namespace SolvoTix
     {
       yield return new WaitForSeconds(time);
       particleSystemEffect.gameObject.SetActive(true);
-      // Simulate advances the system by particleSimulationTime.
+      // Simulate advances the system by particleSimulationTime and pauses it; Play goes on from there.
       particleSystemEffect.Simulate(particleSimulationTime);
+      particleSystemEffect.Play();
     }
 
     private void PauseParticleSimulation()
