@@ -142,6 +142,7 @@ namespace Game.Tests
 		[Fact]
 		public void NoneBackendDropsEverythingAndAnUnknownChoiceFallsBackToAndroid()
 		{
+			Assert.IsType<NONEAPIImpl>(AGNotifications.Instance.API);
 			AGNotifications none = Asset(NotificationAPITypes.NONE, true);
 			Assert.IsType<NONEAPIImpl>(none.API);
 			none.API.FireNotification(new AGNotificaiton { ID = 1, FireTime = DateTime.Now });

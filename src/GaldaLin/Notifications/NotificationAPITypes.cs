@@ -1,9 +1,10 @@
 namespace GaldaLin.Notifications
 {
-	// Notification backends AGNotifications can pick.
+	// Notification backends AGNotifications can pick. NONE comes first, so an asset that names
+	// none (the editor, or a platform without a backend) sends nothing.
 	public enum NotificationAPITypes
 	{
-		Android_IMPL,
 		NONE,
+		Android_IMPL,
 	}
 }
