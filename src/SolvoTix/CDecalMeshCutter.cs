@@ -20,12 +20,13 @@ namespace SolvoTix {
 
         private float size;
         /// <summary>
-        /// Minimums start at float.MaxValue so the first vertex checked always replaces them.
+        /// Minimums start at float.MaxValue and maximums at float.MinValue so the first vertex
+        /// checked always replaces them.
         /// </summary>
         private float minX = float.MaxValue;
-        private float maxX;
+        private float maxX = float.MinValue;
         private float minY = float.MaxValue;
-        private float maxY;
+        private float maxY = float.MinValue;
 
         public CDecalMeshCutter(Transform pVictim, Vector3 pMidPoint, Quaternion pRotation, float pSize) {
             size = pSize;
@@ -105,7 +106,8 @@ namespace SolvoTix {
             for (int i = 0; i < finalVerts.Count; i++) {
                 // UVs map the border triangles' x/y bounds to 0..1. For example, x = 0.5 with minX
                 // = 0 and maxX = 2 gives u = 0.25. Interior triangles are outside these bounds and
-                // may fall outside 0..1. With no border triangle, max - min is 0 minus MaxValue.
+                // may fall outside 0..1. With no border triangle, max - min is infinite and every
+                // UV is 0.
                 finalUvs.Add(new Vector2((finalVerts[i].x - minX) / (maxX - minX),
                 (finalVerts[i].y - minY) / (maxY - minY)));
             }
@@ -208,16 +210,14 @@ namespace SolvoTix {
                 return false;
             }
 
-            // Each vertex on the outside gets clipped against this plane.
+            // The first vertex on the outside is clipped against this plane; a second one outside
+            // is moved in the same call. The others follow in the triangle's order, so its winding
+            // is kept.
             if (index1) {
                 CheckBorderTriangle(pVert1, index2, pVert2, index3, pVert3, pPlane);
-            }
-
-            if (index2) {
-                CheckBorderTriangle(pVert2, index1, pVert1, index3, pVert3, pPlane);
-            }
-
-            if (index3) {
+            } else if (index2) {
+                CheckBorderTriangle(pVert2, index3, pVert3, index1, pVert1, pPlane);
+            } else if (index3) {
                 CheckBorderTriangle(pVert3, index1, pVert1, index2, pVert2, pPlane);
             }
 
