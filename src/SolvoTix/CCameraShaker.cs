@@ -45,6 +45,7 @@ namespace SolvoTix
         List<CShaker> shakeOffsets = new List<CShaker>();
 
         CFireInfo fireInfo;
+        Vector2 fireOffset;
 
         Vector3 originalPosition;
 
@@ -69,25 +70,26 @@ namespace SolvoTix
             }
 
             // With no active shake the camera eases back toward its rest position instead of
-            // snapping; at 60 fps each frame covers about 1/6 of the remaining gap.
+            // snapping; at 60 fps each frame covers about 1/6 of the remaining gap. Last frame's fire
+            // offset is taken off first, so it does not build up.
             if(shakeOffsets.Count == 0)
             {
-                newPosition = Vector3.Lerp(trans.localPosition, originalPosition, Time.deltaTime * 10.0f);
+                newPosition = Vector3.Lerp(trans.localPosition - (Vector3)fireOffset, originalPosition, Time.deltaTime * 10.0f);
             }
 
-            Vector2 offset = GetFireShake();
+            fireOffset = GetFireShake();
 
-            newPosition.x += offset.x;
-            newPosition.y += offset.y;
+            newPosition.x += fireOffset.x;
+            newPosition.y += fireOffset.y;
 
             trans.localPosition = newPosition;
 
             if(shakeRotation)
             {
                 Vector3 angles = trans.localEulerAngles;
-                // Tilt follows the horizontal offset; with the default 100, an x of 0.3 targets 30
-                // degrees.
-                angles.z = Mathf.LerpAngle(angles.z, newPosition.x * rotationModificator, Time.deltaTime * 10.0f);
+                // Tilt follows the horizontal offset from rest; with the default 100, an offset of 0.3
+                // targets 30 degrees.
+                angles.z = Mathf.LerpAngle(angles.z, (newPosition.x - originalPosition.x) * rotationModificator, Time.deltaTime * 10.0f);
                 trans.localEulerAngles = angles;
             }
         }
