@@ -162,5 +162,104 @@ namespace Game.Tests
 			Assert.InRange(shakes.Max(), 0.01f, 0.3f);
 			Assert.True(shakes.Skip(25).All(d => d == 0f), string.Join(" ", shakes));
 		}
+
+		private class TestCrosshair : CCrosshairBase
+		{
+			public int id;
+
+			public override int GetCrosshairType() { return id; }
+
+			public override Type GetCrosshairEnumType() { return typeof(int); }
+		}
+
+		// A hidden crosshair of four parts, 10 units out from its centre, each turned so that its
+		// right axis points outwards.
+		private static TestCrosshair MakeCrosshair(int id)
+		{
+			GameObject g = new GameObject("Crosshair" + id, typeof(RectTransform));
+			g.SetActive(false);
+			TestCrosshair crosshair = g.AddComponent<TestCrosshair>();
+			crosshair.id = id;
+			Set(crosshair, "parts", Enumerable.Range(0, 4).Select(i =>
+			{
+				GameObject p = new GameObject("Part", typeof(RectTransform));
+				p.transform.SetParent(g.transform, false);
+				p.transform.localRotation = Quaternion.Euler(0f, 0f, 90f * i);
+				p.transform.localPosition = p.transform.right * 10f;
+				return p.AddComponent<CCrosshairPart>();
+			}).ToArray());
+			return crosshair;
+		}
+
+		private static CCrosshairController MakeController(params CCrosshairBase[] crosshairs)
+		{
+			GameObject g = new GameObject("Crosshairs", typeof(RectTransform));
+			g.SetActive(false);
+			CCrosshairController controller = g.AddComponent<CCrosshairController>();
+			Set(controller, "crosshairs", crosshairs);
+			g.SetActive(true);
+			return controller;
+		}
+
+		// How far each part has moved out from its start, along its own right axis; they all agree.
+		private static float Spread(CCrosshairBase crosshair)
+		{
+			float[] d = crosshair.GetComponentsInChildren<CCrosshairPart>(true).Select(p => { Vector3 v = p.transform.localPosition, r = p.transform.right; return v.x * r.x + v.y * r.y + v.z * r.z - 10f; }).ToArray();
+			Assert.All(d, x => Assert.Equal(d[0], x, 2));
+			return d[0];
+		}
+
+		[Fact]
+		public void FiringWidensCrosshairWithinMaxRecoilThenItReturns()
+		{
+			CCrosshairBase crosshair = MakeCrosshair(1);
+			CCrosshairController controller = MakeController(crosshair);
+			controller.EnableCrosshair(1);
+			controller.SetMinimumSpread(0.2f);
+			Host.Run(600);
+			float rest = Spread(crosshair);
+
+			float peak = 0f;
+			for (int i = 0; i < 60; i++)
+			{
+				controller.AddImpulse(i < 5 ? 40f : 0f);
+				Host.Step(1f / 60f);
+				peak = Math.Max(peak, Spread(crosshair));
+			}
+
+			Assert.True(crosshair.gameObject.activeSelf);
+			Assert.Equal(11f, rest, 1);
+			Assert.InRange(peak, rest + 20f, 10f + 25f * 5f);
+			Host.Run(600);
+			Assert.Equal(rest, Spread(crosshair), 2);
+		}
+
+		[Fact]
+		public void EnablingCrosshairShowsOnlyThatOneAndUnknownIdHidesIt()
+		{
+			CCrosshairBase first = MakeCrosshair(1), second = MakeCrosshair(2);
+			CCrosshairController controller = MakeController(first, second);
+
+			controller.EnableCrosshair(1);
+			controller.EnableCrosshair(2);
+			Assert.False(first.gameObject.activeSelf);
+			Assert.True(second.gameObject.activeSelf);
+			controller.AddImpulse(10f);
+			Host.Run(10);
+			Assert.Equal(0f, Spread(first), 3);
+			Assert.True(Spread(second) > 5f);
+
+			controller.EnableCrosshair(7);
+			Assert.False(second.gameObject.activeSelf);
+			Assert.False(first.gameObject.activeSelf);
+		}
+
+		[Fact]
+		public void ControllerWithoutCrosshairsLogsError()
+		{
+			MakeController();
+
+			Assert.Contains(Logs, l => l.StartsWith("Error: ") && l.Contains("crosshair"));
+		}
 	}
 }
