@@ -71,14 +71,13 @@ namespace SolvoTix
                     onClose();
             }
             else selectedAction();                                    
+            selectedAction = null;
             // Callbacks run when the close coroutine is created, before the close animation plays.
             return base.Close(pCloseInterupted, pPlayAnim);
         }
 
         public void button_Ok()
         {
-            // selectedAction is never cleared, so a later close of the same dialog repeats the
-            // last chosen callback.
             selectedAction = onOk;
             CloseThisMenu();
         }
