@@ -176,6 +176,7 @@ namespace SolvoTix
 				if (this.menusPrefabs[a] == null)
 				{
 					CDebug.LogError(string.Format("Polozka {0} v prefabs menumanageru není vyplněná !", a));
+					continue;
 				}
 				
 				CMenuBase spawnedMenu = CMenuBase.Instantiate<CMenuBase>(this.menusPrefabs[a], trans, false);
@@ -195,6 +196,7 @@ namespace SolvoTix
 				if (this.menus[a] == null)
 				{
 					CDebug.LogError(string.Format("Polozka {0} v menumanageru není vyplněná !", a));
+					continue;
 				}
 				this.menusDb.Add(this.menus[a].GetMenuId(), this.menus[a]);
 				CMenuBase menu = this.menus[a].Init(this);
@@ -209,13 +211,13 @@ namespace SolvoTix
 				if (this.popupPrefabs[a] == null)
 				{
 					CDebug.LogError(string.Format("Polozka {0} v popups menumanageru není vyplněná !", a));
+					continue;
 				}
 
 				CMenuPopup spawnedPopup = CMenuBase.Instantiate<CMenuPopup>(this.popupPrefabs[a], trans, false);
 				spawnedPopup.GetComponent<RectTransform>().anchoredPosition = this.popupPrefabs[a].GetComponent<RectTransform>().anchoredPosition;
 				this.popupsDb.Add(spawnedPopup.GetMenuId(), spawnedPopup);
-				// Prefab pop-ups that start open are queued. For scene pop-ups the Init result is
-				// not used.
+				// Pop-ups that start open are queued.
 				if ((bool)spawnedPopup.Init(this))
 				{
 					this.queuedPopups.Add(spawnedPopup);
@@ -227,9 +229,13 @@ namespace SolvoTix
 				if (this.popups[a] == null)
 				{
 					CDebug.LogError(string.Format("Polozka popups {0} v menumanageru není vyplněná !", a));
+					continue;
 				}
 				this.popupsDb.Add(this.popups[a].GetMenuId(), this.popups[a]);
-				this.popups[a].Init(this);
+				if ((bool)this.popups[a].Init(this))
+				{
+					this.queuedPopups.Add(this.popups[a]);
+				}
 			}
 			// Shows the highest-priority pop-up queued during loading.
 			this.ProcessQueuedPopups(true);
@@ -326,9 +332,11 @@ namespace SolvoTix
 		{
 			if (this.currentProcessingPopup != null && this.currentProcessingPopup.AllowCloseCurrentMenu)
 			{
-				this.currentProcessingPopup.OnBeforeDeactivate();
-				this.currentProcessingPopup.DisableMenu(true);
+				// Cleared first: a pop-up without animation closes at once and the next one is shown.
+				CMenuPopup popup = this.currentProcessingPopup;
 				this.currentProcessingPopup = null;
+				popup.OnBeforeDeactivate();
+				popup.DisableMenu(true);
 			}
 			else if (this.currentProcessingMenu != null && this.currentProcessingMenu.Menu.AllowCloseCurrentMenu)
 			{
