@@ -29,14 +29,11 @@ namespace SolvoTix
 
 		private void OnGUI()
 		{
-			// Alpha 1 is treated as fully black here, yet drawing is skipped then; only alpha
-			// below 1 draws the overlay.
-			if (alpha == 1.0f)
+			// Alpha is the overlay's opacity: 0 draws nothing, 1 is fully black.
+			if (alpha == 0.0f)
 				return;
 
-			// Lerping toward clear by alpha: alpha 0 keeps the current GUI color, so the texture
-			// shows fully.
-			GUI.color = Color.Lerp( GUI.color, Color.clear, alpha );
+			GUI.color = Color.Lerp( Color.clear, GUI.color, alpha );
 			GUI.depth = -100;
 			if (fadeTexture == null)
 			{
@@ -202,8 +199,7 @@ namespace SolvoTix
 		}
 		public void StartSceneEnd( float pFadeSpeed, Action pFadeCompletedAction = null )
 		{
-			// Unlike the other starters, alpha is reset only when a fade is already active.
-			if(this.active)
+			if(!this.active)
 				this.alpha = 0f;
 			this.fadeType = EFadeType.endScene;
 			Prepare();
