@@ -516,7 +516,7 @@ namespace UnityEngine
 		public float length { get; internal set; }
 	}
 
-	// Plays named states; a state's normalizedTime goes from 0 to 1 over its length (stateLength, 1 s by default) with the loop.
+	// Plays named states from a start time between 0 and 1; a state's normalizedTime goes on from there over its length (stateLength, 1 s by default) with the loop.
 	public class Animator : Behaviour
 	{
 		public RuntimeAnimatorController runtimeAnimatorController;
@@ -542,7 +542,7 @@ namespace UnityEngine
 
 		public void Play(int stateNameHash, int layer = -1, float normalizedTime = 0)
 		{
-			state = new AnimatorStateInfo { shortNameHash = stateNameHash, normalizedTime = normalizedTime, length = stateLength };
+			state = new AnimatorStateInfo { shortNameHash = stateNameHash, normalizedTime = Mathf.Clamp01(normalizedTime), length = stateLength };
 		}
 
 		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) { return state; }
