@@ -171,5 +171,19 @@ namespace Game.Tests
 			Assert.All(expected.Zip(Gizmos.drawnSpheres), e => Assert.True(e.First == e.Second.center, e.Second.center.ToString()));
 			Assert.All(Gizmos.drawnSpheres, s => Assert.Equal((0.025f, Color.red), (s.radius, s.color)));
 		}
+
+		[Fact]
+		public void FpsDisplayShowsTheLoopsFrameRateAndStopsWhenDisabled()
+		{
+			CDisplayFps fps = Create<CDisplayFps>();
+			UnityEngine.UI.Text text = fps.GetComponent<UnityEngine.UI.Text>();
+			Host.Run(31, 1f / 60f);
+			Assert.Equal("60 fps", text.text);
+			Host.Run(30, 1f / 30f);
+			Assert.Equal("30 fps", text.text);
+			fps.DisableCounter();
+			Host.Run(30, 1f / 60f);
+			Assert.Equal("30 fps", text.text);
+		}
 	}
 }
