@@ -51,11 +51,12 @@ namespace UnityEngine
 
 		public static void Step(float dt) { Engine.Step(dt); }
 
-		// Quits the application: OnApplicationQuit, then PlayerPrefs are saved.
+		// Quits the application: OnApplicationQuit, then PlayerPrefs are saved and, as the program ends, dropped from memory.
 		public static void Quit()
 		{
 			Engine.Broadcast("OnApplicationQuit");
 			PlayerPrefs.Save();
+			PlayerPrefs.Reload();
 		}
 
 		// Ends the run: every object is destroyed, the clock, input and scenes start again. PlayerPrefs stay.
