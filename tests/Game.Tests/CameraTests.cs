@@ -14,19 +14,6 @@ namespace Game.Tests
 	{
 		private static readonly Vector3 Rest = new Vector3(0.5f, 1.6f, 0f);
 
-		protected static void Set(object target, string field, object value)
-		{
-			for (Type t = target.GetType(); t != null; t = t.BaseType)
-			{
-				FieldInfo f = t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-				if (f != null)
-				{
-					f.SetValue(target, value);
-					return;
-				}
-			}
-			throw new ArgumentException(field);
-		}
 
 		// A camera resting at (0.5, 1.6, 0) under a player, with a shaker that rolls it.
 		private static CCameraShaker MakeShaker()

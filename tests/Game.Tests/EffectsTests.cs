@@ -30,12 +30,12 @@ namespace Game.Tests
 			target.position = new Vector3(100, 200, 0);
 			Type typeClass = typeof(CUIEffects).GetNestedType("ParticleType", BindingFlags.NonPublic);
 			object type = Activator.CreateInstance(typeClass, true);
-			LookScene.Set(type, "sourceImageToPool", coin);
-			LookScene.Set(type, "localPoolSize", poolSize);
-			LookScene.Set(type, "fromPosition", new GameObject("From").transform);
-			LookScene.Set(type, "toPosition", target);
-			LookScene.Set(type, "particlesHolder", holder);
-			LookScene.Set(type, "tweenEffect", effect);
+			Set(type, "sourceImageToPool", coin);
+			Set(type, "localPoolSize", poolSize);
+			Set(type, "fromPosition", new GameObject("From").transform);
+			Set(type, "toPosition", target);
+			Set(type, "particlesHolder", holder);
+			Set(type, "tweenEffect", effect);
 			Array types = Array.CreateInstance(typeClass, 1);
 			types.SetValue(type, 0);
 			return LookScene.Add<CUIEffects>(new GameObject("Effects"), "playParticleSystem", true, "particleSystemEffect", ps,
@@ -120,8 +120,8 @@ namespace Game.Tests
 		{
 			AndroidJavaObject.Calls.Clear();
 			AGNotifications asset = ScriptableObject.CreateInstance<AGNotifications>();
-			LookScene.Set(asset, "_prefferedAPI", api);
-			LookScene.Set(asset, "_submitTestNotification", test);
+			Set(asset, "_prefferedAPI", api);
+			Set(asset, "_submitTestNotification", test);
 			return asset;
 		}
 

@@ -10,10 +10,6 @@ namespace Game.Tests
 	// The game's start through its loader scenes, and the small always-there parts.
 	public class GameStartTests : GameTest
 	{
-		protected static void Set(object target, string field, object value)
-		{
-			target.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public).SetValue(target, value);
-		}
 
 		// Unity's start on the given first scene, then the loop until its loader has gone.
 		internal static void StartAt(string scene)

@@ -11,21 +11,6 @@ namespace Game.Tests
 	// Scene set-up shared by LookTests and EffectsTests.
 	internal static class LookScene
 	{
-		// Sets a serialized field (declared on the type or a base) as the inspector would; ints go into enum fields.
-		public static void Set(object target, string field, object value)
-		{
-			for (Type t = target.GetType(); t != null; t = t.BaseType)
-			{
-				FieldInfo f = t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-				if (f != null)
-				{
-					f.SetValue(target, f.FieldType.IsEnum ? Enum.ToObject(f.FieldType, value) : value);
-					return;
-				}
-			}
-			throw new MissingFieldException(target.GetType().Name, field);
-		}
-
 		// Adds a component whose fields (name, value pairs) are set before it wakes, as a loaded scene has them.
 		public static T Add<T>(GameObject go, params object[] fields) where T : Component
 		{
@@ -33,7 +18,7 @@ namespace Game.Tests
 			T c = go.AddComponent<T>();
 			for (int i = 0; i < fields.Length; i += 2)
 			{
-				Set(c, (string)fields[i], fields[i + 1]);
+				GameTest.Set(c, (string)fields[i], fields[i + 1]);
 			}
 			go.SetActive(true);
 			return c;
@@ -168,9 +153,9 @@ namespace Game.Tests
 			Transform cam = new GameObject("Camera").transform;
 			cam.SetParent(body.transform, false);
 			TouchLookOwner owner = LookScene.Add<TouchLookOwner>(body, "character", body.transform, "cam", cam);
-			LookScene.Set(owner.touch, "uiObjectsToIgnore", ignore);
-			LookScene.Set(owner.look, "clampHorizontalRotation", true);
-			LookScene.Set(owner.look, "playerController", body);
+			Set(owner.touch, "uiObjectsToIgnore", ignore);
+			Set(owner.look, "clampHorizontalRotation", true);
+			Set(owner.look, "playerController", body);
 			return owner;
 		}
 

@@ -18,19 +18,6 @@ namespace Game.Tests
 		public class Dialog : CMenuConfirmDialog { public override int GetMenuId() { return 5; } public override string GetMenuString() { return "dialog"; } }
 		public class Switch : CSwitchButtonBase { public int refreshed; protected override void RefreshComponent() { refreshed++; } }
 
-		protected static void Set(object target, string field, object value)
-		{
-			for (Type t = target.GetType(); t != null; t = t.BaseType)
-			{
-				FieldInfo f = t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-				if (f != null)
-				{
-					f.SetValue(target, value);
-					return;
-				}
-			}
-			throw new MissingFieldException(field);
-		}
 
 		// Adds T to a new UI object under parent, sets its serialized fields (name, value, ...) before it wakes.
 		private static T Add<T>(Component parent, params object[] fields) where T : Component

@@ -24,16 +24,6 @@ namespace Game.Tests
 			base.Dispose();
 		}
 
-		protected static void Set(object target, string field, object value)
-		{
-			Type t = target.GetType();
-			FieldInfo f = null;
-			for (; f == null; t = t.BaseType)
-			{
-				f = t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-			}
-			f.SetValue(target, value);
-		}
 
 		// Real time and frames go on together, one frame a second.
 		private static void Pass(int seconds)
