@@ -28,4 +28,29 @@ namespace RenteNix
 		blazingBitches,
 		wilds
 	}
+
+	// The player's counted stats.
+	public enum GlobalStatsConstants
+	{
+		SPINS,
+		BIG_WIN,
+		MULTI_WIN,
+		MYSTERY_WIN,
+		SUPER_WILD,
+		BONUS_GAME_SHOWN,
+		SPECIAL_GAME_MEGAWIN,
+		RISK_GAME_WINS,
+		RISK_GAME_WINS_3,
+		RISK_GAME_WINS_MAX,
+		TOURNAMENT_WINS
+	}
+
+	// The player's stats summed in credits and experience.
+	public enum GlobalStatsLongReloadConstants
+	{
+		BET_ALL_TIME,
+		CREDITS_ALL_TIME,
+		CREDITS_MAX_WIN,
+		EXPERIENCE_ALL_TIME
+	}
 }
