@@ -66,6 +66,7 @@ namespace SolvoTix
       thisButton.interactable = false;
       // Read each time the object is enabled so the text follows the current language.
       finalText = CSingleton<CTranslation>.Instance.GetText(finalTextId);
+      CSingleton<CTranslation>.Instance.OnLanguageChanged += OnLanguageChanged;
 
       // A countdown that already ran out while disabled is finished at once instead of starting a
       // new timer.
@@ -76,6 +77,12 @@ namespace SolvoTix
 
       // The coroutine stops when the object is disabled and is started again in OnEnable.
       StartCoroutine(UpdateTextEverySecond());
+    }
+
+    private void OnDisable()
+    {
+      if (!CSingleton<CTranslation>.IsNull)
+        CSingleton<CTranslation>.Instance.OnLanguageChanged -= OnLanguageChanged;
     }
 
     private void Start()

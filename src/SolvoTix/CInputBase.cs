@@ -138,8 +138,7 @@ namespace SolvoTix
         }
 
         /// <summary>
-        /// Restores the state captured by the last SaveDefaults; as that snapshot is shallow,
-        /// changes to existing bindings are not undone by this.
+        /// Restores the state captured by the last SaveDefaults.
         /// </summary>
         public void DiscardSettings()
         {

@@ -16,12 +16,17 @@ namespace SolvoTix
         public float MouseSensitivity;
 
         /// <summary>
-        /// MemberwiseClone is shallow: the clone shares the same dictionaries and CInputAxis
-        /// objects, so later edits to bindings also show in the clone.
+        /// The clone gets its own dictionaries and CInputAxis objects, so later edits do not show in it.
         /// </summary>
         public object Clone()
         {
-            return MemberwiseClone();
+            CInputData clone = (CInputData)MemberwiseClone();
+            clone.Buttons = new Dictionary<int, KeyCode>(Buttons, Buttons.Comparer);
+            clone.UnityAxis = new Dictionary<int, string>(UnityAxis, UnityAxis.Comparer);
+            clone.Axis = new Dictionary<int, CInputAxis>(Axis.Comparer);
+            foreach (var pair in Axis)
+                clone.Axis[pair.Key] = (CInputAxis)pair.Value.Clone();
+            return clone;
         }
 
     }

@@ -11,7 +11,7 @@ namespace SolvoTix
 		#region public
 		/// <summary>
 		/// Cap on how often the rate menu may be shown; StartTimer refuses once the stored count
-		/// plus one reaches it, so with 7 the menu shows at most 6 times.
+		/// reaches it.
 		/// </summary>
 		[HideInInspector] public int MaxMenuShow = 7;
 
@@ -78,7 +78,7 @@ namespace SolvoTix
 			{
 				// The count is read from prefs here but only written when the timer fires, so a
 				// timer started and never fired does not use up a showing.
-				if (CPlayerPrefsX.GetInt(menuShownStringX,0) + 1 >= MaxMenuShow)
+				if (CPlayerPrefsX.GetInt(menuShownStringX,0) >= MaxMenuShow)
 					return false;
 				
 				menuAction = pMenuAction;

@@ -10,6 +10,7 @@ namespace SolvoTix
   public class CRealTimeCounter : CExtendedMonoBehaviour
   {
     private DateTime timerEndTimestamp;
+    private Coroutine tick;
 
     [SerializeField]
     [Tooltip("Klíč, pod kterým se ukládá časová známka. Musí být pro každý objekt jiná!")]
@@ -23,7 +24,7 @@ namespace SolvoTix
     {
       // Without a stored value the countdown starts now with the full length.
       timerEndTimestamp = ReadTimestamp(key, UnbiasedTime.Instance.Now().AddSeconds(timeToCountdown));
-      StartCoroutine(OneSecondTick());
+      tick = StartCoroutine(OneSecondTick());
     }
 
     public bool CountdownFinished()
@@ -36,9 +37,10 @@ namespace SolvoTix
       WriteTimestamp(key, UnbiasedTime.Instance.Now().AddSeconds(timeToCountdown));
       // The value is read back right after being written, so the field matches storage.
       timerEndTimestamp = ReadTimestamp(key, UnbiasedTime.Instance.Now().AddSeconds(timeToCountdown));
-      // A new tick loop is started on every reset; the earlier one ends when its countdown
-      // finishes.
-      StartCoroutine(OneSecondTick());
+      // The earlier tick loop is ended, so one countdown finishes once.
+      if (tick != null)
+        StopCoroutine(tick);
+      tick = StartCoroutine(OneSecondTick());
     }
 
     public TimeSpan GetTimeRemaining()

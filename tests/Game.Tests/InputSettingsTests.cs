@@ -125,6 +125,19 @@ namespace Game.Tests
 			Assert.Contains("Error: Axis s id 9 není definována v Input Manageru", Logs);
 		}
 
+		[Fact]
+		public void Cancel_brings_back_the_last_saved_keys()
+		{
+			GameInput input = NewInput();
+			input.ChangeButtonKey(GameInput.Fire, KeyCode.Space);
+			input.ChangeAxis(GameInput.Move, KeyCode.Q, null);
+			input.DiscardSettings();
+
+			Assert.Equal(KeyCode.Mouse0, input.GetKeyCode(GameInput.Fire));
+			Assert.Equal(KeyCode.Space, input.GetKeyCode(GameInput.Jump));
+			Assert.Equal(KeyCode.D, input.GetKeyCode(GameInput.Move, true));
+		}
+
 		private static CSettings<GameGraphics> NewGraphics()
 		{
 			CSettings<GameGraphics> settings = new CSettings<GameGraphics>();

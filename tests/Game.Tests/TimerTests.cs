@@ -87,6 +87,11 @@ namespace Game.Tests
 			Assert.Equal("Claim", Shown(button));
 			Assert.True(Claimable(button));
 
+			CTranslation.Instance.SetLanguage("en");
+			CTranslation.Instance.ChangeLanguage("cs");
+			Pass(1);
+			Assert.Equal("Vyzvednout", Shown(button));
+
 			button.ResetClickAction();
 			Assert.Equal("00:01:05", Shown(button));
 			Assert.False(Claimable(button));
@@ -108,26 +113,39 @@ namespace Game.Tests
 			Assert.True(Claimable(button));
 		}
 
+		private static CRealTimeCounter CreateCounter()
+		{
+			GameObject go = new GameObject("Chest");
+			go.SetActive(false);
+			CRealTimeCounter c = go.AddComponent<CRealTimeCounter>();
+			Set(c, "key", "chestTime");
+			Set(c, "timeToCountdown", 10);
+			go.SetActive(true);
+			return c;
+		}
+
 		[Fact]
 		public void RealTimeCounter_FinishesOnce_WhenItsEndTimeFromBeforeARestartPasses()
 		{
-			Func<CRealTimeCounter> create = () =>
-			{
-				GameObject go = new GameObject("Chest");
-				go.SetActive(false);
-				CRealTimeCounter c = go.AddComponent<CRealTimeCounter>();
-				Set(c, "key", "chestTime");
-				Set(c, "timeToCountdown", 10);
-				go.SetActive(true);
-				return c;
-			};
-			create();
+			CreateCounter();
 			Pass(4);
 			Restart(3);
-			create();
+			CreateCounter();
 			Pass(3);
 			Assert.DoesNotContain("Log: countdown finished", Logs);
 			Pass(6);
+			Assert.Single(Logs, "Log: countdown finished");
+		}
+
+		[Fact]
+		public void RealTimeCounter_ResetMidCountdown_FinishesOnce()
+		{
+			CRealTimeCounter c = CreateCounter();
+			Pass(4);
+			c.ResetTimer();
+			Pass(9);
+			Assert.DoesNotContain("Log: countdown finished", Logs);
+			Pass(2);
 			Assert.Single(Logs, "Log: countdown finished");
 		}
 
@@ -158,10 +176,14 @@ namespace Game.Tests
 			Pass(11);
 			Assert.Equal(2, shown);
 
-			// Stored count + 1 has reached the cap of 3: no further countdown.
+			rate.OnMenuAction();
+			Pass(11);
+			Assert.Equal(3, shown);
+
+			// The stored count has reached the cap of 3: no further countdown.
 			rate.OnMenuAction();
 			Pass(30);
-			Assert.Equal(2, shown);
+			Assert.Equal(3, shown);
 			Assert.False(rate.StartTimer(() => shown++));
 		}
 
