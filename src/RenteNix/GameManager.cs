@@ -53,6 +53,8 @@ namespace RenteNix
 			ActualCredits = long.Parse(Storage.GetString(CreditsKey, config.IntAttribute("startCredits", 0).ToString()));
 
 			FontObserver = new TranslationObserver();
+			// The language chosen in the settings, else the system's.
+			CSingleton<CTranslation>.Instance.SetLanguage(Storage.HasKey("Language") ? Storage.GetString("Language") : null);
 		}
 
 		public MachineInfo GetMachineInfo(int num)

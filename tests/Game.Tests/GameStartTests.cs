@@ -117,6 +117,19 @@ namespace Game.Tests
 			Assert.Same(arial48, big.font);
 		}
 
+		[Fact]
+		public void StartSetsTheSavedLanguageElseTheSystems()
+		{
+			Application.systemLanguage = SystemLanguage.German;
+			StartAt("loaderhome");
+			Application.systemLanguage = SystemLanguage.English;
+			Assert.Equal("de", CTranslation.Instance.CurrentLanguage);
+			Host.Reset();
+			Libs.Storage.SetString("Language", "cs");
+			StartAt("loaderhome");
+			Assert.Equal("Vyzvednout", Label(Font("coll_Arial32 data")).text);
+		}
+
 		// A one-finger drag from (100, 100) by (dx, dy), one frame each end.
 		private static List<GestureDetector.SwipeDirection> Drag(float dx, float dy)
 		{

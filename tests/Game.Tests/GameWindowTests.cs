@@ -22,12 +22,20 @@ namespace Game.Tests
 			return go.AddComponent<C>();
 		}
 
+		// A text as a scene holds it, in its font.
+		private static tk2dTextMesh Text(Component window, string name)
+		{
+			tk2dTextMesh text = Part<tk2dTextMesh>(window, name);
+			text.font = new tk2dFontData { name = "coll_Arial32 data" };
+			return text;
+		}
+
 		internal static DialogVindow Dialog()
 		{
 			DialogVindow d = Window<DialogVindow>();
-			d.title = Part<tk2dTextMesh>(d, "title");
-			d.shadow = Part<tk2dTextMesh>(d, "shadow");
-			d.message = Part<tk2dTextMesh>(d, "message");
+			d.title = Text(d, "title");
+			d.shadow = Text(d, "shadow");
+			d.message = Text(d, "message");
 			d.okButton = Part<tk2dUIItem>(d, "ok");
 			d.cancelButton = Part<tk2dUIItem>(d, "cancel");
 			return d;
@@ -85,7 +93,7 @@ namespace Game.Tests
 			GameStartTests.StartAt("loadergame");
 			DonePlaying w = Window<DonePlaying>();
 			w.gameController = Object.FindObjectOfType<GameController>();
-			w.infoText = Part<tk2dTextMesh>(w, "info");
+			w.infoText = Text(w, "info");
 			w.infoText.text = "Leave?";
 			w.contButton = Part<tk2dUIItem>(w, "continue");
 			w.exitButton = Part<tk2dUIItem>(w, "exit");
