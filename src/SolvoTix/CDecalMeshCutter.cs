@@ -12,6 +12,10 @@ namespace SolvoTix {
 
         private static bool DebugEnabled = true;
 
+        // A cut point lands a rounding error off its plane; within this it counts as inside, so
+        // the pieces appended by clipping are not cut again without end.
+        private const float Tolerance = 1e-5f;
+
         private List<Vector3> finalVerts = new List<Vector3>(4);
         private List<Vector2> finalUvs = new List<Vector2>(2);
         private List<int> finalIndicies = new List<int>(6);
@@ -19,6 +23,8 @@ namespace SolvoTix {
         private List<Vector3> borderVerts = new List<Vector3>();
 
         private float size;
+        // Turns the target's local space into the decal's, whose x and y the UVs follow.
+        private Quaternion toDecal;
         /// <summary>
         /// Minimums start at float.MaxValue and maximums at float.MinValue so the first vertex
         /// checked always replaces them.
@@ -49,6 +55,7 @@ namespace SolvoTix {
             var vertices = originalMesh.vertices;
 
 
+            toDecal = Quaternion.Inverse(Quaternion.Inverse(pTarget.rotation) * pRotation);
             // The planes are static and shared, so this call overwrites them for every cutter.
             CDecalPlanes.Init(pMidPoint - pTarget.position, pRotation, pTarget.rotation, size);
 
@@ -104,12 +111,13 @@ namespace SolvoTix {
             }
 
             for (int i = 0; i < finalVerts.Count; i++) {
-                // UVs map the border triangles' x/y bounds to 0..1. For example, x = 0.5 with minX
+                // UVs map the border triangles' x/y bounds (decal axes) to 0..1. For example, x = 0.5 with minX
                 // = 0 and maxX = 2 gives u = 0.25. Interior triangles are outside these bounds and
                 // may fall outside 0..1. With no border triangle, max - min is infinite and every
                 // UV is 0.
-                finalUvs.Add(new Vector2((finalVerts[i].x - minX) / (maxX - minX),
-                (finalVerts[i].y - minY) / (maxY - minY)));
+                var vert = toDecal * finalVerts[i];
+                finalUvs.Add(new Vector2((vert.x - minX) / (maxX - minX),
+                (vert.y - minY) / (maxY - minY)));
             }
 
             var decal = new GameObject(Decal);
@@ -174,6 +182,7 @@ namespace SolvoTix {
         }
 
         private void CheckMinMax(Vector3 pVec) {
+            pVec = toDecal * pVec;
             if (minX > pVec.x) {
                 minX = pVec.x;
             }
@@ -202,9 +211,9 @@ namespace SolvoTix {
             var vert2 = borderVerts[pVert2];
             var vert3 = borderVerts[pVert3];
 
-            var index1 = pPlane.GetSide(vert1);
-            var index2 = pPlane.GetSide(vert2);
-            var index3 = pPlane.GetSide(vert3);
+            var index1 = pPlane.GetDistanceToPoint(vert1) > Tolerance;
+            var index2 = pPlane.GetDistanceToPoint(vert2) > Tolerance;
+            var index3 = pPlane.GetDistanceToPoint(vert3) > Tolerance;
 
             if (index1 && index2 && index3) {
                 return false;
@@ -235,8 +244,8 @@ namespace SolvoTix {
 
         /// <summary>
         /// With both other vertices inside, the outside vertex is moved to the first crossing and
-        /// an extra triangle is appended to fill the quad. The sign of the cross product's y
-        /// component decides the winding of that extra triangle. With one other vertex also
+        /// an extra triangle is appended to fill the quad, in the triangle's own winding (the quad
+        /// runs crossing 1, second, third, crossing 2). With one other vertex also
         /// outside, both outside vertices move to their crossings toward the inside vertex.
         /// </summary>
         private void CheckBorderTriangle(int pPositiveVert, bool pSecondVertSide, int pSecondVert,
@@ -249,16 +258,9 @@ namespace SolvoTix {
 
                 borderVerts[pPositiveVert] = intersactPoint1;
 
-                if (Vector3.Cross(intersactPoint2 - intersactPoint1, borderVerts[pThirtVert] - intersactPoint1)
-                        .y > 0) {
-                    borderVerts.Add(intersactPoint1);
-                    borderVerts.Add(intersactPoint2);
-                    borderVerts.Add(borderVerts[pThirtVert]);
-                } else {
-                    borderVerts.Add(borderVerts[pThirtVert]);
-                    borderVerts.Add(intersactPoint2);
-                    borderVerts.Add(intersactPoint1);
-                }
+                borderVerts.Add(borderVerts[pThirtVert]);
+                borderVerts.Add(intersactPoint2);
+                borderVerts.Add(intersactPoint1);
             } else if (!pSecondVertSide) {
                 var intersactPoint1 = GetIntersactPoint(pPlane, borderVerts[pPositiveVert],
                 borderVerts[pSecondVert]);

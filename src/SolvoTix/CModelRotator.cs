@@ -357,6 +357,13 @@ namespace SolvoTix
                 actualPosNew = touch.position;
                 isDragging = false;
 
+                // Without coasting an autorotating axis goes back to its own speed at once.
+                if (!smoothMoving)
+                {
+                    axis1.Value = axis1.IsAutoRotate ? axis1Autorotate : 0f;
+                    axis2.Value = axis2.IsAutoRotate ? axis2Autorotate : 0f;
+                }
+
                 // Records the final sign of each axis, so ReduceMovement decays in the direction
                 // the drag ended.
                 axis1.ComputeDirection();

@@ -16,17 +16,7 @@ namespace Game.Tests
 		// looking along +z from (2, -0.75, -5), and the scene script with decal size 0.75.
 		public Decal3DTests()
 		{
-			Vector3[] v = new Vector3[49];
-			for (int i = 0; i < 49; i++)
-			{
-				v[i] = new Vector3(i % 7 - 3, i / 7 - 3, 0);
-			}
-			int[] tri = Enumerable.Range(0, 36).SelectMany(c => { int a = c / 6 * 7 + c % 6; return new[] { a, a + 8, a + 1, a + 8, a, a + 7 }; }).ToArray();
-			GameObject wall = new GameObject("Wall");
-			wall.transform.position = WallPos;
-			wall.AddComponent<MeshFilter>().sharedMesh = new Mesh { vertices = v, triangles = tri };
-			wall.AddComponent<MeshRenderer>();
-			wall.AddComponent<MeshCollider>();
+			Surface("Wall", WallPos, Quaternion.identity, Face(6, 0f, Quaternion.identity));
 			Camera cam = Create<Camera>("Main Camera");
 			cam.tag = "MainCamera";
 			cam.transform.position = new Vector3(2f, -0.75f, -5f);
@@ -36,10 +26,29 @@ namespace Game.Tests
 			Host.Step(0.02f);
 		}
 
+		// An n x n grid of unit cells centred on the local z axis at depth z, facing -z, turned by q (kept whole).
+		private static (Vector3[], int[]) Face(int n, float z, Quaternion q)
+		{
+			Vector3[] v = Enumerable.Range(0, (n + 1) * (n + 1)).Select(i => q * new Vector3(i % (n + 1) - n / 2, i / (n + 1) - n / 2, z)).Select(p => new Vector3(MathF.Round(p.x), MathF.Round(p.y), MathF.Round(p.z))).ToArray();
+			int[] tri = Enumerable.Range(0, n * n).SelectMany(c => { int a = c / n * (n + 1) + c % n; return new[] { a, a + n + 2, a + 1, a + n + 2, a, a + n + 1 }; }).ToArray();
+			return (v, tri);
+		}
+
+		private static void Surface(string name, Vector3 pos, Quaternion rot, params (Vector3[] v, int[] tri)[] faces)
+		{
+			GameObject go = new GameObject(name);
+			go.transform.position = pos;
+			go.transform.rotation = rot;
+			int[] first = faces.Select((f, i) => faces.Take(i).Sum(p => p.v.Length)).ToArray();
+			go.AddComponent<MeshFilter>().sharedMesh = new Mesh { vertices = faces.SelectMany(f => f.v).ToArray(), triangles = faces.SelectMany((f, i) => f.tri.Select(t => t + first[i])).ToArray() };
+			go.AddComponent<MeshRenderer>();
+			go.AddComponent<MeshCollider>();
+		}
+
 		// Clicks at the pixel whose ray runs from the camera towards the world point.
 		private static void Click(Vector3 world)
 		{
-			Vector3 d = world - new Vector3(2f, -0.75f, -5f);
+			Vector3 d = Quaternion.Inverse(Camera.main.transform.rotation) * (world - Camera.main.transform.position);
 			float tan = MathF.Tan(30f * Mathf.Deg2Rad), aspect = (float)Screen.width / Screen.height;
 			Input.mousePosition = new Vector3((d.x / d.z / tan / aspect + 1f) / 2f * Screen.width, (d.y / d.z / tan + 1f) / 2f * Screen.height, 0);
 			Input.SetKey(KeyCode.Mouse0, true);
@@ -57,6 +66,65 @@ namespace Game.Tests
 		{
 			Vector3 d = a - b;
 			return MathF.Sqrt(d.x * d.x + d.y * d.y + d.z * d.z);
+		}
+
+		// Each piece's area vector: half the cross product of its edges, along the way it faces.
+		private static Vector3[] Pieces(Mesh mesh)
+		{
+			Vector3[] v = mesh.vertices;
+			int[] t = mesh.triangles;
+			return Enumerable.Range(0, t.Length / 3).Select(i => Vector3.Cross(v[t[3 * i + 1]] - v[t[3 * i]], v[t[3 * i + 2]] - v[t[3 * i]]) * 0.5f).ToArray();
+		}
+
+		private static void SpanOneByOne(Vector2[] uv)
+		{
+			Assert.Equal(0f, uv.Min(p => p.x), 4);
+			Assert.Equal(1f, uv.Max(p => p.x), 4);
+			Assert.Equal(0f, uv.Min(p => p.y), 4);
+			Assert.Equal(1f, uv.Max(p => p.y), 4);
+		}
+
+		private static readonly Vector3 CubePos = new Vector3(0f, 0f, 10f);
+		private static readonly Quaternion CubeRot = Quaternion.Euler(0f, 30f, 0f);
+
+		// A cube of 4x4 unit cells a face (local -2..2) turned 30 degrees about y, with a mesh collider. The
+		// face that the turn makes of the front face is clicked at its (x, y) by a camera 6 away, the ray
+		// 10 degrees off the face's normal (turned about the face's diagonal).
+		private static Mesh ClickCube(Quaternion face, float x, float y)
+		{
+			Surface("Cube", CubePos, CubeRot, new[] { 0f, 90f, 180f, 270f }.Select(a => Face(4, -2f, Quaternion.Euler(0f, a, 0f))).Concat(new[] { 90f, -90f }.Select(a => Face(4, -2f, Quaternion.Euler(a, 0f, 0f)))).ToArray());
+			Quaternion q = CubeRot * face;
+			Vector3 hit = CubePos + q * new Vector3(x, y, -2f), dir = q * Quaternion.AngleAxis(10f, new Vector3(1f, 1f, 0f)) * Vector3.forward;
+			Camera.main.transform.position = hit - dir * 6f;
+			Camera.main.transform.rotation = Quaternion.LookRotation(dir);
+			Click(hit);
+			return Assert.Single(Decals()).GetComponent<MeshFilter>().sharedMesh;
+		}
+
+		[Fact]
+		public void ClickOnTheTurnedCubesFrontFaceCutsItsDecalInsideTheBox()
+		{
+			Mesh mesh = ClickCube(Quaternion.identity, -1.2f, 0.3f);
+			Quaternion box = Quaternion.Inverse(driver.transform.rotation);
+			Assert.All(mesh.vertices, p =>
+			{
+				Vector3 b = box * (CubePos + CubeRot * p - driver.transform.position);
+				Assert.True(MathF.Max(MathF.Abs(b.x), MathF.Max(MathF.Abs(b.y), MathF.Abs(b.z))) < 0.7501f, b.ToString());
+			});
+			Assert.Equal(2.25f / MathF.Cos(10f * Mathf.Deg2Rad), -Pieces(mesh).Sum(n => n.z), 3);
+		}
+
+		// Top, bottom and side (+x) faces: UVs over the decal, every piece facing as the face does.
+		[Theory]
+		[InlineData(90f, 0f)]
+		[InlineData(-90f, 0f)]
+		[InlineData(0f, 270f)]
+		public void DecalsOnTheCubesOtherFacesHaveUvsAndFaceOutwards(float pitch, float yaw)
+		{
+			Quaternion face = Quaternion.Euler(pitch, yaw, 0f);
+			Mesh mesh = ClickCube(face, 0.3f, -0.4f);
+			SpanOneByOne(mesh.uv);
+			Assert.All(Pieces(mesh), n => Assert.True((Quaternion.Inverse(face) * n).z < 0f, n.ToString()));
 		}
 
 		[Fact]
@@ -77,23 +145,12 @@ namespace Game.Tests
 			float halfX = 0.75f / MathF.Cos(MathF.Atan2(2.5f, 7f));
 			Mesh mesh = renderer.GetComponent<MeshFilter>().sharedMesh;
 			Vector3[] v = mesh.vertices;
-			int[] t = mesh.triangles;
-			Assert.Equal(v.Length, t.Length);
+			Assert.Equal(v.Length, mesh.triangles.Length);
 			Assert.All(v, p => Assert.True(MathF.Abs(p.x - hitLocal.x) <= halfX + 1e-4f && MathF.Abs(p.y - hitLocal.y) <= 0.75f + 1e-4f && p.z == 0f, p.ToString()));
-			float area = 0f;
-			for (int i = 0; i < t.Length; i += 3)
-			{
-				Vector3 n = Vector3.Cross(v[t[i + 1]] - v[t[i]], v[t[i + 2]] - v[t[i]]);
-				Assert.True(n.z <= 0f, "every piece faces the camera as the wall does");
-				area -= n.z / 2f;
-			}
-			Assert.Equal(2f * halfX * 1.5f, area, 3);
-			Vector2[] uv = mesh.uv;
-			Assert.Equal(v.Length, uv.Length);
-			Assert.Equal(0f, uv.Min(p => p.x), 4);
-			Assert.Equal(1f, uv.Max(p => p.x), 4);
-			Assert.Equal(0f, uv.Min(p => p.y), 4);
-			Assert.Equal(1f, uv.Max(p => p.y), 4);
+			Assert.All(Pieces(mesh), n => Assert.True(n.z <= 0f, "every piece faces the camera as the wall does"));
+			Assert.Equal(2f * halfX * 1.5f, -Pieces(mesh).Sum(n => n.z), 3);
+			Assert.Equal(v.Length, mesh.uv.Length);
+			SpanOneByOne(mesh.uv);
 		}
 
 		[Fact]

@@ -160,7 +160,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void FingerTurnsCharacterAndCameraWithinTheClamps()
+		public void FingerTurnsCharacterAndCameraWithinTheClampsAndANewFingerStartsFromNoMotion()
 		{
 			TouchLookOwner o = TouchLook();
 			Finger(500, 500, TouchPhase.Began);
@@ -178,6 +178,15 @@ namespace Game.Tests
 				Host.Step(Dt);
 			}
 			Assert.Equal(90f, Yaw(o.character), 1);
+			Assert.Equal(-90f, Pitch(o.cam), 1);
+
+			Finger(530, 500, TouchPhase.Ended);
+			Host.Step(Dt);
+			Finger(500, 500, TouchPhase.Began, id: 1);
+			Host.Step(Dt);
+			Finger(494, 500, TouchPhase.Moved, id: 1, dx: -6);
+			Host.Step(Dt);
+			Assert.Equal(90f - 6 * 0.5f * (Dt / 0.04f / 2.6f) * 50f / 19f, Yaw(o.character), 2);
 			Assert.Equal(-90f, Pitch(o.cam), 1);
 		}
 
@@ -319,6 +328,16 @@ namespace Game.Tests
 			}
 		}
 
+		// A one-frame horizontal drag from x to x2 at y 100.
+		private static void Flick(CModelRotator r, float x, float x2)
+		{
+			Pointer(r, x, 100, TouchPhase.Began);
+			Host.Step(Dt);
+			Pointer(r, x2, 100, TouchPhase.Moved);
+			Host.Step(Dt);
+			Pointer(r, x2, 100, TouchPhase.Ended);
+		}
+
 		private static float Turn(GameObject model)
 		{
 			float before = model.transform.localEulerAngles.y;
@@ -356,16 +375,23 @@ namespace Game.Tests
 			Assert.Equal(5f, Yaw(plain.transform), 2);
 			Assert.Equal(5f, Yaw(model.transform), 2);
 
-			Pointer(r, 100, 100, TouchPhase.Began);
-			Host.Step(Dt);
-			Pointer(r, 130, 100, TouchPhase.Moved);
-			Host.Step(Dt);
-			Pointer(r, 130, 100, TouchPhase.Ended);
+			Flick(r, 100, 130);
 			Assert.Equal(3f, Turn(model), 2);
 			Assert.Equal(2f, Turn(model), 2);
 			Assert.Equal(1.8f, Turn(model), 2);
 			Host.Run(20, Dt);
 			Assert.Equal(0.5f, Turn(model), 2);
+		}
+
+		[Fact]
+		public void WithoutSmoothMovingADragEndsInTheAutorotationAgain()
+		{
+			GameObject model = new GameObject("Model");
+			CModelRotator r = Rotator(model, true, "axis1Autorotate", 1.5f);
+			Host.Step(Dt);
+			Flick(r, 160, 100);
+			Assert.Equal(1.5f, Turn(model), 2);
+			Assert.Equal(1.5f, Turn(model), 2);
 		}
 
 		[Fact]

@@ -134,6 +134,8 @@ namespace SolvoTix.Mobile
             firstTap = false;
             hasMoved = false;
             timeFromStart = 0;
+            // A new touch starts from no motion, not from the earlier swipe's smoothed delta.
+            lastTouchDeltaIntern = Vector2.zero;
         }
 
         private void HandleMoved(ref Touch touch)
