@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using System.Globalization;
 using System.Xml.Linq;
 using SolvoTix;
 using UnityEngine;
@@ -32,7 +34,35 @@ namespace Libs
 			return a != null ? a.Value : def;
 		}
 
+		public static int IntValue(this XElement node, int def = 0)
+		{
+			int value;
+			return int.TryParse(node.Value, NumberStyles.Integer, CultureInfo.InvariantCulture, out value) ? value : def;
+		}
+
+		public static double DoubleValue(this XElement node, double def)
+		{
+			double value;
+			return double.TryParse(node.Value, NumberStyles.Float, CultureInfo.InvariantCulture, out value) ? value : def;
+		}
+
+		public static float FloatValue(this XElement node, float def)
+		{
+			return (float)node.DoubleValue(def);
+		}
+
+		// The element's text; def when there is no element.
+		public static string StringValue(this XElement node, string def = "")
+		{
+			return node != null ? node.Value : def;
+		}
+
 		#endregion
+
+		public static void ClearItems<T>(this List<T> list)
+		{
+			list.Clear();
+		}
 
 		#region GameObject
 
@@ -73,6 +103,14 @@ namespace Libs
 				factor = Mathf.Min(1f, modifier.value / width);
 			}
 			textMesh.scale = defaultScale * factor;
+		}
+
+		// Shrinks the text to at most width units wide, never above maxScale.
+		public static void ScaleToSize(this tk2dTextMesh textMesh, float width, float maxScale = 1f)
+		{
+			float textWidth = textMesh.text.Length * (textMesh.font != null ? textMesh.font.lineHeight : 1f) * 0.5f;
+			float factor = Mathf.Min(maxScale, textWidth > 0 ? width / textWidth : maxScale);
+			textMesh.scale = new Vector3(factor, factor, 1f);
 		}
 
 		#endregion

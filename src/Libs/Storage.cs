@@ -25,6 +25,16 @@ namespace Libs
 			PlayerPrefs.SetString(key, value);
 		}
 
+		public static float GetFloat(string key, float def = 0f)
+		{
+			return PlayerPrefs.GetFloat(key, def);
+		}
+
+		public static void SetFloat(string key, float value)
+		{
+			PlayerPrefs.SetFloat(key, value);
+		}
+
 		public static bool HasKey(string key)
 		{
 			return PlayerPrefs.HasKey(key);

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Xml.Linq;
 using CodeStage.AntiCheat.ObscuredTypes;
 using SolvoTix;
+using UnityEngine;
 
 namespace RenteNix
 {
@@ -24,6 +25,23 @@ namespace RenteNix
 
 		public ObscuredInt ActualLevel { get; set; }
 		public ObscuredLong ActualCredits { get; set; }
+
+		// The player towards the game's server.
+		public OnlineInfo onlineInfo = new OnlineInfo();
+		public League league = new League();
+		public GlobalStats globalStats = new GlobalStats();
+		public FreeCoins freeCoins = new FreeCoins();
+		// Minutes between the timed posts of the player's stats.
+		public int HitServerTime = 5;
+		public string wantedVersion;
+		public string PlayerName { get { return Storage.GetString("playerName"); } set { Storage.SetString("playerName", value); } }
+		public bool HasPlayerName { get { return !string.IsNullOrEmpty(PlayerName); } }
+		public bool PlayerIsGuest { get { return Storage.GetInt("guest", 1) == 1; } set { Storage.SetInt("guest", value ? 1 : 0); } }
+		public ObscuredString FcbId { get { return Storage.GetString("fcbId"); } set { Storage.SetString("fcbId", value); } }
+		public string AvatarURL { get { return Storage.GetString("avatarUrl"); } set { Storage.SetString("avatarUrl", value); } }
+		public bool TournamentMode { get { return !string.IsNullOrEmpty(GameManagerStatics.tournamentId); } }
+		// The coins for installing the promoted app.
+		public int PromoAppReward { get; private set; }
 
 		protected override void Init()
 		{
@@ -53,12 +71,33 @@ namespace RenteNix
 			ActualCredits = long.Parse(Storage.GetString(CreditsKey, config.IntAttribute("startCredits", 0).ToString()));
 
 			FontObserver = new TranslationObserver();
+			PromoAppReward = config.IntAttribute("promoAppReward", 0);
 		}
 
 		public MachineInfo GetMachineInfo(int num)
 		{
 			MachineInfo mi;
 			return machinesInfo.TryGetValue(num, out mi) ? mi : null;
+		}
+
+		// The machine spun most, as counted under machineSpins<num>; null before any.
+		public MachineInfo GetFavoriteMachine()
+		{
+			MachineInfo fav = null;
+			foreach (MachineInfo mi in machinesInfo.Values)
+			{
+				if (Storage.GetInt("machineSpins" + mi.num) > (fav == null ? 0 : Storage.GetInt("machineSpins" + fav.num)))
+				{
+					fav = mi;
+				}
+			}
+			return fav;
+		}
+
+		// Frees what a download or a scene left loaded.
+		public void UnloadAssets()
+		{
+			Resources.UnloadUnusedAssets();
 		}
 
 		public void SavePlayer()

@@ -7,7 +7,6 @@ using System.Text;
 using System.Xml.Linq;
 using SolvoTix;
 using RenteNix;
-using Hungry;
 using UnityEngine;
 
 namespace RenteNix
@@ -272,6 +271,8 @@ namespace RenteNix
                     }
                 }
 
+                // The level is kept on every reply, so a promotion at the same place is not lost.
+                gm.onlineInfo.LastLeagueLevel = retValues.leagueLevel;
                 gm.onlineInfo.LastLeaguePosition = retValues.currPos;
                 gm.onlineInfo.LastOnlineInfo = retValues.online;
                 if (onHitDone != null)

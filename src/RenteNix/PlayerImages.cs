@@ -4,7 +4,6 @@ using System.Text.RegularExpressions;
 using SolvoTix;
 using RenteNix;
 using CodeStage.AntiCheat.ObscuredTypes;
-using Hungry;
 using MiniJSON;
 using UnityEngine;
 

@@ -593,7 +593,7 @@ namespace UnityEngine
 					body = File.ReadAllBytes(new Uri(url).LocalPath);
 					return;
 				}
-				HttpRequestMessage request = new HttpRequestMessage(postData == null ? HttpMethod.Get : HttpMethod.Post, url);
+				HttpRequestMessage request = new HttpRequestMessage(postData == null ? HttpMethod.Get : HttpMethod.Post, ServerHost.Redirect(new Uri(url)));
 				if (postData != null)
 				{
 					request.Content = new ByteArrayContent(postData);

@@ -1,0 +1,22 @@
+namespace RenteNix
+{
+	// The player's counted stats and the money spent, kept in the saved state.
+	public class GlobalStats
+	{
+		public long GetStat(GlobalStatsConstants stat)
+		{
+			return long.Parse(Storage.GetString("stat_" + stat, "0"));
+		}
+
+		public long GetStat(GlobalStatsLongReloadConstants stat)
+		{
+			return long.Parse(Storage.GetString("stat_" + stat, "0"));
+		}
+
+		public float CREDITS_BUY_MONEY
+		{
+			get { return Storage.GetFloat("CREDITS_BUY_MONEY", 0f); }
+			set { Storage.SetFloat("CREDITS_BUY_MONEY", value); }
+		}
+	}
+}

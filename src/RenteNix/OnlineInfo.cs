@@ -1,0 +1,61 @@
+using System;
+
+namespace RenteNix
+{
+	// The player's standing on the game's server, as its last replies gave it; kept in the saved state.
+	public class OnlineInfo
+	{
+		// Made once, on the first read.
+		public string UserId
+		{
+			get
+			{
+				if (!Storage.HasKey("uid"))
+				{
+					Storage.SetString("uid", Guid.NewGuid().ToString("N"));
+				}
+				return Storage.GetString("uid");
+			}
+		}
+
+		public DateTime LastHitTime
+		{
+			get { return DateTime.FromBinary(long.Parse(Storage.GetString("lastHitTime", "0"))); }
+			set { Storage.SetString("lastHitTime", value.ToBinary().ToString()); }
+		}
+
+		public long LastHitPointsLeague
+		{
+			get { return long.Parse(Storage.GetString("lastHitPointsLeague", "0")); }
+			set { Storage.SetString("lastHitPointsLeague", value.ToString()); }
+		}
+
+		public int LastLeaguePosition
+		{
+			get { return Storage.GetInt("lastLeaguePosition", 0); }
+			set { Storage.SetInt("lastLeaguePosition", value); }
+		}
+
+		public int LastLeaguePositionDiff
+		{
+			get { return Storage.GetInt("lastLeaguePositionDiff", 0); }
+			set { Storage.SetInt("lastLeaguePositionDiff", value); }
+		}
+
+		public string LastLeagueLevel
+		{
+			get { return Storage.GetString("lastLeagueLevel", "bronze"); }
+			set { Storage.SetString("lastLeagueLevel", value); }
+		}
+
+		// Players online; -1 when unknown.
+		public int LastOnlineInfo = -1;
+		public string SID;
+		public bool IsCheater { get; private set; }
+
+		public void SetCheater(bool cheater)
+		{
+			IsCheater = cheater;
+		}
+	}
+}
