@@ -222,10 +222,6 @@ namespace RenteNix
 			
 			root = null;
 			xmlDoc = null;
-			
-			// This clears the buffer again whenever the server replies. Records logged after the
-			// send but before the reply are dropped.
-			buffer.Clear();
 		}
 
 		protected override void OnDestroy()

@@ -244,6 +244,9 @@ namespace SolvoTix
 			nextHitTime = DateTime.Now + TimeSpan.FromHours(hitPeriodHours);
 			SetDateTimePref(prefsNextHitTime, nextHitTime);
 			Response response = responseParser.ParseResponse( www.text);
+			// A reply that does not parse is rejected.
+			if (response == null)
+				yield break;
 
 			if (response.settingsJson != null)
 			{

@@ -112,16 +112,16 @@ namespace GameServer
 			{
 				request.Fields.Add(HttpUtility.ParseQueryString(body.ReadToEnd()));
 			}
-			string data = request.Fields["data"];
-			string plain = string.IsNullOrEmpty(data) ? null : new Crypt().GetDecrypted(data);
-			if (plain != null)
-			{
-				request.Data = HttpUtility.ParseQueryString(plain);
-			}
 			Func<Request, Reply> handler;
 			Reply reply = new Reply { Status = 404, ContentType = "text/plain" };
 			if (routes.TryGetValue(request.Segments[0], out handler) || routes.TryGetValue(request.Segments[request.Segments.Length - 1], out handler))
 			{
+				string data = request.Fields["data"];
+				string plain = string.IsNullOrEmpty(data) ? null : new Crypt().GetDecrypted(data);
+				if (plain != null)
+				{
+					request.Data = HttpUtility.ParseQueryString(plain);
+				}
 				lock (routes)
 				{
 					try

@@ -653,6 +653,8 @@ namespace UnityEngine
 	public class AndroidJavaObject : IDisposable
 	{
 		public static readonly List<string> Calls = new List<string>();
+		// The apps installed on the device: only these have a launch intent.
+		public static readonly List<string> InstalledPackages = new List<string>();
 		protected readonly string className;
 
 		public AndroidJavaObject(string className, params object[] args) { this.className = className; }
@@ -660,6 +662,10 @@ namespace UnityEngine
 		protected static T Answer<T>(string what, object[] args)
 		{
 			Calls.Add(what + "(" + string.Join(",", args) + ")");
+			if (what.EndsWith(".getLaunchIntentForPackage") && !InstalledPackages.Contains((string)args[0]))
+			{
+				return default(T);
+			}
 			return typeof(T) == typeof(AndroidJavaObject) ? (T)(object)new AndroidJavaObject(what) : default(T);
 		}
 
