@@ -40,6 +40,18 @@ namespace GameServer
 			return LeagueLevels.Last(l => points >= l.Value).Key;
 		}
 
+		// The players of the player's league, most points first.
+		public List<Player> Board(Player p)
+		{
+			string level = LeagueLevel(p.Points);
+			return Players.Values.Where(o => LeagueLevel(o.Points) == level).OrderByDescending(o => o.Points).ThenBy(o => o.Uid).ToList();
+		}
+
+		public static bool IsOnline(Player p)
+		{
+			return DateTime.UtcNow - p.LastSeen < TimeSpan.FromMinutes(5);
+		}
+
 		// Records the player's statistics; answers the place in its league, the players online and the settings.
 		[Route("server")]
 		private Reply League(Request r)
@@ -61,11 +73,9 @@ namespace GameServer
 			p.Spins = int.Parse(r.Data["spins"] ?? "0");
 			p.Credits = long.Parse(r.Data["cr"] ?? p.Credits.ToString());
 			p.LastSeen = DateTime.UtcNow;
-			string level = LeagueLevel(points);
-			int pos = 1 + Players.Values.Count(o => o != p && LeagueLevel(o.Points) == level && o.Points > points);
-			int online = Players.Values.Count(o => DateTime.UtcNow - o.LastSeen < TimeSpan.FromMinutes(5));
+			int pos = Board(p).IndexOf(p) + 1;
 			StringBuilder xml = new StringBuilder("<r><ver>" + r.Data["ver"] + "</ver><error>0</error><sid>" + p.Sid + "</sid>");
-			xml.Append("<league><pos>" + pos + "</pos><level>" + level + "</level></league><online>" + online + "</online>");
+			xml.Append("<league><pos>" + pos + "</pos><level>" + LeagueLevel(points) + "</level></league><online>" + Players.Values.Count(IsOnline) + "</online>");
 			xml.Append("<timestamp>" + DateTimeOffset.UtcNow.ToUnixTimeSeconds() + "</timestamp>");
 			if (Cheaters.Contains(uid))
 			{
