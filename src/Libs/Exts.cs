@@ -26,6 +26,24 @@ namespace Libs
 			return a.Value == "1" || a.Value.ToLowerInvariant() == "true";
 		}
 
+		public static float FloatAttribute(this XElement node, string name, float def)
+		{
+			float value;
+			XAttribute a = node.Attribute(name);
+			return a != null && float.TryParse(a.Value, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out value) ? value : def;
+		}
+
+		public static int IntValue(this XElement node, int def = 0)
+		{
+			int value;
+			return int.TryParse(node.Value, out value) ? value : def;
+		}
+
+		public static string StringValue(this XElement node)
+		{
+			return node.Value;
+		}
+
 		public static string StringAttribute(this XElement node, string name, string def)
 		{
 			XAttribute a = node.Attribute(name);
@@ -46,11 +64,48 @@ namespace Libs
 			go.SetActive(false);
 		}
 
+		public static void Activate(this Component c)
+		{
+			c.gameObject.SetActive(true);
+		}
+
+		public static void Deactivate(this Component c)
+		{
+			c.gameObject.SetActive(false);
+		}
+
+		public static void SetActive(this Component c, bool value)
+		{
+			c.gameObject.SetActive(value);
+		}
+
+		public static void SetLocalPositionY(this GameObject go, float y)
+		{
+			Vector3 p = go.transform.localPosition;
+			p.y = y;
+			go.transform.localPosition = p;
+		}
+
 		public static void SetLocalPositionX(this GameObject go, float x)
 		{
 			Vector3 p = go.transform.localPosition;
 			p.x = x;
 			go.transform.localPosition = p;
+		}
+
+		#endregion
+
+		#region Other
+
+		public static void ClearItems<T>(this System.Collections.Generic.List<T> list)
+		{
+			list.Clear();
+		}
+
+		// An object named as offline shows its row as not available.
+		public static bool IsOffline(this string name)
+		{
+			return name.Contains("offline");
 		}
 
 		#endregion

@@ -25,6 +25,26 @@ namespace Libs
 			PlayerPrefs.SetString(key, value);
 		}
 
+		public static float GetFloat(string key, float def = 0f)
+		{
+			return PlayerPrefs.GetFloat(key, def);
+		}
+
+		public static void SetFloat(string key, float value)
+		{
+			PlayerPrefs.SetFloat(key, value);
+		}
+
+		public static bool GetBool(string key, bool def = false)
+		{
+			return PlayerPrefs.GetInt(key, def ? 1 : 0) == 1;
+		}
+
+		public static void SetBool(string key, bool value)
+		{
+			PlayerPrefs.SetInt(key, value ? 1 : 0);
+		}
+
 		public static bool HasKey(string key)
 		{
 			return PlayerPrefs.HasKey(key);

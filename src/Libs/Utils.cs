@@ -1,4 +1,7 @@
+using System;
+using System.Globalization;
 using System.Xml.Linq;
+using GoogleMobileAds.Api;
 using UnityEngine;
 
 namespace Libs
@@ -21,6 +24,88 @@ namespace Libs
 		public static string GoogleAnalyticsGetSceneLabel()
 		{
 			return RenteNix.GameManagerStatics.sceneMode.ToString();
+		}
+	
+		public static bool IsOffline()
+		{
+			return Application.internetReachability == NetworkReachability.NotReachable;
+		}
+
+		public static bool GetBoolPref(string key, bool def)
+		{
+			return Storage.GetBool(key, def);
+		}
+
+		public static void SetBoolPref(string key, bool value)
+		{
+			Storage.SetBool(key, value);
+		}
+
+		public static DateTime GetDateTimePref(string key)
+		{
+			return DateTime.FromBinary(long.Parse(Storage.GetString(key, "0")));
+		}
+
+		public static void SetDateTimePref(string key, DateTime value)
+		{
+			Storage.SetString(key, value.ToBinary().ToString());
+		}
+
+		public static DateTime Now()
+		{
+			return UnbiasedTime.Instance.Now();
+		}
+
+		public static long DateTimeToTimestamp(DateTime value)
+		{
+			return new DateTimeOffset(value.ToUniversalTime()).ToUnixTimeSeconds();
+		}
+
+		public static string GetDecrypted(string data)
+		{
+			return new Crypt().GetDecrypted(data);
+		}
+
+		// The component T of the object with the tag, or null.
+		public static T FindComponentByObjectTag<T>(string tag) where T : Component
+		{
+			GameObject go = GameObject.FindGameObjectWithTag(tag);
+			return go ? go.GetComponent<T>() : null;
+		}
+
+		// A number with thousands separators; one longer than maxChars is shortened to K, M or B.
+		public static string GetNumber(long value, int maxChars = 20)
+		{
+			string s = value.ToString("N0", CultureInfo.InvariantCulture);
+			string[] units = { "K", "M", "B" };
+			for (int i = 0; s.Length > maxChars && i < units.Length; i++)
+			{
+				value /= 1000;
+				s = value.ToString("N0", CultureInfo.InvariantCulture) + units[i];
+			}
+			return s;
+		}
+
+		// The banner's height in screen pixels.
+		public static float AndroidGetSizeInPixels(AdSize size)
+		{
+			return size.Height * Screen.dpi / 160f;
+		}
+
+		// Tells analytics the player's odds logic, labelled with the day they started.
+		public static void GoogleAnalyticCheckStartDateHit(string logic)
+		{
+			GoogleAnalyticsV3.instance.LogEvent("Logic", logic, RenteNix.GameManager.Instance.StartDate ?? string.Empty, 1);
+		}
+
+		public static void GoogleAnalyticsFCBShareHit()
+		{
+			GoogleAnalyticsV3.instance.LogEvent("Facebook", "Share", GoogleAnalyticsGetSceneLabel(), 1);
+		}
+
+		// The reminders set as the game goes to the background belong to the notifications.
+		public static void SetStartNotifications()
+		{
 		}
 	}
 }

@@ -22,6 +22,12 @@ namespace RenteNix
 			}
 		}
 
+		public void AddCredits(long amount, bool animate, bool showEffect)
+		{
+			gm.IncActualCredits(amount);
+			RefreshCredits();
+		}
+
 		public void RefreshCredits()
 		{
 			if (levelText)
@@ -61,6 +67,35 @@ namespace RenteNix
 	// A slot machine in the game scene (tag "machine").
 	public class Machine : MonoBehaviourGM
 	{
+		public int NumberOfSlots = 5;
+		public bool autoSpin { get; private set; }
+		public GameObject needCoins;
+		// The odds the reels' weak symbols were last built with.
+		public float weakCoefficient;
+		public int weakSymbolsNumber;
+
+		public void AddCredits(long amount, bool animate)
+		{
+			gm.IncActualCredits(amount);
+		}
+
+		public void SetAutoSpin(bool on, bool refreshButton)
+		{
+			autoSpin = on;
+		}
+
+		public void WannaHideNeedCoins(bool hide)
+		{
+			if (needCoins)
+				needCoins.SetActive(!hide);
+		}
+
+		public void RefreshWeakSymbols(GameLogicEx.Coefficients coefficients)
+		{
+			weakCoefficient = coefficients.WeakCoefficient;
+			weakSymbolsNumber = coefficients.WeakSymbolsNumber;
+		}
+
 		// Takes the machine chosen to load as the game's current machine.
 		public IEnumerator PrepareMachine()
 		{

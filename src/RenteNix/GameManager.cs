@@ -25,6 +25,34 @@ namespace RenteNix
 		public ObscuredInt ActualLevel { get; set; }
 		public ObscuredLong ActualCredits { get; set; }
 
+		// Odds, store and rewards.
+		private XElement config;
+		public GameLogicEx gameLogic;
+		public Store store;
+		public Probabilities probabilities;
+		public FreeCoins freeCoins;
+		public Quests quests;
+		public GlobalStats globalStats = new GlobalStats();
+		public OnlineInfo onlineInfo = new OnlineInfo();
+		public string PlayerName { get { return Storage.GetString("playerName"); } set { Storage.SetString("playerName", value); } }
+		public string FcbId { get { return Storage.GetString("fcbId"); } set { Storage.SetString("fcbId", value); } }
+		public bool PlayerIsGuest { get { return Storage.GetBool("guest", true); } set { Storage.SetBool("guest", value); } }
+		public ObscuredInt ActualBet { get; set; }
+		public ObscuredInt ActualMaxBet { get; set; }
+		public ObscuredLong ActualExperience { get; set; }
+		public ObscuredLong lastSpinWin;
+		public ObscuredInt specialGameValue;
+		public ObscuredBool HadMegaWin, HadMegaWinProgress;
+		public bool SpecialGameMultiplyRunning, SpecialGameFreespinsRunning, SpecialGameBlazingBitchesRunning;
+		public bool TournamentMode { get { return !string.IsNullOrEmpty(GameManagerStatics.tournamentId); } }
+		public long DoubleXPTimeTicks { get { return LongPref("doubleXP"); } set { Storage.SetString("doubleXP", value.ToString()); } }
+		// Bought coins, which the odds do not count as won; fades as the player bets.
+		public long CoinsPurchased { get { return LongPref("coinsPurchased"); } set { Storage.SetString("coinsPurchased", value.ToString()); } }
+		public long LogicBonusCoins { get { return LongPref("logicBonusCoins"); } set { Storage.SetString("logicBonusCoins", value.ToString()); } }
+		public int ForcedWins { get { return Storage.GetInt("forcedWins", 0); } set { Storage.SetInt("forcedWins", value); } }
+		// The first day played, yyyyMMdd; null if not known.
+		public string StartDate { get { return Storage.HasKey("startDate") ? Storage.GetString("startDate") : null; } set { Storage.SetString("startDate", value); } }
+
 		protected override void Init()
 		{
 			InitGameManager();
@@ -53,6 +81,83 @@ namespace RenteNix
 			ActualCredits = long.Parse(Storage.GetString(CreditsKey, config.IntAttribute("startCredits", 0).ToString()));
 
 			FontObserver = new TranslationObserver();
+
+			this.config = config;
+			store = new Store();
+			store.Load(config);
+			probabilities = new Probabilities();
+			probabilities.Load(config);
+			freeCoins = new FreeCoins();
+			freeCoins.Load(config.Element("freeCoins"));
+			quests = new Quests();
+			quests.Load(config.Element("quests"));
+			ActualMaxBet = (int)GetOldMaxBetForLevel();
+			ActualBet = ActualMaxBet;
+			CreateGameLogic();
+		}
+
+		private static long LongPref(string key)
+		{
+			return long.Parse(Storage.GetString(key, "0"));
+		}
+
+		// Builds the tournament's or the game's odds from the config, with the current machine's own.
+		public void CreateGameLogic()
+		{
+			if (gameLogic != null)
+				gameLogic.Free();
+			gameLogic = TournamentMode ? (GameLogicEx)new GameLogicTournament() : new GameLogicGame();
+			gameLogic.LoadGame(config);
+			if (machineInfo != null)
+				gameLogic.LoadMachine(MachineConfig(machineInfo.num));
+		}
+
+		private XElement MachineConfig(int num)
+		{
+			foreach (XElement xel in config.Element("machines").Elements("machine"))
+				if (xel.IntAttribute("num", 0) == num)
+					return xel;
+			return null;
+		}
+
+		// The highest bet of a level as the config's bet table gives it (<maxBets><lvl num bet/></maxBets>).
+		public long GetOldMaxBetForLevel(int level)
+		{
+			long bet = 0;
+			XElement bets = config.Element("maxBets");
+			if (bets != null)
+				foreach (XElement xel in bets.Elements("lvl"))
+					if (xel.IntAttribute("num", 0) <= level)
+						bet = xel.IntAttribute("bet", 0);
+			return bet;
+		}
+
+		public long GetOldMaxBetForLevel()
+		{
+			return GetOldMaxBetForLevel(ActualLevel);
+		}
+
+		// The experience a level takes to finish.
+		public long GetLevelExperienceSize(int level)
+		{
+			return GetOldMaxBetForLevel(level) * 10;
+		}
+
+		public void IncActualCredits(long amount)
+		{
+			ActualCredits += amount;
+		}
+
+		public void AddPurchasedCoins(long coins)
+		{
+			CoinsPurchased += coins;
+		}
+
+		// The weak-symbol tables follow the coefficients when a machine spins them.
+		public void RefreshWeakSymbolsProbabilities()
+		{
+			if (machine)
+				machine.RefreshWeakSymbols(gameLogic.coefficients);
 		}
 
 		public MachineInfo GetMachineInfo(int num)

@@ -54,5 +54,10 @@ namespace RenteNix
 			string url;
 			return urls.TryGetValue(key, out url) ? url : null;
 		}
+
+		public void OpenUrl(string key)
+		{
+			UnityEngine.Application.OpenURL(Get(key));
+		}
 	}
 }

@@ -2,7 +2,6 @@ using System.Xml.Linq;
 using System.Collections.Generic;
 using UnityEngine;
 using SolvoTix;
-using WelsarioFramework;
 using CodeStage.AntiCheat.ObscuredTypes;
 
 namespace RenteNix
@@ -156,7 +155,7 @@ namespace RenteNix
 			}else {
 				// Only specials marked random="1" are candidates; every special still goes into
 				// items either way.
-				specialPack=specials.RandomItem();
+				specialPack=specials.RandomValue();
 			}
 			return specialPack;
 		}

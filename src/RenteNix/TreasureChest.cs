@@ -1,7 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using Omi;
-using LitJson;
 using System.Collections.Generic;
 using SolvoTix;
 

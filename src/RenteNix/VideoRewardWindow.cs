@@ -1,5 +1,4 @@
 using UnityEngine;
-using Omi;
 using System.Collections.Generic;
 using SolvoTix;
 

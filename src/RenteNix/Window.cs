@@ -12,6 +12,9 @@ namespace RenteNix
 
 		private Vector3 defaultScale = Vector3.one;
 
+		// The machine of the game scene; null on the home screen.
+		protected Machine machine { get { return gm.machine; } }
+
 		public virtual void Awake()
 		{
 			defaultScale = transform.localScale;
@@ -84,6 +87,7 @@ namespace RenteNix
 	public class Windows : MonoBehaviourGM
 	{
 		public DialogVindow dialog;
+		public VideoRewardWindow videoRewardBooster;
 
 		public Window windowObject { get; private set; }
 
@@ -93,6 +97,8 @@ namespace RenteNix
 			{
 				case WindowType.dialog:
 					return dialog;
+				case WindowType.videoRewardBooster:
+					return videoRewardBooster;
 			}
 			return null;
 		}
@@ -104,6 +110,16 @@ namespace RenteNix
 				return;
 			windowObject = w;
 			w.ShowWindow(true, onShowEnd);
+		}
+
+		public void ShowWindow(WindowType type, Action onShowEnd, Action onHideEnd, Action onHidden)
+		{
+			ShowWindow(type, onShowEnd);
+		}
+
+		public string GetSceneMode()
+		{
+			return GameManagerStatics.sceneMode.ToString();
 		}
 
 		public bool WindowOpened()

@@ -177,6 +177,14 @@ namespace UnityEngine
 				return null;
 			}
 			string file = Directory.GetFiles(dir, Path.GetFileName(path) + ".*").Concat(Directory.GetFiles(dir, Path.GetFileName(path))).FirstOrDefault();
+			if (file != null && typeof(ScriptableObject).IsAssignableFrom(type))
+			{
+				// An asset is its serialised fields as JSON.
+				Object asset = (Object)Activator.CreateInstance(type, true);
+				JsonUtility.FromJsonOverwrite(File.ReadAllText(file), asset);
+				asset.name = Path.GetFileName(path);
+				return asset;
+			}
 			if (file == null || !type.IsAssignableFrom(typeof(TextAsset)))
 			{
 				return null;
@@ -214,6 +222,8 @@ namespace UnityEngine
 
 		// As in Unity, null or empty text gives null; other text that is not JSON throws.
 		public static T FromJson<T>(string json) { return string.IsNullOrEmpty(json) ? default(T) : (T)FromNode(JsonNode.Parse(json), typeof(T)); }
+
+		public static void FromJsonOverwrite(string json, object objectToOverwrite) { FromNode(JsonNode.Parse(json), objectToOverwrite.GetType(), objectToOverwrite); }
 
 		private static IEnumerable<FieldInfo> Fields(Type type)
 		{

@@ -1,0 +1,11 @@
+namespace RenteNix
+{
+	// A spin's forced outcome.
+	public enum GameSafeCombination
+	{
+		none,
+		rescueWin,
+		winPattern,
+		bonusGame
+	}
+}

@@ -1,0 +1,30 @@
+using System.Globalization;
+
+namespace RenteNix
+{
+	// The player's counted stats and the money spent, kept in the saved state.
+	public class GlobalStats
+	{
+		public long GetStat(GlobalStatsConstants stat)
+		{
+			return long.Parse(Storage.GetString("stat_" + stat, "0"));
+		}
+
+		public void IncStat(GlobalStatsConstants stat)
+		{
+			Storage.SetString("stat_" + stat, (GetStat(stat) + 1).ToString());
+		}
+
+		public float CREDITS_BUY_MONEY
+		{
+			get { return Storage.GetFloat("CREDITS_BUY_MONEY", 0f); }
+			set { Storage.SetFloat("CREDITS_BUY_MONEY", value); }
+		}
+
+		public float CREDITS_BUY_MONEY_NORMAL
+		{
+			get { return Storage.GetFloat("CREDITS_BUY_MONEY_NORMAL", 0f); }
+			set { Storage.SetFloat("CREDITS_BUY_MONEY_NORMAL", value); }
+		}
+	}
+}

@@ -1,0 +1,22 @@
+using UnityEngine;
+
+namespace RenteNix
+{
+	public enum HighlightMode
+	{
+		highlight3
+	}
+
+	// Makes a button glow to draw the eye.
+	public class Highlight : MonoBehaviour
+	{
+		public HighlightMode mode;
+		public bool running { get; private set; }
+
+		public void StartEffect(HighlightMode effect)
+		{
+			mode = effect;
+			running = true;
+		}
+	}
+}

@@ -1,0 +1,30 @@
+using System.Xml.Linq;
+
+namespace RenteNix
+{
+	// The config's base chances of the special symbols and the bonus game (<probabilites> attributes, percent).
+	public class Probabilities : ProbabilityReader, IXmlInfo
+	{
+		public float specialScatter;
+		public float bonusGame;
+		// The bonus game's chance after the logic's override (-1 keeps the base).
+		public float bonusGameWanted;
+
+		public void Load(XElement xel)
+		{
+			XElement prob = xel == null ? null : xel.Element("probabilites");
+			if (prob == null)
+				return;
+			specialScatter = LoadValue(prob, "specialScatter", 1, 0.01f);
+			bonusGame = LoadValue(prob, "bonusGame", 0.3f, 0.01f);
+			RefreshBonusGameSpins();
+		}
+
+		public void RefreshBonusGameSpins()
+		{
+			GameLogicEx logic = GameManager.Instance.gameLogic;
+			float cf = logic == null ? -1f : (float)logic.coefficients.BonusGameCoefficientOverride;
+			bonusGameWanted = cf < 0 ? bonusGame : bonusGame * cf;
+		}
+	}
+}
