@@ -511,6 +511,15 @@ namespace UnityEngine
 			Phase(all, "FixedUpdate", "Fixed");
 			Phase(all, "Update", "Update");
 			Phase(all, "LateUpdate", null);
+			// The cameras render: the scripts on their objects hear OnPreCull, then OnPreRender.
+			List<Component> onCameras = all.Where(c => c.started && Live(c) && c.GetComponent<Camera>() != null).ToList();
+			foreach (string m in new[] { "OnPreCull", "OnPreRender" })
+			{
+				foreach (Component c in onCameras)
+				{
+					Send(c, m);
+				}
+			}
 			Phase(all, "OnGUI", null);
 			Phase(all, null, "EndOfFrame");
 			inFrame = false;
