@@ -1,0 +1,238 @@
+using System;
+using System.Collections.Generic;
+using GoogleMobileAds.Api;
+using RenteNix;
+using Soomla.Store;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+	// Purchases, ads and the coins that videos and free-coin rows pay.
+	public class RewardsTests : GameTest
+	{
+		private readonly GameManager gm;
+
+		public RewardsTests()
+		{
+			AdNetwork.Fill = false;
+			LoadingController.LoadingVisible = false;
+			Create<GoogleAnalyticsV3>();
+			gm = GameManager.Instance;
+		}
+
+		// An inactive object with the component; the test sets its fields, then activates it.
+		private static T Inactive<T>(string name = null) where T : Component
+		{
+			GameObject go = new GameObject(name ?? typeof(T).Name);
+			go.SetActive(false);
+			return go.AddComponent<T>();
+		}
+
+		private static T Child<T>(Component parent, string name) where T : Component
+		{
+			T c = Create<T>(name);
+			c.transform.parent = parent.transform;
+			return c;
+		}
+
+		[Fact]
+		public void PurchaseIsUnpaidUntilTheMarketPaysThenQueuedAndSavedOnce()
+		{
+			// No verification is sent while the loading screen is up.
+			LoadingController.LoadingVisible = true;
+			StoreInventory.Pending.Clear();
+			long credits = gm.ActualCredits;
+			ShopEvents.Instance.BuyItem("coins_pack_big");
+			Host.Run(5);
+			Assert.Equal(credits, (long)gm.ActualCredits);
+			Assert.False(gm.gameLogic.PlayerIsPayer);
+			Assert.Equal("", PlayerPrefs.GetString("prch"));
+			Assert.False(StoreInventory.CompletePurchase("coins_pack_mega", "o0", "t0"));
+
+			Assert.True(StoreInventory.CompletePurchase("coins_pack_big", "o1", "tok1"));
+			Host.Run(5);
+			const string saved = "tok1\ncoins_pack_big|coins|18000|$9.99|o1";
+			Assert.Equal(saved, PlayerPrefs.GetString("prch"));
+			Assert.Equal(credits, (long)gm.ActualCredits);
+			Assert.True(gm.gameLogic.PlayerIsPayer);
+			// The market telling the same token again queues nothing more.
+			ShopEvents.Instance.BuyItem("coins_pack_big");
+			StoreInventory.CompletePurchase("coins_pack_big", "o1", "tok1");
+			Assert.Equal(saved, PlayerPrefs.GetString("prch"));
+		}
+
+		[Fact]
+		public void InterstitialForNonPayersFromTheirLevelNotMoreOftenThanTheInterval()
+		{
+			AdNetwork.Fill = true;
+			gm.ActualLevel = 7;
+			AdManager ads = AdManager.Instance;
+			ads.InitAdManager();
+			Assert.Equal(AdManager.ShowAdType.none, ads.IsAdAvailable());
+			gm.ActualLevel = 8;
+			Assert.Equal(AdManager.ShowAdType.interstitial, ads.IsAdAvailable());
+			Assert.True(ads.ShowAd());
+			Assert.Equal(AdManager.ShowAdType.none, ads.IsAdAvailable());
+			Assert.False(ads.ShowAd());
+		}
+
+		[Fact]
+		public void BannerShrinksTheCameraAndRewardedVideoPaysItsSource()
+		{
+			Camera cam = Create<Camera>();
+			cam.gameObject.AddComponent<AdBannerCameraMain>();
+			gm.ActualLevel = 2;
+			AdManager ads = AdManager.Instance;
+			List<AdManager.RewardedVideoSource> paid = new List<AdManager.RewardedVideoSource>();
+			ads.OnRewardVideoSucces += (p, s) => paid.Add(s);
+			AdNetwork.Fill = true;
+			ads.InitAdManager();
+			Host.Run(70);
+			// A 90 dp banner at 320 dpi is 180 px of the 768 that the camera keeps.
+			Assert.Equal(180f, ads.BannerSize);
+			Assert.Equal(180f / 768f, cam.rect.y, 4);
+			Assert.Equal(588f / 768f, cam.rect.height, 4);
+
+			Assert.True(ads.ShowRewardedVideo(AdManager.RewardedVideoSource.rateUs));
+			AdNetwork.Fill = false;
+			Host.Run(2);
+			Assert.Equal(new[] { AdManager.RewardedVideoSource.rateUs }, paid);
+			Assert.Equal(1, ads.rewardedVideoConfig.DailyCounter);
+			Assert.False(ads.IsRewardedVideoAvailable());
+			Assert.False(ads.ShowRewardedVideo(AdManager.RewardedVideoSource.rateUs));
+		}
+
+		[Fact]
+		public void VideoButtonFadesInAndPaysTheVideoReward()
+		{
+			AdNetwork.Fill = true;
+			AdManager.Instance.InitAdManager();
+			PlayerPrefs.SetInt("videoRewardChestShowNumber", 2);
+			FreeCoinsButton b = Inactive<FreeCoinsButton>();
+			b.gameObject.AddComponent<tk2dUIItem>();
+			b.gameObject.AddComponent<AlphaHelper>();
+			b.gameObject.AddComponent<Highlight>();
+			b.machine = Create<Machine>();
+			b.infoPanel = Create<InfoPanel>();
+			b.windows = Create<Windows>();
+			b.icon = Create<tk2dSprite>();
+			b.valueText = Create<tk2dTextMesh>();
+			b.gameObject.SetActive(true);
+			Host.Step(0.1f);
+			// 200 coins at the third step's 1.4.
+			Assert.Equal("280", b.valueText.text);
+			Assert.False(b.Enabled);
+			b.WannaShow();
+			Host.Run(40);
+			Assert.True(b.Enabled);
+			long credits = gm.ActualCredits;
+			b.GetComponent<tk2dUIItem>().SimulateClick();
+			Host.Run(2);
+			Assert.Equal(credits + 280, (long)gm.ActualCredits);
+			Assert.False(b.Enabled);
+		}
+
+		private FreeCoinsItem Row(FreeCoins.FreeCoinsEnum type, Window menu)
+		{
+			FreeCoinsItem item = Inactive<FreeCoinsItem>(type.ToString());
+			item.type = type;
+			item.freeCoinsMenu = menu;
+			item.windows = Create<Windows>();
+			item.CFX_EffectPrefab = new GameObject("fx");
+			item.coinsText = Child<tk2dTextMesh>(item, "coins");
+			item.done = Child<Transform>(item, "done").gameObject;
+			item.getButton = Child<tk2dUIItem>(item, "get");
+			item.timeText = Child<tk2dTextMesh>(item, "time");
+			item.fcb = Create<FCB>();
+			item.gameObject.SetActive(true);
+			return item;
+		}
+
+		[Fact]
+		public void FreeCoinsRowsShowCappedRewardsAndPayOnlyWhenDue()
+		{
+			gm.ActualLevel = 20;
+			Libs.Utils.SetDateTimePref("freeCoins_t_timeBonus", DateTime.Now);
+			FreeCoinsWindow menu = Inactive<FreeCoinsWindow>();
+			FreeCoinsItem like = Row(FreeCoins.FreeCoinsEnum.fcbLike, menu);
+			FreeCoinsItem time = Row(FreeCoins.FreeCoinsEnum.timeBonus, menu);
+			FreeCoinsItem video = Row(FreeCoins.FreeCoinsEnum.video, menu);
+			menu.items = new List<FreeCoinsItem> { video, like, time };
+			menu.ShowWindow(true);
+			Host.Run(30);
+			// Level coefficient 5 times the reward.
+			Assert.Equal("1,500", like.coinsText.text);
+			Assert.Equal(170f, like.transform.localPosition.y);
+			Assert.Equal("500", time.coinsText.text);
+			Assert.Equal(50f, time.transform.localPosition.y);
+			Assert.False(video.gameObject.activeSelf);
+			// Not due for an hour: a countdown and no Get.
+			Assert.False(time.getButton.gameObject.activeSelf);
+			Assert.StartsWith("00:59:", time.timeText.text);
+
+			long credits = gm.ActualCredits;
+			like.getButton.SimulateClick();
+			Assert.Equal(credits + 1500, (long)gm.ActualCredits);
+			Assert.True(like.IsDone());
+			Assert.False(like.getButton.gameObject.activeSelf);
+
+			// At level 50 the coefficient is 20: 6000, capped at 2000.
+			gm.ActualLevel = 50;
+			like.Refresh();
+			Assert.Equal("2,000", like.coinsText.text);
+		}
+
+		private TreasureChest Chest(Chests chests, VideoRewardWindow window, bool last)
+		{
+			TreasureChest c = Inactive<TreasureChest>();
+			Set(c, "light", Child<tk2dSprite>(c, "light"));
+			foreach (string part in new[] { "gold", "chestLock", "coverUp", "coverDown", "claimButton", "nike" })
+				Set(c, part, Child<Transform>(c, part).gameObject);
+			Set(c, "chests", chests);
+			Set(c, "videoRewardBooster", window);
+			Set(c, "winValueText", Child<tk2dTextMesh>(c, "win"));
+			Set(c, "lastTreasure", last);
+			Set(c, "CFX_EffectPrefab", new GameObject("fx"));
+			c.gameObject.SetActive(true);
+			return c;
+		}
+
+		[Fact]
+		public void ClaimedChestPlaysAVideoPaysItAndOpensTheNextElseTheWindowCloses()
+		{
+			AdNetwork.Fill = true;
+			AdManager.Instance.InitAdManager();
+			VideoRewardWindow window = Inactive<VideoRewardWindow>();
+			Chests chests = Create<Chests>();
+			List<TreasureChest> row = new List<TreasureChest>();
+			for (int i = 0; i < 6; i++)
+				row.Add(Chest(chests, window, i == 5));
+			Set(chests, "videoRewardWindow", window);
+			Set(chests, "treasureChests", row);
+			Set(window, "chests", chests);
+			Set(window, "treasureChests", row);
+			Windows windows = Create<Windows>();
+			windows.videoRewardBooster = window;
+			HomeController home = new GameObject("Home") { tag = "homeController" }.AddComponent<HomeController>();
+			home.windows = windows;
+
+			windows.ShowWindow(WindowType.videoRewardBooster);
+			// The first chest is the free one; after it the second lights up and waits for a video.
+			Host.Run(300);
+			Assert.Equal(1, window.ReturnChestsOpened());
+			GameObject claim = row[1].transform.Find("claimButton").gameObject;
+			Assert.True(claim.activeSelf);
+			long credits = gm.ActualCredits;
+			row[1].GetBonus();
+			AdNetwork.Fill = false;
+			Host.Run(2);
+			// 200 coins at the second step's 1.2.
+			Assert.Equal(credits + 240, (long)gm.ActualCredits);
+			Assert.Equal(2, PlayerPrefs.GetInt("videoRewardChestShowNumber"));
+			// The third chest finds no video within its wait: the window closes.
+			Host.Run(400);
+			Assert.False(window.gameObject.activeSelf);
+		}
+	}
+}
