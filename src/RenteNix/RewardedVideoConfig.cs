@@ -21,9 +21,7 @@ namespace RenteNix {
         public bool CanShowVideo {
             get {
                 CheckReset();
-                // Uses <=, so with a limit of 1000 a video can still be shown when the counter is
-                // exactly 1000.
-                return dailyCounter <= DailyLimit;
+                return dailyCounter < DailyLimit;
             }
         }
         public float RewardCoefficent {

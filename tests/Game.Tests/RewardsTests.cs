@@ -104,6 +104,18 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void DailyVideoLimitIsAThousandAndANewDayResetsIt()
+		{
+			PlayerPrefs.SetString("rewardedVideoCounter", "999;" + DateTime.Now.ToBinary());
+			RewardedVideoConfig cfg = new RewardedVideoConfig();
+			Assert.True(cfg.CanShowVideo);
+			cfg.IncDailyCounter();
+			Assert.False(cfg.CanShowVideo);
+			PlayerPrefs.SetString("rewardedVideoCounter", "1000;" + DateTime.Now.AddDays(-1).ToBinary());
+			Assert.True(new RewardedVideoConfig().CanShowVideo);
+		}
+
+		[Fact]
 		public void VideoButtonFadesInAndPaysTheVideoReward()
 		{
 			AdNetwork.Fill = true;
