@@ -9,7 +9,6 @@ namespace RenteNix
 	{
 		public enum FreeCoinsEnum
 		{
-			timeBonus,
 			fcbShare,
 			fcbLike,
 			video,

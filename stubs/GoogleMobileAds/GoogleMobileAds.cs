@@ -52,16 +52,19 @@ namespace GoogleMobileAds.Api
 		public event EventHandler<AdFailedToLoadEventArgs> OnAdFailedToLoad;
 		protected bool loaded;
 
+		// The network answers a moment later, as the SDK does.
 		protected void Load()
 		{
-			loaded = AdNetwork.Fill;
-			if (loaded)
+			bool fill = AdNetwork.Fill;
+			loaded = false;
+			LeanTween.delayedCall(0.1f, () =>
 			{
-				if (OnAdLoaded != null)
-					OnAdLoaded(this, EventArgs.Empty);
-			}
-			else if (OnAdFailedToLoad != null)
-				OnAdFailedToLoad(this, new AdFailedToLoadEventArgs { Message = "No fill" });
+				loaded = fill;
+				if (loaded)
+					Raise(OnAdLoaded, this, EventArgs.Empty);
+				else
+					Raise(OnAdFailedToLoad, this, new AdFailedToLoadEventArgs { Message = "No fill" });
+			});
 		}
 
 		public bool IsLoaded()

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Net;
 using GoogleMobileAds.Api;
 using RenteNix;
 using Soomla.Store;
@@ -69,6 +70,7 @@ namespace Game.Tests
 			gm.ActualLevel = 7;
 			AdManager ads = AdManager.Instance;
 			ads.InitAdManager();
+			Host.Run(10);
 			Assert.Equal(AdManager.ShowAdType.none, ads.IsAdAvailable());
 			gm.ActualLevel = 8;
 			Assert.Equal(AdManager.ShowAdType.interstitial, ads.IsAdAvailable());
@@ -120,6 +122,7 @@ namespace Game.Tests
 		{
 			AdNetwork.Fill = true;
 			AdManager.Instance.InitAdManager();
+			Host.Run(10);
 			PlayerPrefs.SetInt("videoRewardChestShowNumber", 2);
 			FreeCoinsButton b = Inactive<FreeCoinsButton>();
 			b.gameObject.AddComponent<tk2dUIItem>();
@@ -145,6 +148,17 @@ namespace Game.Tests
 			Assert.False(b.Enabled);
 		}
 
+		// Runs the loop in real time too, until the server's answer is in.
+		private static bool RunUntilAnswered(Func<bool> answered)
+		{
+			for (int i = 0; i < 200 && !answered(); i++)
+			{
+				Host.Step(0.05f);
+				System.Threading.Thread.Sleep(10);
+			}
+			return answered();
+		}
+
 		private FreeCoinsItem Row(FreeCoins.FreeCoinsEnum type, Window menu)
 		{
 			FreeCoinsItem item = Inactive<FreeCoinsItem>(type.ToString());
@@ -165,34 +179,53 @@ namespace Game.Tests
 		public void FreeCoinsRowsShowCappedRewardsAndPayOnlyWhenDue()
 		{
 			gm.ActualLevel = 20;
-			Libs.Utils.SetDateTimePref("freeCoins_t_timeBonus", DateTime.Now);
+			AdManager.Instance.InitAdManager();
 			FreeCoinsWindow menu = Inactive<FreeCoinsWindow>();
-			FreeCoinsItem like = Row(FreeCoins.FreeCoinsEnum.fcbLike, menu);
-			FreeCoinsItem time = Row(FreeCoins.FreeCoinsEnum.timeBonus, menu);
 			FreeCoinsItem video = Row(FreeCoins.FreeCoinsEnum.video, menu);
-			menu.items = new List<FreeCoinsItem> { video, like, time };
+			FreeCoinsItem like = Row(FreeCoins.FreeCoinsEnum.fcbLike, menu);
+			menu.items = new List<FreeCoinsItem> { video, like };
 			menu.ShowWindow(true);
 			Host.Run(30);
-			// Level coefficient 5 times the reward.
+			// Level coefficient 5 times the reward; the video row is hidden without an ad.
 			Assert.Equal("1,500", like.coinsText.text);
 			Assert.Equal(170f, like.transform.localPosition.y);
-			Assert.Equal("500", time.coinsText.text);
-			Assert.Equal(50f, time.transform.localPosition.y);
 			Assert.False(video.gameObject.activeSelf);
-			// Not due for an hour: a countdown and no Get.
-			Assert.False(time.getButton.gameObject.activeSelf);
-			Assert.StartsWith("00:59:", time.timeText.text);
-
 			long credits = gm.ActualCredits;
 			like.getButton.SimulateClick();
 			Assert.Equal(credits + 1500, (long)gm.ActualCredits);
 			Assert.True(like.IsDone());
 			Assert.False(like.getButton.gameObject.activeSelf);
-
 			// At level 50 the coefficient is 20: 6000, capped at 2000.
 			gm.ActualLevel = 50;
 			like.Refresh();
 			Assert.Equal("2,000", like.coinsText.text);
+			gm.ActualLevel = 20;
+
+			// With an ad the video row is due; without the server's time it cannot be claimed.
+			AdNetwork.Fill = true;
+			Host.Run(1250);
+			int answers = 0;
+			ServerTimeInfo.Instance.OnGetServerTime += (t, valid) => answers++;
+			Assert.True(video.CheckShow());
+			Assert.True(RunUntilAnswered(() => answers == 1));
+			Assert.False(video.getButton.gameObject.activeSelf);
+			using (HttpListener server = new HttpListener())
+			{
+				server.Prefixes.Add(new Uri(gm.urls.Get("server")).GetLeftPart(UriPartial.Authority) + "/");
+				server.Start();
+				server.BeginGetContext(r => server.EndGetContext(r).Response.Close(), null);
+				video.gameObject.SetActive(false);
+				video.gameObject.SetActive(true);
+				Assert.True(RunUntilAnswered(() => answers == 2));
+				Assert.True(video.getButton.gameObject.activeSelf);
+			}
+			// Get plays the video, pays it and starts its cooldown.
+			credits = gm.ActualCredits;
+			video.getButton.SimulateClick();
+			Host.Run(2);
+			Assert.Equal(credits + 1000, (long)gm.ActualCredits);
+			Assert.False(video.getButton.gameObject.activeSelf);
+			Assert.StartsWith("00:09:", video.timeText.text);
 		}
 
 		private TreasureChest Chest(Chests chests, VideoRewardWindow window, bool last)
