@@ -22,6 +22,9 @@ namespace Example
 			controller.screen = new GameObject("screen");
 			controller.screen.transform.SetParent(loading.transform);
 			LoadingController.LoadingVisible = true;
+			// The analytics tracker comes with the first scene and stays.
+			if (GoogleAnalyticsV3.instance == null)
+				new GameObject("GAv3").AddComponent<GoogleAnalyticsV3>();
 			return new GameObject("Loader");
 		}
 
