@@ -10,11 +10,6 @@ namespace RenteNix
 			return long.Parse(Storage.GetString("stat_" + stat, "0"));
 		}
 
-		public void IncStat(GlobalStatsConstants stat)
-		{
-			Storage.SetString("stat_" + stat, (GetStat(stat) + 1).ToString());
-		}
-
 		public float CREDITS_BUY_MONEY
 		{
 			get { return Storage.GetFloat("CREDITS_BUY_MONEY", 0f); }

@@ -11,12 +11,10 @@ namespace RenteNix
 	public class Highlight : MonoBehaviour
 	{
 		public HighlightMode mode;
-		public bool running { get; private set; }
 
 		public void StartEffect(HighlightMode effect)
 		{
 			mode = effect;
-			running = true;
 		}
 	}
 }

@@ -41,8 +41,6 @@ namespace GoogleMobileAds.Api
 
 	public class Reward : EventArgs
 	{
-		public string Type = "coins";
-		public double Amount = 1;
 	}
 
 	// The load every ad kind shares: loaded if the network fills, else a failure event.
@@ -81,16 +79,14 @@ namespace GoogleMobileAds.Api
 
 	public class BannerView : AdBase
 	{
-		public bool Visible { get; private set; }
-
 		public BannerView(string adUnitId, AdSize size, AdPosition position)
 		{
 		}
 
 		public void LoadAd(AdRequest request) { Load(); }
-		public void Show() { Visible = loaded; }
-		public void Hide() { Visible = false; }
-		public void Destroy() { Visible = false; loaded = false; }
+		public void Show() { }
+		public void Hide() { }
+		public void Destroy() { loaded = false; }
 	}
 
 	public class InterstitialAd : AdBase

@@ -18,29 +18,17 @@ namespace Prime31
 		public static event Action<P31Error> gameDialogFailedEvent;
 		public static event Action<string> shareDialogSucceededEvent;
 		public static event Action<P31Error> shareDialogFailedEvent;
-
-		// Stand-in only: the user posts through the share dialog.
-		public static void ShareSucceeded(string postId)
-		{
-			if (shareDialogSucceededEvent != null)
-				shareDialogSucceededEvent(postId);
-		}
 	}
 
 	public static class FacebookCombo
 	{
-		public static readonly List<string> loggedEvents = new List<string>();
-
 		public static void init() { }
 		public static void login() { }
 		public static void logout() { }
 		public static bool isSessionValid() { return false; }
 		public static void showFacebookShareDialog(Dictionary<string, object> parameters) { }
 
-		public static void logEvent(string eventName, Dictionary<string, object> parameters)
-		{
-			loggedEvents.Add(eventName);
-		}
+		public static void logEvent(string eventName, Dictionary<string, object> parameters) { }
 	}
 
 	public class FacebookMeResult

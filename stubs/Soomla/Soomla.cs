@@ -19,11 +19,8 @@ namespace Soomla.Store
 
 	public class PurchaseWithMarket : PurchaseType
 	{
-		public string ProductId;
-
 		public PurchaseWithMarket(string productId, double price)
 		{
-			ProductId = productId;
 		}
 	}
 
