@@ -101,6 +101,7 @@ namespace RenteNix
 		{
 			gm.machine = this;
 			gm.machineInfo = gm.GetMachineInfo(GameManagerStatics.machineToLoad);
+			gm.CreateGameLogic();
 			yield return null;
 		}
 	}

@@ -32,8 +32,9 @@ namespace Game.Tests
 			Assert.Equal(1f, gm.gameLogic.coefficients.WeakCoefficient, 3);
 
 			// A machine of its own chance; a running multiply game overrides the multiplier.
-			gm.machineInfo = gm.GetMachineInfo(2);
-			gm.CreateGameLogic();
+			GameManagerStatics.machineToLoad = 2;
+			Machine machine = Create<Machine>();
+			machine.PrepareMachine().MoveNext();
 			Assert.Equal(0.25f, gm.gameLogic.coefficients.DefaultWinProbability, 3);
 			gm.SpecialGameMultiplyRunning = true;
 			gm.gameLogic.RefreshValues();
@@ -41,7 +42,7 @@ namespace Game.Tests
 			gm.SpecialGameMultiplyRunning = false;
 
 			GameManagerStatics.tournamentId = "t1";
-			gm.CreateGameLogic();
+			machine.PrepareMachine().MoveNext();
 			gm.gameLogic.RefreshValues();
 			Assert.IsType<GameLogicTournament>(gm.gameLogic);
 			Assert.Equal(1.5f, gm.gameLogic.coefficients.OverallWin, 3);
