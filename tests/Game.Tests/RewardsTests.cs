@@ -10,7 +10,7 @@ using Xunit;
 namespace Game.Tests
 {
 	// Purchases, ads and the coins that videos and free-coin rows pay.
-	public class RewardsTests : GameTest
+	public class RewardsTests : GameTest, IDisposable
 	{
 		private readonly GameManager gm;
 
@@ -20,6 +20,13 @@ namespace Game.Tests
 			LoadingController.LoadingVisible = false;
 			Create<GoogleAnalyticsV3>();
 			gm = GameManager.Instance;
+		}
+
+		// The network's ads end with the test.
+		void IDisposable.Dispose()
+		{
+			AdNetwork.Fill = false;
+			Dispose();
 		}
 
 		// An inactive object with the component; the test sets its fields, then activates it.
