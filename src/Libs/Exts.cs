@@ -28,6 +28,13 @@ namespace Libs
 			return a.Value == "1" || a.Value.ToLowerInvariant() == "true";
 		}
 
+		public static float FloatAttribute(this XElement node, string name, float def)
+		{
+			float value;
+			XAttribute a = node.Attribute(name);
+			return a != null && float.TryParse(a.Value, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out value) ? value : def;
+		}
+
 		public static string StringAttribute(this XElement node, string name, string def)
 		{
 			XAttribute a = node.Attribute(name);
@@ -76,11 +83,43 @@ namespace Libs
 			go.SetActive(false);
 		}
 
+		public static void Activate(this Component c)
+		{
+			c.gameObject.SetActive(true);
+		}
+
+		public static void Deactivate(this Component c)
+		{
+			c.gameObject.SetActive(false);
+		}
+
+		public static void SetActive(this Component c, bool value)
+		{
+			c.gameObject.SetActive(value);
+		}
+
+		public static void SetLocalPositionY(this GameObject go, float y)
+		{
+			Vector3 p = go.transform.localPosition;
+			p.y = y;
+			go.transform.localPosition = p;
+		}
+
 		public static void SetLocalPositionX(this GameObject go, float x)
 		{
 			Vector3 p = go.transform.localPosition;
 			p.x = x;
 			go.transform.localPosition = p;
+		}
+
+		#endregion
+
+		#region Other
+
+		// An object named as offline shows its row as not available.
+		public static bool IsOffline(this string name)
+		{
+			return name.Contains("offline");
 		}
 
 		#endregion

@@ -35,6 +35,16 @@ namespace Libs
 			PlayerPrefs.SetFloat(key, value);
 		}
 
+		public static bool GetBool(string key, bool def = false)
+		{
+			return PlayerPrefs.GetInt(key, def ? 1 : 0) == 1;
+		}
+
+		public static void SetBool(string key, bool value)
+		{
+			PlayerPrefs.SetInt(key, value ? 1 : 0);
+		}
+
 		public static bool HasKey(string key)
 		{
 			return PlayerPrefs.HasKey(key);

@@ -18,5 +18,11 @@ namespace RenteNix
 			get { return Storage.GetFloat("CREDITS_BUY_MONEY", 0f); }
 			set { Storage.SetFloat("CREDITS_BUY_MONEY", value); }
 		}
+
+		public float CREDITS_BUY_MONEY_NORMAL
+		{
+			get { return Storage.GetFloat("CREDITS_BUY_MONEY_NORMAL", 0f); }
+			set { Storage.SetFloat("CREDITS_BUY_MONEY_NORMAL", value); }
+		}
 	}
 }

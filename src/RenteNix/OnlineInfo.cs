@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Text;
 
 namespace RenteNix
 {
@@ -56,6 +58,17 @@ namespace RenteNix
 		public void SetCheater(bool cheater)
 		{
 			IsCheater = cheater;
+		}
+
+		// Name, value pairs as an encrypted query "n=v&n=v".
+		public string GetStringForHit(List<string> data)
+		{
+			StringBuilder sb = new StringBuilder();
+			for (int i = 0; i + 1 < data.Count; i += 2)
+			{
+				sb.Append(i == 0 ? "" : "&").Append(data[i]).Append('=').Append(data[i + 1]);
+			}
+			return new Crypt().GetCrypted(sb.ToString());
 		}
 	}
 }

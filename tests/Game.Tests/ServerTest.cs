@@ -14,12 +14,19 @@ namespace Game.Tests
 
 		protected ServerTest()
 		{
+			int port = FreePort();
+			Server.Start(port);
+		}
+
+		// A free port of 127.0.0.1, which the engine's host setting then names.
+		public static int FreePort()
+		{
 			TcpListener free = new TcpListener(IPAddress.Loopback, 0);
 			free.Start();
 			int port = ((IPEndPoint)free.LocalEndpoint).Port;
 			free.Stop();
-			Server.Start(port);
 			Environment.SetEnvironmentVariable("GAME_SERVER_PORT", port.ToString());
+			return port;
 		}
 
 		// Runs the loop in real time until the condition holds (answers take real time), at most 10 s.
