@@ -32,6 +32,23 @@ namespace Libs
 			return a != null ? a.Value : def;
 		}
 
+		public static string StringAttribute(this XElement node, string name)
+		{
+			return node.StringAttribute(name, null);
+		}
+
+		public static int IntAttribute(this XElement node, string name)
+		{
+			return node.IntAttribute(name, 0);
+		}
+
+		public static float FloatAttribute(this XElement node, string name, float def)
+		{
+			float value;
+			XAttribute a = node.Attribute(name);
+			return a != null && float.TryParse(a.Value, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out value) ? value : def;
+		}
+
 		#endregion
 
 		#region GameObject
@@ -46,6 +63,16 @@ namespace Libs
 			go.SetActive(false);
 		}
 
+		public static void Activate(this Component c)
+		{
+			c.gameObject.SetActive(true);
+		}
+
+		public static void Deactivate(this Component c)
+		{
+			c.gameObject.SetActive(false);
+		}
+
 		public static void SetLocalPositionX(this GameObject go, float x)
 		{
 			Vector3 p = go.transform.localPosition;
@@ -53,9 +80,76 @@ namespace Libs
 			go.transform.localPosition = p;
 		}
 
+		public static void SetLocalPositionY(this GameObject go, float y)
+		{
+			Vector3 p = go.transform.localPosition;
+			p.y = y;
+			go.transform.localPosition = p;
+		}
+
+		public static void SetLocalPositionZ(this GameObject go, float z)
+		{
+			Vector3 p = go.transform.localPosition;
+			p.z = z;
+			go.transform.localPosition = p;
+		}
+
+		public static void SetParent(this GameObject go, GameObject parent)
+		{
+			go.transform.parent = parent.transform;
+		}
+
+		public static tk2dSprite Get2dSprite(this GameObject go)
+		{
+			return go.GetComponent<tk2dSprite>();
+		}
+
+		public static tk2dSprite Get2dSprite(this Component c)
+		{
+			return c.GetComponent<tk2dSprite>();
+		}
+
+		// Destroys the listed components' objects and empties the list.
+		public static void ClearItems<T>(this System.Collections.Generic.List<T> list) where T : Component
+		{
+			foreach (T item in list)
+			{
+				if (item != null)
+					Object.Destroy(item.gameObject);
+			}
+			list.Clear();
+		}
+
+		// Plays unless the sound is muted.
+		public static void PlayWithVolumeCheck(this AudioSource source, string name)
+		{
+			if (source.volume > 0f)
+				source.Play();
+		}
+
 		#endregion
 
 		#region tk2d
+
+		public static void SetOffsetX(this tk2dCameraAnchor anchor, float x)
+		{
+			anchor.AnchorOffsetPixels = new Vector2(x, anchor.AnchorOffsetPixels.y);
+		}
+
+		public static void SetOffsetY(this tk2dCameraAnchor anchor, float y)
+		{
+			anchor.AnchorOffsetPixels = new Vector2(anchor.AnchorOffsetPixels.x, y);
+		}
+
+		public static Vector2 GetSpriteSize(this tk2dBaseSprite sprite)
+		{
+			return sprite.GetBounds().size;
+		}
+
+		public static void SetColor(this tk2dTextMesh textMesh, Color color)
+		{
+			textMesh.color = color;
+		}
 
 		// Sets the text mesh's scale from its default scale as the translation's show modifier asks:
 		// scale by value percent, or shrink the text to value units wide.

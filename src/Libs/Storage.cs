@@ -25,6 +25,21 @@ namespace Libs
 			PlayerPrefs.SetString(key, value);
 		}
 
+		public static bool GetBool(string key, bool def = false)
+		{
+			return PlayerPrefs.GetInt(key, def ? 1 : 0) == 1;
+		}
+
+		public static void SetBool(string key, bool value)
+		{
+			PlayerPrefs.SetInt(key, value ? 1 : 0);
+		}
+
+		public static void DeleteKey(string key)
+		{
+			PlayerPrefs.DeleteKey(key);
+		}
+
 		public static bool HasKey(string key)
 		{
 			return PlayerPrefs.HasKey(key);

@@ -10,16 +10,68 @@ namespace RenteNix
 		public Windows windows;
 		public tk2dTextMesh levelText;
 		public tk2dTextMesh creditsText;
+		public tk2dTextMesh questNumberText;
+		public Tutorial tutorial;
+		public GameObject coinsMegaEffect;
+
+		// True while the machine tiles slide; nothing loads meanwhile.
+		public static bool slidingMachines;
 
 		void Start()
 		{
 			Libs.Assert.IsAssigned(windows);
 			RefreshCredits();
+			GenerateInGameQuests();
+			RefreshQuestNumber();
 			if (GameManagerStatics.openWindowAtSceneStart != WindowType.none)
 			{
+				// Flag 1 asks the quests menu for its in-game tab.
+				if (GameManagerStatics.openWindowAtSceneStart == WindowType.questsMenu && windows.questsMenu)
+				{
+					windows.questsMenu.ShowQuestTab = GameManagerStatics.openWindowWithFlag == 1 ? QuestsMenuWindow.QuestTab.inGame : QuestsMenuWindow.QuestTab.royal;
+					GameManagerStatics.openWindowWithFlag = 0;
+				}
 				windows.ShowWindow(GameManagerStatics.openWindowAtSceneStart);
 				GameManagerStatics.openWindowAtSceneStart = WindowType.none;
 			}
+			if (tutorial)
+				tutorial.CheckShowTutorial();
+		}
+
+		// Every machine that may get an in-game quest gets one, and the bubble tells how many.
+		void GenerateInGameQuests()
+		{
+			int n = 0;
+			while (gm.quests.inGameQuestManager.GenerateInGameQuest() != null)
+				n++;
+			if (n == 0)
+				return;
+			gm.quests.inGameQuestManager.QuestsGenerated = true;
+			if (windows.questBubble)
+			{
+				windows.questBubble.Init(n);
+				windows.ShowWindow(WindowType.questBubble);
+			}
+		}
+
+		public void RefreshQuestNumber()
+		{
+			if (questNumberText)
+				questNumberText.text = Utils.GetNumber(gm.quests.GetNumPendingQuests());
+		}
+
+		public void AddCredits(long amount, bool animate, bool save)
+		{
+			gm.IncActualCredits(amount);
+			if (save)
+				gm.SavePlayer();
+			RefreshCredits();
+		}
+
+		public void ShowCoinsMegaEffect()
+		{
+			if (coinsMegaEffect)
+				coinsMegaEffect.SetActive(true);
 		}
 
 		public void RefreshCredits()
@@ -37,6 +89,18 @@ namespace RenteNix
 		public static bool LoadingVisible = true;
 
 		public GameObject screen;
+
+		// Shows or hides the screen; onShown runs once it covers the scene, then onEnd.
+		public void Show(bool show, System.Action onShown, System.Action onEnd)
+		{
+			LoadingVisible = show;
+			if (screen)
+				screen.SetActive(show);
+			if (onShown != null)
+				onShown();
+			if (onEnd != null)
+				onEnd();
+		}
 
 		public void LevelWasLoaded(string levelName)
 		{
@@ -61,6 +125,31 @@ namespace RenteNix
 	// A slot machine in the game scene (tag "machine").
 	public class Machine : MonoBehaviourGM
 	{
+		public tk2dSpriteCollectionData collectionData;
+		public float HighlightAnimationTime = 0.5f;
+
+		private MachineConfig config;
+
+		public int AssetNumber
+		{
+			get { return gm.machineInfo.assetNum; }
+		}
+
+		public System.Collections.Generic.IList<char> BigWinItems
+		{
+			get { return Config.BigWinItems; }
+		}
+
+		private MachineConfig Config
+		{
+			get { return config ?? (config = gm.LoadConfig(AssetNumber)); }
+		}
+
+		public string GetSpriteName(char sign)
+		{
+			return Config.GetSpriteName(sign);
+		}
+
 		// Takes the machine chosen to load as the game's current machine.
 		public IEnumerator PrepareMachine()
 		{

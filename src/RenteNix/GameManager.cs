@@ -21,6 +21,16 @@ namespace RenteNix
 		public Dictionary<int, MachineInfo> machinesInfo = new Dictionary<int, MachineInfo>();
 		public MachineInfo machineInfo;
 		public Machine machine;
+		public Quests quests;
+		public TutorialInfo tutorial;
+		public GlobalStats globalStats = new GlobalStats();
+		public Probabilities probabilities;
+		public MachineBundles bundle = new MachineBundles();
+		public League league = new League();
+		public OnlineInfo onlineInfo = new OnlineInfo();
+		// The bets on offer, each with the level from which it is.
+		public Dictionary<int, int> bets = new Dictionary<int, int>();
+		public int lastSpinBet;
 
 		public ObscuredInt ActualLevel { get; set; }
 		public ObscuredLong ActualCredits { get; set; }
@@ -47,12 +57,81 @@ namespace RenteNix
 				machinesInfo[mi.num] = mi;
 			}
 			worlds = new WorldsInfo(config.Element("worlds"));
+			probabilities = new Probabilities(config.Element("probabilities"));
+			foreach (XElement xel in config.Element("bets").Elements("bet"))
+			{
+				bets[xel.IntAttribute("value", 0)] = xel.IntAttribute("level", 1);
+			}
 
 			// A first start gets the config's starting level and credits.
 			ActualLevel = Storage.GetInt(LevelKey, config.IntAttribute("startLevel", 1));
 			ActualCredits = long.Parse(Storage.GetString(CreditsKey, config.IntAttribute("startCredits", 0).ToString()));
 
 			FontObserver = new TranslationObserver();
+
+			tutorial = new TutorialInfo();
+			tutorial.Load(Utils.LoadConfigXML("tutorial").Root);
+			quests = new Quests();
+			quests.Load();
+		}
+
+		public int QuestUnlockLevel
+		{
+			get { return quests.inGameQuestManager.UnlockLevel; }
+		}
+
+		public int ActualMaxBet
+		{
+			get { return GetOldMaxBetForLevel(); }
+		}
+
+		// The highest bet on offer at the level, by default the player's.
+		public int GetOldMaxBetForLevel(int? level = null)
+		{
+			int lvl = level ?? ActualLevel;
+			int max = 0;
+			foreach (KeyValuePair<int, int> b in bets)
+			{
+				if (b.Value <= lvl && b.Key > max)
+					max = b.Key;
+			}
+			return max;
+		}
+
+		public void IncActualCredits(long amount)
+		{
+			ActualCredits += amount;
+		}
+
+		public void SaveStats()
+		{
+			SavePlayer();
+		}
+
+		public MachineConfig LoadConfig(int asset)
+		{
+			return new MachineConfig(Utils.LoadConfigXML("machine" + asset).Root);
+		}
+
+		public tk2dSpriteCollectionData MachineCollectionData
+		{
+			get { return machine != null ? machine.collectionData : null; }
+		}
+
+		public bool TournamentMode
+		{
+			get { return GameManagerStatics.tournamentId != null; }
+		}
+
+		public void ClearTournament()
+		{
+			GameManagerStatics.tournamentId = null;
+			GameManagerStatics.tournamentMachineId = 0;
+		}
+
+		public void UnloadAssets()
+		{
+			UnityEngine.Resources.UnloadUnusedAssets();
 		}
 
 		public MachineInfo GetMachineInfo(int num)

@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using SolvoTix;
-using RenteNix;
 
 namespace RenteNix {
 

@@ -1,9 +1,6 @@
 using UnityEngine;
 using Libs;
-using Automation;
-using P31RestKit;
 using System;
-using Holoville.HOTween;
 
 namespace RenteNix
 {

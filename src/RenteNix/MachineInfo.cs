@@ -13,6 +13,14 @@ namespace RenteNix
 		public string name;
 		public bool comingSoon;
 		public SpecialGameType specialGameType;
+		public bool bundle;
+		public bool hasBonusGame;
+		public string homeSpriteName;
+
+		public int machineNumber
+		{
+			get { return num; }
+		}
 
 		public MachineInfo(XElement xel)
 		{
@@ -27,6 +35,9 @@ namespace RenteNix
 			assetNum = node.IntAttribute("assetNum", num);
 			name = node.StringAttribute("name", "");
 			comingSoon = node.BoolAttribute("comingSoon", false);
+			bundle = node.BoolAttribute("bundle", false);
+			hasBonusGame = node.BoolAttribute("hasBonusGame", false);
+			homeSpriteName = node.StringAttribute("homeSprite", "machine" + assetNum);
 			specialGameType = (SpecialGameType)Enum.Parse(typeof(SpecialGameType), node.StringAttribute("specialGameType", "none"));
 		}
 	}

@@ -1,7 +1,4 @@
-using System;
 using System.Xml.Linq;
-using UnityEngine;
-using SolvoTix;
 using CodeStage.AntiCheat.ObscuredTypes;
 using System.Collections.Generic;
 

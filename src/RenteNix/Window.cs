@@ -11,6 +11,24 @@ namespace RenteNix
 		public float animationTime = 0.3f;
 
 		private Vector3 defaultScale = Vector3.one;
+		private Windows windowsRef;
+
+		// Off while a subclass moves the window itself.
+		protected bool useBaseMovement = true;
+
+		// The scene's windows (tag "windows").
+		protected Windows windows
+		{
+			get
+			{
+				if (windowsRef == null)
+				{
+					GameObject go = GameObject.FindGameObjectWithTag("windows");
+					windowsRef = go ? go.GetComponent<Windows>() : null;
+				}
+				return windowsRef;
+			}
+		}
 
 		public virtual void Awake()
 		{
@@ -42,6 +60,8 @@ namespace RenteNix
 			else
 			{
 				OnStartWindowHide();
+				if (!useBaseMovement)
+					return;
 				LeanTween.scale(gameObject, Vector3.zero, animationTime).setOnComplete(() =>
 				{
 					OnHideWindowEnd();
@@ -84,6 +104,9 @@ namespace RenteNix
 	public class Windows : MonoBehaviourGM
 	{
 		public DialogVindow dialog;
+		public QuestsMenuWindow questsMenu;
+		public QuestBubbleSimple questBubble;
+		public QuestInfoWindow questInfoWindow;
 
 		public Window windowObject { get; private set; }
 
@@ -93,11 +116,15 @@ namespace RenteNix
 			{
 				case WindowType.dialog:
 					return dialog;
+				case WindowType.questsMenu:
+					return questsMenu;
+				case WindowType.questBubble:
+					return questBubble;
 			}
 			return null;
 		}
 
-		public void ShowWindow(WindowType type, Action onShowEnd = null)
+		public void ShowWindow(WindowType type, Action onShowEnd = null, Action onHideEnd = null, GameObject from = null)
 		{
 			Window w = GetWindowReferenceObject(type);
 			if (w == null)
@@ -109,6 +136,16 @@ namespace RenteNix
 		public bool WindowOpened()
 		{
 			return windowObject != null && windowObject.gameObject.activeSelf;
+		}
+
+		public bool WindowOpenedAndActive()
+		{
+			return WindowOpened() && windowObject.isActiveAndEnabled;
+		}
+
+		public string OpenedWindowName()
+		{
+			return WindowOpened() ? windowObject.name : null;
 		}
 	}
 }

@@ -1,0 +1,9 @@
+namespace RenteNix
+{
+	// The scene whose tutorial steps apply.
+	public enum TutorialMode
+	{
+		game,
+		home
+	}
+}
