@@ -632,10 +632,9 @@ namespace RenteNix
                     CloseQuest();
                     yield break;
                 }
-                // Hours use TotalHours, so spans over a day show more than 24, for example
-                // 26:05:09. Because format 00 rounds the fractional hours, one is subtracted when
-                // minutes are 30 or more. For 1h45m the raw 1.75 would otherwise show as 02.
-                timer.text = string.Format("{0,2:00}:{1,2:00}:{2,2:00}", diff.Minutes < 30 ? diff.TotalHours : diff.TotalHours - 1, diff.Minutes, diff.Seconds);
+                // Hours use the whole TotalHours, so spans over a day show more than 24, for
+                // example 26:05:09.
+                timer.text = string.Format("{0,2:00}:{1,2:00}:{2,2:00}", (int)diff.TotalHours, diff.Minutes, diff.Seconds);
                 yield return new WaitForSeconds(1);
             }
         }

@@ -270,7 +270,6 @@ namespace RenteNix
                     item = null;
                 }
                 
-                inGameQuestPrefab=null;
                 float spacing = inGameItems.InitDrag(2 * yOffset, 0);
             }
             else if (inGameQuestsToRemove.Count > 0)

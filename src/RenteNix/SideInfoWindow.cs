@@ -351,11 +351,8 @@ namespace RenteNix
 					}
 					yield break;
 				}
-				// Hours come from TotalHours and "{0,2:00}" rounds it rather than truncating, so
-				// with 30 or more minutes left it would show one hour too many; subtracting 1
-				// keeps it right. Example: 1h45m gives TotalHours 1.75, which would round to 02,
-				// and 1.75 - 1 = 0.75 rounds to 01.
-				ingameQuestTimer.text = string.Format("{0,2:00}:{1,2:00}:{2,2:00}", (diff.Minutes < 30 ? diff.TotalHours : (diff.TotalHours - 1)), diff.Minutes, diff.Seconds);
+				// Hours are the whole TotalHours, so a span over a day shows more than 24.
+				ingameQuestTimer.text = string.Format("{0,2:00}:{1,2:00}:{2,2:00}", (int)diff.TotalHours, diff.Minutes, diff.Seconds);
 				yield return new WaitForSeconds(1f);
 			}
 		}

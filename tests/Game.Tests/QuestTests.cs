@@ -1,0 +1,286 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using Storage = Libs.Storage;
+using Utils = Libs.Utils;
+using RenteNix;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+	// Quests, their windows, the tutorial, level progress and the side panel, run from what a scene holds.
+	public class QuestTests : GameTest
+	{
+		private static readonly Type[] parts = { typeof(Highlight), typeof(DragObject), typeof(AlphaHelper), typeof(ProgressBar), typeof(Transform) };
+
+		// Gives each unset inspector part of a component a child object holding it, as the scene would.
+		private static T Fill<T>(T c) where T : Component
+		{
+			for (Type t = c.GetType(); t != typeof(MonoBehaviourGM) && t != typeof(MonoBehaviour); t = t.BaseType)
+			{
+				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+				{
+					Type ft = f.FieldType;
+					if (!(f.IsPublic || f.IsDefined(typeof(SerializeField))) || (f.GetValue(c) as UnityEngine.Object) != null)
+						continue;
+					GameObject go = new GameObject(f.Name);
+					go.transform.SetParent(c.transform, false);
+					if (ft == typeof(GameObject))
+						f.SetValue(c, go);
+					else if (ft == typeof(tk2dSpriteCollectionData))
+						f.SetValue(c, new tk2dSpriteCollectionData());
+					else if (typeof(Component).IsAssignableFrom(ft) && (ft.Namespace == null || parts.Contains(ft)))
+						f.SetValue(c, ft == typeof(Transform) ? go.transform : go.AddComponent(ft));
+					else
+						UnityEngine.Object.DestroyImmediate(go);
+				}
+			}
+			return c;
+		}
+
+		// A prefab: filled, kept under an inactive holder so that only its copies run.
+		private static T Prefab<T>() where T : Component
+		{
+			GameObject holder = new GameObject("prefabs");
+			holder.SetActive(false);
+			T p = Create<T>();
+			p.transform.SetParent(holder.transform, false);
+			return Fill(p);
+		}
+
+		private static GameManager Gm(int level)
+		{
+			GameManager gm = GameManager.Instance;
+			gm.ActualLevel = level;
+			return gm;
+		}
+
+		private static Windows Scene()
+		{
+			new GameObject("loadingController").AddComponent<LoadingController>();
+			GameObject w = new GameObject("windows") { tag = "windows" };
+			return w.AddComponent<Windows>();
+		}
+
+		// A quest stored as the game stores it, for the machine with this asset.
+		private static void StoreQuest(int asset, string type, int endValue, int bet, int minutes, DateTime started, int value = 0)
+		{
+			string k = "ingamequest_" + asset;
+			Storage.SetString(k, type);
+			Storage.SetInt(k + "_endValue", endValue);
+			Storage.SetInt(k + "_questBet", bet);
+			Storage.SetInt(k + "_endTime", minutes);
+			Storage.SetInt(k + "_questReward", 10);
+			Storage.SetInt(k + "_value", value);
+			Storage.SetInt(k + "_level", 30);
+			Storage.SetString(k + "_timeStarted", started.ToString());
+		}
+
+		private static InGameQuestManager Reload(GameManager gm)
+		{
+			return new InGameQuestManager(gm.quests.inGameQuestManager.InGameQuestTypes, gm, 6, 360, 6, 30);
+		}
+
+		[Fact]
+		public void QuestsLoadWithSavedCountsAndCollectionsCountToNeeded()
+		{
+			Storage.SetInt("quest_SPINS_claim", 1);
+			Storage.SetInt("quest_coll_1_collected", 9);
+			Storage.SetString("stat_SPINS", "1000");
+			Quests q = Gm(1).quests;
+
+			Assert.Equal(11, q.royalQuests.Count);
+			Assert.Equal(new[] { "SPINS", "SYMBOLS", "BONUS_GAMES" }, q.inGameQuestManager.InGameQuestTypes.Select(t => t.type));
+			Assert.Equal(5, q.inGameQuestManager.InGameQuestTypes[0].levelRewards.Count);
+			Assert.Equal(new[] { 1, 2, 3 }, q.collectionQuests.Keys);
+			Assert.Equal(0.05f, (float)q.collectionQuests[1].probability, 3);
+			Assert.Equal(1, q.royalQuests[0].ClaimedLevel);
+			// 1000 spins reach both targets, one of them claimed.
+			Assert.Equal(1, q.GetNumPendingRoyalQuests());
+			Assert.Equal(0, q.GetNumPendingCollectionlQuests());
+
+			q.IncActualCollectionQuest(1);
+			q.IncActualCollectionQuest(1);
+			Assert.Equal(10, q.collectionQuests[1].collected);
+			Assert.True(q.IsCollectionDone(1));
+			Assert.Equal(1, q.GetNumPendingCollectionlQuests());
+			Assert.Equal(2, q.GetNumPendingQuests());
+			q.collectionQuests[1].SetDone();
+			Assert.Equal(0, q.GetNumPendingCollectionlQuests());
+			Assert.Equal(2, q.GetNumDoneQuests());
+		}
+
+		[Fact]
+		public void GenerationGivesOneQuestPerUnlockedMachineFromTheLevelsConfig()
+		{
+			GameManager gm = Gm(29);
+			InGameQuestManager m = gm.quests.inGameQuestManager;
+			Assert.Null(m.GenerateInGameQuest());
+
+			for (int round = 0; round < 20; round++)
+			{
+				gm.ActualLevel = 30;
+				var made = new List<InGameQuest>();
+				InGameQuest q;
+				while ((q = m.GenerateInGameQuest()) != null)
+					made.Add(q);
+				// Machines 1-3 are unlocked at 30; each gets one quest and no more.
+				Assert.Equal(new[] { 1, 2, 3 }, made.Select(x => x.AssetNumber).OrderBy(a => a));
+				foreach (InGameQuest x in made)
+				{
+					InGameQuestInfo info = x.QuestInfo;
+					int d = x.Difficulty, val = info.GetEndValue(d), r = (int)(val * info.GetRandomCoeff(d));
+					Assert.InRange(x.GetEndValue(), val - r, val + r);
+					Assert.InRange((x.EndTime - x.TimeStarted).TotalMinutes, info.GetTime(d) * (1 - info.GetRandomCoeff(d)) - 1, info.GetTime(d) * (1 + info.GetRandomCoeff(d)) + 1);
+					// The bet on offer closest to the max bet 5000 x betCoeff.
+					int want = (int)(5000 * info.GetBetCoeff(d));
+					Assert.Equal(gm.bets.Keys.OrderBy(b => Math.Abs(b - want)).First(), x.QuestBet);
+					Assert.Equal(Utils.RoundToNumber(Storage.GetInt("ingamequest_" + x.AssetNumber + "_questReward") * 5000L, 5), x.GetReward());
+				}
+				// Machine 2 has no bonus game.
+				Assert.NotEqual("BONUS_GAMES", made.Single(x => x.AssetNumber == 2).QuestInfo.type);
+				foreach (InGameQuest x in made)
+					m.RemoveQuest(x);
+			}
+			Assert.False(Storage.HasKey("ingamequest_1"));
+		}
+
+		[Fact]
+		public void StoredQuestsAdvanceAtTheirBetAndExpiredUnfinishedOnesAreDropped()
+		{
+			GameManager gm = Gm(30);
+			DateTime now = Utils.Now();
+			StoreQuest(1, "SPINS", 2, 500, 60, now);
+			StoreQuest(2, "BONUS_GAMES", 1, 200, 60, now.AddHours(-2));
+			StoreQuest(3, "BONUS_GAMES", 1, 200, 60, now.AddHours(-2), 1);
+			InGameQuestManager m = Reload(gm);
+
+			// Machine 2's time ran out unfinished; machine 3's finished quest stays to be claimed.
+			Assert.Equal(new[] { 1, 3 }, m.InGameQuests.Select(q => q.AssetNumber));
+			Assert.False(Storage.HasKey("ingamequest_2"));
+			InGameQuest spins = m.GetQuest(1);
+			gm.lastSpinBet = 200;
+			m.CheckQuestProgress(1, "SPINS");
+			m.CheckQuestProgress(1, "BONUS_GAMES");
+			m.CheckQuestProgress(2, "SPINS");
+			Assert.Equal(0, spins.Value);
+			gm.lastSpinBet = 500;
+			m.CheckQuestProgress(1, "SPINS");
+			m.CheckQuestProgress(1, "SPINS");
+			Assert.True(spins.IsDone());
+			Assert.Equal(2, Reload(gm).GetQuest(1).Value);
+		}
+
+		private QuestsMenuWindow Menu(Windows windows, QuestsMenuWindow.QuestTab tab)
+		{
+			GameObject go = new GameObject("questsMenu");
+			go.SetActive(false);
+			go.transform.SetParent(windows.transform);
+			QuestsMenuWindow w = Fill(go.AddComponent<QuestsMenuWindow>());
+			w.royalQuestPrefab = Prefab<RoyalQuestItem>();
+			w.collectQuestPrefab = Prefab<CollectionQuestItem>();
+			InGameQuestItem card = Prefab<InGameQuestItem>();
+			Fill(card.machineIcon).gameObject.AddComponent<Highlight>();
+			w.inGameQuestPrefab = card;
+			w.ShowQuestTab = tab;
+			windows.questsMenu = w;
+			return w;
+		}
+
+		private static QuestBubbleSimple Bubble(Windows windows)
+		{
+			GameObject go = new GameObject("questBubble");
+			go.SetActive(false);
+			go.transform.SetParent(windows.transform);
+			return windows.questBubble = Fill(go.AddComponent<QuestBubbleSimple>());
+		}
+
+		[Fact]
+		public void QuestsMenuShowsTabsAndPaysEachClaimOnce()
+		{
+			GameManager gm = Gm(30);
+			Storage.SetInt("quest_coll_2_collected", 10);
+			Storage.SetString("stat_BIG_WIN", "10");
+			Windows windows = Scene();
+			QuestsMenuWindow w = Menu(windows, QuestsMenuWindow.QuestTab.collection);
+			windows.ShowWindow(WindowType.questsMenu);
+			Host.Run(30);
+
+			Assert.True(w.collection.activeSelf);
+			Assert.False(w.royal.activeSelf);
+			Assert.Equal("1", w.collectionTabText.text);
+			Assert.True(w.collectionTabNumHighlight.IsRunning);
+			CollectionQuestItem[] rows = w.collectionItems.GetComponentsInChildren<CollectionQuestItem>();
+			Assert.Equal(new[] { "Gold Coins", "Pearls", "Shells" }, rows.Select(r => r.name));
+			Assert.Equal("Collect pearls", rows[1].description.text);
+			Assert.Equal("10/10", rows[1].infoText.text);
+			Assert.False(rows[0].claimButton.gameObject.activeSelf);
+
+			long credits = gm.ActualCredits;
+			rows[1].claimButton.SimulateClick();
+			rows[1].claimButton.SimulateClick();
+			Assert.Equal(credits + 2000, (long)gm.ActualCredits);
+			Assert.True(gm.quests.collectionQuests[2].RewardClaimed());
+			Assert.True(rows[1].infoDone.activeSelf);
+			Assert.Equal("0", w.collectionTabText.text);
+
+			// Royal rows: big wins reached their one target.
+			gm.quests.royalQuests.ForEach(q => q.ClaimedLevel = q.ClaimedLevel);
+			typeof(QuestsMenuWindow).GetMethod("ShowRoyal", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(w, null);
+			RoyalQuestItem big = w.royalItems.GetComponentsInChildren<RoyalQuestItem>().Single(r => r.name == "r_bigwin");
+			Assert.Equal("Get 10 big wins", big.description.text);
+			Assert.Equal("10 / 10", big.progressText.text);
+			big.claimButton.SimulateClick();
+			big.claimButton.SimulateClick();
+			Assert.Equal(credits + 3000, (long)gm.ActualCredits);
+			Assert.Equal(1, Storage.GetInt("quest_BIG_WIN_claim"));
+			Assert.True(big.infoDone.activeSelf);
+		}
+
+		[Fact]
+		public void InGameClaimPaysRewardTimesOldMaxBetAndTheTabShowsAgainWhenEmpty()
+		{
+			GameManager gm = Gm(30);
+			DateTime now = Utils.Now();
+			StoreQuest(1, "SPINS", 2, 500, 45, now, 2);
+			gm.quests.inGameQuestManager = Reload(gm);
+			Windows windows = Scene();
+			QuestBubbleSimple bubble = Bubble(windows);
+			QuestsMenuWindow w = Menu(windows, QuestsMenuWindow.QuestTab.inGame);
+			windows.ShowWindow(WindowType.questsMenu);
+			Host.Run(30);
+
+			InGameQuestItem card = w.inGameItems.GetComponentInChildren<InGameQuestItem>();
+			Assert.Equal("SPINS", card.name);
+			Assert.Equal("Spin 2 times", card.description.text);
+			Assert.True(card.claimButton.gameObject.activeSelf);
+			Assert.Equal("1", w.inGameTabText.text);
+
+			long credits = gm.ActualCredits;
+			InGameQuest old = gm.quests.inGameQuestManager.GetQuest(1);
+			card.claimButton.SimulateClick();
+			// 10 x the old max bet 5000 at level 30.
+			Assert.Equal(credits + 50000, (long)gm.ActualCredits);
+			Assert.DoesNotContain(old, gm.quests.inGameQuestManager.InGameQuests);
+			// Before the first quest is ever generated, a claim brings a new one and its bubble.
+			Assert.Single(gm.quests.inGameQuestManager.InGameQuests);
+			Host.Run(10);
+			Assert.True(bubble.gameObject.activeSelf);
+			Assert.Equal("1", bubble.numText.text);
+
+			// Every card gone, the tab is built again for the new quest.
+			gm.quests.inGameQuestManager.InGameQuests.Clear();
+			typeof(QuestsMenuWindow).GetMethod("ShowInGame", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(w, null);
+			StoreQuest(2, "SPINS", 5, 500, 45, now);
+			gm.quests.inGameQuestManager = Reload(gm);
+			typeof(QuestsMenuWindow).GetMethod("ShowInGame", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(w, null);
+			Host.Run(3);
+			InGameQuestItem[] cards = w.inGameItems.GetComponentsInChildren<InGameQuestItem>();
+			Assert.Equal(gm.quests.inGameQuestManager.InGameQuests.Count, cards.Length);
+			card = cards.Single(c => c.description.text == "Spin 5 times");
+			Assert.Matches(@"^00:4[45]:\d\d$", card.timer.text);
+		}
+	}
+}
