@@ -282,5 +282,256 @@ namespace Game.Tests
 			card = cards.Single(c => c.description.text == "Spin 5 times");
 			Assert.Matches(@"^00:4[45]:\d\d$", card.timer.text);
 		}
+
+
+		private static tk2dSpriteCollectionData Sprites(params string[] names)
+		{
+			return new tk2dSpriteCollectionData { spriteDefinitions = names.Select(n => new tk2dSpriteDefinition { name = n }).ToArray() };
+		}
+
+		[Fact]
+		public void RoyalPopupShowsAtInfoStepsAndTheTargetAndClaimOpensTheMenu()
+		{
+			GameManager gm = Gm(30);
+			QuestInfoWindow w = Fill(Create<QuestInfoWindow>());
+			Host.Run(2);
+			Func<int, bool> shows = stat =>
+			{
+				Storage.SetString("stat_SPINS", stat.ToString());
+				w.CheckProgressValueToAdd(GlobalStatsConstants.SPINS);
+				w.TryShow();
+				Host.Run(10);
+				bool shown = !w.Hidden;
+				Host.Run(300);
+				return shown;
+			};
+
+			Assert.True(shows(25));
+			Assert.Equal("Spin 100 times", w.description.text);
+			Assert.Equal("25 / 100", w.progressBarText.text);
+			Assert.Equal("Info", w.claimText.text);
+			Assert.Equal(0.25f, w.progressBar.ClipRect.width);
+			Assert.True(w.Hidden);
+			Assert.Equal(50f, w.anchor.AnchorOffsetPixels.y);
+			Assert.False(shows(26));
+			Assert.True(shows(99));
+			Assert.True(shows(100));
+			Assert.Equal("Completed", w.progressBarText.text);
+			Assert.Equal("Claim", w.claimText.text);
+			Assert.False(shows(101));
+
+			Storage.SetString("stat_SPINS", "100");
+			w.CheckProgressValueToAdd(GlobalStatsConstants.SPINS);
+			w.TryShow();
+			Host.Run(30);
+			Assert.Equal(0f, w.anchor.AnchorOffsetPixels.y);
+			w.claimButton.SimulateClick();
+			w.closeButton.SimulateClick();
+			Host.Run(30);
+			Assert.True(w.Hidden);
+			Assert.True(Storage.GetBool("tut_home_quest"));
+			Assert.Equal(WindowType.questsMenu, GameManagerStatics.openWindowAtSceneStart);
+			GameManagerStatics.openWindowAtSceneStart = WindowType.none;
+
+			gm.ActualLevel = 29;
+			Assert.False(shows(25));
+		}
+
+		[Fact]
+		public void BubblesTellTheQuestsAndFlyToTheQuestButton()
+		{
+			GameManager gm = Gm(30);
+			StoreQuest(1, "SPINS", 40, 500, 45, Utils.Now());
+			InGameQuest quest = Reload(gm).GetQuest(1);
+			Windows windows = Scene();
+			GameObject questButton = new GameObject("questButton");
+			questButton.transform.position = new Vector3(300, 200, 0);
+
+			GameObject go = new GameObject("questBubble");
+			go.SetActive(false);
+			QuestBubble bubble = Fill(go.AddComponent<QuestBubble>());
+			bubble.panelsCollection = Sprites("btnSpin");
+			bubble.questButton = questButton;
+			bubble.ShowWindow(true);
+			bubble.InitQuest(quest);
+			Host.Run(30);
+			Assert.Equal("40x", bubble.questEndValue.text);
+			Assert.Equal("btnSpin", bubble.questIcon.CurrentSprite.name);
+			Assert.Equal("50,000", bubble.reward.text);
+			Assert.Matches(@"^Time: 00:4[45]:\d\d$", bubble.timeRemaining.text);
+
+			QuestBubbleSimple simple = Bubble(windows);
+			simple.questButton = questButton;
+			simple.Init(3);
+			windows.ShowWindow(WindowType.questBubble);
+			Host.Run(30);
+			Assert.Equal("3", simple.numText.text);
+			foreach (Window w in new Window[] { bubble, simple })
+			{
+				w.GetComponentInChildren<tk2dUIItem>().SimulateClick();
+				Host.Run(10);
+				Assert.True(w.gameObject.activeSelf);
+				Host.Run(40);
+				Assert.False(w.gameObject.activeSelf);
+				Assert.Equal(new Vector3(300, 200, 0), w.transform.position);
+				Assert.Equal(0.1f, w.transform.localScale.x, 3);
+			}
+			Assert.False(windows.WindowOpened());
+		}
+
+		[Fact]
+		public void TutorialStepShowsAtItsTargetAndIsDoneAfterTheClick()
+		{
+			Gm(1);
+			GameObject cam = new GameObject("camera") { tag = "MainCamera" };
+			cam.AddComponent<Camera>();
+			tk2dUICamera uiCamera = cam.AddComponent<tk2dUICamera>();
+			Scene();
+			GameObject target = new GameObject("play") { tag = "home_play" };
+			target.transform.position = new Vector3(100, 50, 0);
+			tk2dUIItem button = target.AddComponent<tk2dUIItem>();
+			target.AddComponent<tk2dSprite>();
+			GameObject go = new GameObject("tutorial");
+			go.SetActive(false);
+			Tutorial tut = Fill(go.AddComponent<Tutorial>());
+			tut.mode = TutorialMode.home;
+			go.SetActive(true);
+			Host.Run(1);
+
+			Assert.True(tut.CheckShowTutorial());
+			Assert.Equal(new Vector3(100, -30, -6), tut.arrow.transform.position);
+			Host.Run(60);
+			Assert.True(tut.IsActive);
+			Assert.Same(target, tut.TutObject);
+			Assert.Equal(0.7f, tut.shade.Alpha, 3);
+			Assert.Equal(-1f, tut.arrow.transform.localScale.y);
+			Assert.Equal("Tap here to play!", tut.tutText.text);
+			Assert.True(tut.arrow.GetComponent<Highlight>().IsRunning);
+			Assert.True(tut.spotlight.activeSelf);
+			Assert.NotEmpty(tut.spotlight.GetComponent<MeshFilter>().sharedMesh.triangles);
+			int tutLayer = LayerMask.NameToLayer("tutorial");
+			Assert.Equal(tutLayer, target.layer);
+			Assert.True(target.GetComponent<Highlight>().IsRunning);
+			Assert.False(tut.CheckShowTutorial());
+
+			button.SimulateClick();
+			Assert.False(tut.IsActive);
+			Assert.Equal(0, target.layer);
+			Assert.False(tut.shade.gameObject.activeSelf);
+			Assert.True(Storage.GetBool("tut_home_play"));
+			// Done now, and the next step waits for level 30.
+			Assert.False(tut.CheckShowTutorial());
+
+			Storage.SetBool("tut_home_play", false);
+			GameManager.Instance.ActualLevel = 4;
+			Assert.False(tut.CheckShowTutorial());
+		}
+
+		[Fact]
+		public void LevelDotsLightByLevelAndTheBonusPaysOnceFromItsLevel()
+		{
+			GameManager gm = Gm(15);
+			HomeController home = new GameObject("homeController") { tag = "homeController" }.AddComponent<HomeController>();
+			GameObject go = new GameObject("bonus");
+			go.SetActive(false);
+			go.AddComponent<tk2dSprite>();
+			LevelBonus bonus = Fill(go.AddComponent<LevelBonus>());
+			bonus.normalMaterial = new Material(null);
+			bonus.grayMaterial = new Material(null);
+			bonus.levelProgress = Fill(Create<LevelProgress>());
+			bonus.levelProgress.levelPoint.SetSprite(Sprites("progressPoint_off", "progressPoint_on"), "progressPoint_off");
+			CoinsEffect coins = Create<CoinsEffect>();
+			go.SetActive(true);
+			Host.Run(1);
+
+			bonus.Init(2, 1000, coins, 10, 20);
+			LevelProgress lp = bonus.levelProgress;
+			// Levels 10 to 20 give a dot a level: 11 to 15 are lit, the arrow on the fifth.
+			Assert.Equal(5, lp.NumberOfActivePoints);
+			Assert.Equal("point_4", bonus.levelProgressArrow.transform.parent.name);
+			Assert.True(bonus.lockObj.activeSelf);
+			Assert.False(bonus.getButton.gameObject.activeSelf);
+			Assert.Equal("LEVEL 20", bonus.unlockText.text);
+			Assert.Same(bonus.grayMaterial, go.GetComponent<Renderer>().material);
+
+			gm.ActualLevel = 20;
+			bonus.RefreshProgress();
+			Assert.Equal(9, lp.NumberOfActivePoints);
+			Assert.False(bonus.lockObj.activeSelf);
+			long credits = gm.ActualCredits;
+			bonus.getButton.SimulateClick();
+			bonus.getButton.SimulateClick();
+			Assert.Equal(credits + 1000, (long)gm.ActualCredits);
+			Host.Run(70);
+			Assert.False(bonus.lockObj.activeSelf);
+			Assert.False(bonus.getButton.gameObject.activeSelf);
+			bonus.Init(2, 1000, coins, 10, 20);
+			Assert.False(bonus.getButton.gameObject.activeSelf);
+			Assert.True(Storage.GetBool("machine_bonus_2"));
+		}
+
+		[Fact]
+		public void SidePanelShowsTheMachinesQuestsAndClaimOpensTheMenuAtHome()
+		{
+			GameManager gm = Gm(30);
+			gm.machineInfo = gm.GetMachineInfo(1);
+			gm.league.ActualLeagueName = "Gold";
+			Storage.SetInt("quest_coll_1_collected", 3);
+			StoreQuest(1, "SPINS", 2, 500, 45, Utils.Now(), 1);
+			gm.quests.inGameQuestManager = Reload(gm);
+			Windows windows = Scene();
+			GameObject go = new GameObject("side");
+			go.SetActive(false);
+			SideInfoWindow side = Fill(go.AddComponent<SideInfoWindow>());
+			side.windows = windows;
+			side.questSprite.SetSprite(Sprites("btnSpin"), "btnSpin");
+			side.claimButton.gameObject.SetActive(false);
+			go.SetActive(true);
+			Host.Run(2);
+			Assert.False(go.activeSelf);
+
+			side.WannaActive();
+			Host.Run(30);
+			Assert.Equal(-40f, go.transform.localPosition.x);
+			Assert.Equal("Collect gold coins", side.questDescText.text);
+			Assert.Equal("3/10", side.questInfoText.text);
+			Assert.Equal("1 / 2", side.ingameQuestProgressText.text);
+			Assert.Equal("500", side.coins.text);
+			Assert.Equal("Gold", side.leagueText.text);
+			Assert.Equal("offline", side.positionText.text);
+			Assert.Matches(@"^00:4[45]:\d\d$", side.ingameQuestTimer.text);
+
+			// A swipe left from the edge opens it, one right closes it.
+			Func<float, float, float> swipe = (from, to) =>
+			{
+				Input.SetTouches(new Touch { position = new Vector2(from, 0), phase = TouchPhase.Began });
+				Host.Step(0.02f);
+				Input.SetTouches(new Touch { position = new Vector2(to, 0), phase = TouchPhase.Ended });
+				Host.Step(0.02f);
+				Input.SetTouches();
+				Host.Run(30);
+				return go.transform.localPosition.x;
+			};
+			Assert.Equal(-353f, swipe(0, -200));
+			Assert.Equal(-40f, swipe(-300, 0));
+
+			gm.lastSpinBet = 500;
+			gm.quests.inGameQuestManager.CheckQuestProgress(1, "SPINS");
+			side.UpdateQuest();
+			Host.Run(60);
+			Assert.True(side.Visible);
+			Assert.Equal("2 / 2", side.ingameQuestProgressText.text);
+			Assert.True(side.claimButton.gameObject.activeSelf);
+			Assert.False(side.ingameQuestTimer.gameObject.activeSelf);
+			side.claimButton.SimulateClick();
+
+			// The next home start opens the quests menu at its in-game tab.
+			QuestsMenuWindow menu = Menu(windows, QuestsMenuWindow.QuestTab.royal);
+			new GameObject("homeController") { tag = "homeController" }.AddComponent<HomeController>().windows = windows;
+			Host.Run(30);
+			Assert.True(menu.gameObject.activeSelf);
+			Assert.True(menu.inGame.activeSelf);
+			Assert.Equal(WindowType.none, GameManagerStatics.openWindowAtSceneStart);
+		}
 	}
 }
