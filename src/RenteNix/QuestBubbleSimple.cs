@@ -26,6 +26,7 @@ namespace RenteNix
         private Vector3 defaultPosition;
         private Quaternion defaultRotation;
         private Vector3 defaultScale;
+        private Vector3? textGroupPosition;
 
         public override void Awake()
         {
@@ -77,9 +78,11 @@ namespace RenteNix
             lengthChange = l1 - l2;
 
             Vector3 desiredPosition = new Vector3();
-            // The shift is added to the current position, so calling Init twice moves the group
-            // twice.
-            desiredPosition.x = textGroup.transform.localPosition.x - (lengthChange/2);
+            // The shift is taken from the layout position, kept at the first Init, so every Init
+            // centres the same way.
+            if (textGroupPosition == null)
+                textGroupPosition = textGroup.transform.localPosition;
+            desiredPosition.x = textGroupPosition.Value.x - (lengthChange/2);
             desiredPosition.y = textGroup.transform.localPosition.y;
             desiredPosition.z = textGroup.transform.localPosition.z;
             textGroup.transform.localPosition = desiredPosition;

@@ -362,9 +362,15 @@ namespace Game.Tests
 
 			QuestBubbleSimple simple = Bubble(windows);
 			simple.questButton = questButton;
-			simple.Init(3);
+			simple.newQuests.font = simple.youHave.font = new tk2dFontData { lineHeight = 20 };
+			// Each Init centres the two lines from the same place.
+			simple.Init(1);
+			float x = simple.textGroup.transform.localPosition.x;
 			windows.ShowWindow(WindowType.questBubble);
 			Host.Run(30);
+			simple.Init(3);
+			Assert.Equal(-10f, x);
+			Assert.Equal(x, simple.textGroup.transform.localPosition.x);
 			Assert.Equal("3", simple.numText.text);
 			foreach (Window w in new Window[] { bubble, simple })
 			{
@@ -532,6 +538,78 @@ namespace Game.Tests
 			Assert.True(menu.gameObject.activeSelf);
 			Assert.True(menu.inGame.activeSelf);
 			Assert.Equal(WindowType.none, GameManagerStatics.openWindowAtSceneStart);
+		}
+
+		[Fact]
+		public void HomeStartGivesEachMachineAQuestAndTheNextOnlyAfterTheGenerationTime()
+		{
+			GameManager gm = Gm(30);
+			Windows windows = Scene();
+			QuestBubbleSimple bubble = Bubble(windows);
+			InGameQuestManager m = gm.quests.inGameQuestManager;
+			Func<int> homeStart = () =>
+			{
+				GameObject old = GameObject.FindWithTag("homeController");
+				if (old)
+					UnityEngine.Object.DestroyImmediate(old);
+				HomeController home = new GameObject("homeController") { tag = "homeController" }.AddComponent<HomeController>();
+				home.windows = windows;
+				home.questNumberText = Create<tk2dTextMesh>();
+				Host.Run(30);
+				return m.InGameQuests.Count;
+			};
+			try
+			{
+				Assert.Equal(3, homeStart());
+				Assert.True(bubble.gameObject.activeSelf);
+				Assert.Equal("3", bubble.numText.text);
+				m.RemoveQuest(m.InGameQuests[0]);
+				Assert.Equal(2, homeStart());
+				UnbiasedTime.HostNow = DateTime.Now.AddHours(7);
+				Assert.Equal(3, homeStart());
+				Assert.Equal("1", bubble.numText.text);
+			}
+			finally
+			{
+				UnbiasedTime.HostNow = null;
+			}
+		}
+
+		[Fact]
+		public void SymbolQuestCountsItsOwnSymbolAtTheBetAndFliesItToThePanel()
+		{
+			GameManager gm = Gm(30);
+			gm.machineInfo = gm.GetMachineInfo(1);
+			gm.machine = Create<Machine>();
+			StoreQuest(1, "SYMBOLS", 2, 500, 45, Utils.Now());
+			InGameQuest q = Reload(gm).GetQuest(1);
+			char sign = q.GetSymbol().Value;
+			// The symbol is one of the machine's big-win items, kept once drawn.
+			Assert.Contains(sign, new[] { 'A', 'K' });
+			Assert.Equal(sign.ToString(), Storage.GetString("ingamequest_1_symbol"));
+			Assert.Equal(sign == 'A' ? "ace" : "king", q.GetSpriteName());
+
+			GameObject go = new GameObject("side");
+			go.SetActive(false);
+			SideInfoWindow side = Fill(go.AddComponent<SideInfoWindow>());
+			side.button.transform.position = new Vector3(500, 100, 0);
+			go.SetActive(true);
+			SlotItem item = Create<SlotItem>();
+			item.Sign = sign == 'A' ? 'K' : 'A';
+			gm.lastSpinBet = 500;
+			q.CheckQuestProgress(item, side);
+			item.Sign = sign;
+			gm.lastSpinBet = 200;
+			q.CheckQuestProgress(item, side);
+			Assert.Equal(0, q.Value);
+			gm.lastSpinBet = 500;
+			q.CheckQuestProgress(item, side);
+			Assert.Equal(1, q.Value);
+			GameObject copy = GameObject.Find("SlotItem(Clone)");
+			Host.Run(20);
+			Assert.True(copy.transform.position.x > 100);
+			Host.Run(40);
+			Assert.True(copy == null);
 		}
 	}
 }
