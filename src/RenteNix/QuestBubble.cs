@@ -107,15 +107,14 @@ namespace RenteNix
             while (true)
             {
                 if (quest == null) yield break;
-                // Hours only show the hour part of the span, so a span over a day drops the days
-                // from the display.
-                System.TimeSpan diff = endTime.Subtract(System.DateTime.Now);
+                // Hours are the whole span's, on the quests' own clock, as the quest card shows them.
+                System.TimeSpan diff = endTime.Subtract(Utils.Now());
                 // Once the time has run out the loop stops and the label keeps its last value.
                 if (diff.TotalSeconds <= 0)
                 {
                     yield break;
                 }
-                timeRemaining.text = CTranslation.Instance.GetText("InGameQuests.Time") + string.Format("{0,2:00}:{1,2:00}:{2,2:00}", diff.Hours, diff.Minutes, diff.Seconds);
+                timeRemaining.text = CTranslation.Instance.GetText("InGameQuests.Time") + string.Format("{0,2:00}:{1,2:00}:{2,2:00}", (int)diff.TotalHours, diff.Minutes, diff.Seconds);
                 yield return new WaitForSeconds(1f);
             }
         }

@@ -341,7 +341,7 @@ namespace Game.Tests
 		public void BubblesTellTheQuestsAndFlyToTheQuestButton()
 		{
 			GameManager gm = Gm(30);
-			StoreQuest(1, "SPINS", 40, 500, 45, Utils.Now());
+			StoreQuest(1, "SPINS", 40, 500, 26 * 60 + 45, Utils.Now());
 			InGameQuest quest = Reload(gm).GetQuest(1);
 			Windows windows = Scene();
 			GameObject questButton = new GameObject("questButton");
@@ -358,7 +358,7 @@ namespace Game.Tests
 			Assert.Equal("40x", bubble.questEndValue.text);
 			Assert.Equal("btnSpin", bubble.questIcon.CurrentSprite.name);
 			Assert.Equal("50,000", bubble.reward.text);
-			Assert.Matches(@"^Time: 00:4[45]:\d\d$", bubble.timeRemaining.text);
+			Assert.Matches(@"^Time: 26:4[45]:\d\d$", bubble.timeRemaining.text);
 
 			QuestBubbleSimple simple = Bubble(windows);
 			simple.questButton = questButton;
@@ -431,6 +431,42 @@ namespace Game.Tests
 			Storage.SetBool("tut_home_play", false);
 			GameManager.Instance.ActualLevel = 4;
 			Assert.False(tut.CheckShowTutorial());
+		}
+
+		[Fact]
+		public void WindowStepShowsOnlyOverItsWindowAndOthersNotOverAWindow()
+		{
+			Gm(30);
+			new GameObject("camera") { tag = "MainCamera" }.AddComponent<Camera>().gameObject.AddComponent<tk2dUICamera>();
+			Windows windows = Scene();
+			QuestsMenuWindow menu = Menu(windows, QuestsMenuWindow.QuestTab.royal);
+			GameObject quest = new GameObject("quest") { tag = "home_quest" };
+			new GameObject("tab") { tag = "home_quest_tab" }.AddComponent<tk2dUIItem>();
+			GameObject go = new GameObject("tutorial");
+			go.SetActive(false);
+			Tutorial tut = Fill(go.AddComponent<Tutorial>());
+			tut.mode = TutorialMode.home;
+			go.SetActive(true);
+			Storage.SetBool("tut_home_play", true);
+			windows.ShowWindow(WindowType.questsMenu);
+			Host.Run(30);
+
+			// The first due step in order has no window, so nothing shows over the menu.
+			Assert.False(tut.CheckShowTutorial());
+			Storage.SetBool("tut_home_quest", true);
+			Assert.True(tut.CheckShowTutorial());
+			Assert.Equal("home_quest_tab", tut.TutObject.tag);
+			Host.Run(60);
+			tut.TutObject.GetComponent<tk2dUIItem>().SimulateClick();
+			Assert.True(Storage.GetBool("tut_home_quest_tab"));
+
+			Storage.SetBool("tut_home_quest_tab", false);
+			menu.HideWindow();
+			Host.Run(30);
+			Assert.False(tut.CheckShowTutorial());
+			Storage.SetBool("tut_home_quest", false);
+			Assert.True(tut.CheckShowTutorial());
+			Assert.Same(quest, tut.TutObject);
 		}
 
 		[Fact]
