@@ -64,12 +64,17 @@ namespace Libs
 			return node != null ? node.Value : def;
 		}
 
-		#endregion
-
-		public static void ClearItems<T>(this List<T> list)
+		public static string StringAttribute(this XElement node, string name)
 		{
-			list.Clear();
+			return node.StringAttribute(name, null);
 		}
+
+		public static int IntAttribute(this XElement node, string name)
+		{
+			return node.IntAttribute(name, 0);
+		}
+
+		#endregion
 
 		#region GameObject
 
@@ -112,6 +117,47 @@ namespace Libs
 			go.transform.localPosition = p;
 		}
 
+		public static void SetLocalPositionZ(this GameObject go, float z)
+		{
+			Vector3 p = go.transform.localPosition;
+			p.z = z;
+			go.transform.localPosition = p;
+		}
+
+		public static void SetParent(this GameObject go, GameObject parent)
+		{
+			go.transform.parent = parent.transform;
+		}
+
+		public static tk2dSprite Get2dSprite(this GameObject go)
+		{
+			return go.GetComponent<tk2dSprite>();
+		}
+
+		public static tk2dSprite Get2dSprite(this Component c)
+		{
+			return c.GetComponent<tk2dSprite>();
+		}
+
+		// Empties the list; the objects of listed components are destroyed.
+		public static void ClearItems<T>(this List<T> list)
+		{
+			foreach (T item in list)
+			{
+				Component c = item as Component;
+				if (c != null)
+					Object.Destroy(c.gameObject);
+			}
+			list.Clear();
+		}
+
+		// Plays unless the sound is muted.
+		public static void PlayWithVolumeCheck(this AudioSource source, string name)
+		{
+			if (source.volume > 0f)
+				source.Play();
+		}
+
 		#endregion
 
 		#region Other
@@ -125,6 +171,26 @@ namespace Libs
 		#endregion
 
 		#region tk2d
+
+		public static void SetOffsetX(this tk2dCameraAnchor anchor, float x)
+		{
+			anchor.AnchorOffsetPixels = new Vector2(x, anchor.AnchorOffsetPixels.y);
+		}
+
+		public static void SetOffsetY(this tk2dCameraAnchor anchor, float y)
+		{
+			anchor.AnchorOffsetPixels = new Vector2(anchor.AnchorOffsetPixels.x, y);
+		}
+
+		public static Vector2 GetSpriteSize(this tk2dBaseSprite sprite)
+		{
+			return sprite.GetBounds().size;
+		}
+
+		public static void SetColor(this tk2dTextMesh textMesh, Color color)
+		{
+			textMesh.color = color;
+		}
 
 		// Sets the text mesh's scale from its default scale as the translation's show modifier asks:
 		// scale by value percent, or shrink the text to value units wide.

@@ -45,6 +45,11 @@ namespace Libs
 			PlayerPrefs.SetInt(key, value ? 1 : 0);
 		}
 
+		public static void DeleteKey(string key)
+		{
+			PlayerPrefs.DeleteKey(key);
+		}
+
 		public static bool HasKey(string key)
 		{
 			return PlayerPrefs.HasKey(key);

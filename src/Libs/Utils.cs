@@ -26,7 +26,7 @@ namespace Libs
 			return Application.internetReachability == NetworkReachability.NotReachable;
 		}
 
-		public static bool GetBoolPref(string key, bool def)
+		public static bool GetBoolPref(string key, bool def = false)
 		{
 			return Storage.GetInt(key, def ? 1 : 0) == 1;
 		}
@@ -70,6 +70,60 @@ namespace Libs
 		}
 
 		// The scene that analytics events are labelled with.
+		// The game's clock, which the device's time setting cannot move.
+		public static System.DateTime Now()
+		{
+			return UnbiasedTime.Instance.Now();
+		}
+
+		// A number with thousands separators; past maxDigits digits it is shortened with K, M, B.
+		public static string GetNumber(long n, int maxDigits = 6)
+		{
+			string[] units = { "", "K", "M", "B" };
+			int u = 0;
+			while (u < units.Length - 1 && System.Math.Abs(n).ToString().Length > maxDigits)
+			{
+				n /= 1000;
+				u++;
+			}
+			return n.ToString("N0", System.Globalization.CultureInfo.InvariantCulture) + units[u];
+		}
+
+		// Rounds to the nearest multiple of step.
+		public static long RoundToNumber(long value, long step)
+		{
+			return (long)System.Math.Round((double)value / step, System.MidpointRounding.AwayFromZero) * step;
+		}
+
+		public static T GetComponentFromObject<T>(string name) where T : Component
+		{
+			GameObject go = GameObject.Find(name);
+			return go != null ? go.GetComponent<T>() : null;
+		}
+
+		// Picks a key with a chance in proportion to its weight.
+		public static T WeightedRandom<T>(System.Collections.Generic.List<System.Collections.Generic.KeyValuePair<T, float>> weighted)
+		{
+			float sum = 0f;
+			foreach (var kv in weighted)
+				sum += Mathf.Max(kv.Value, 0f);
+			float r = UnityEngine.Random.value * sum;
+			foreach (var kv in weighted)
+			{
+				r -= Mathf.Max(kv.Value, 0f);
+				if (r < 0f)
+					return kv.Key;
+			}
+			return weighted[0].Key;
+		}
+
+		// Tells analytics that the player passed a first-time step.
+		public static void GoogleAnalyticFirstPassEvent(string name)
+		{
+			if (GoogleAnalyticsV3.instance != null)
+				GoogleAnalyticsV3.instance.LogEvent("FirstPass", name, GoogleAnalyticsGetSceneLabel(), 0);
+		}
+
 		public static string GoogleAnalyticsGetSceneLabel()
 		{
 			return RenteNix.GameManagerStatics.sceneMode.ToString();
@@ -85,29 +139,11 @@ namespace Libs
 			Storage.SetString(key, value.ToBinary().ToString());
 		}
 
-		public static DateTime Now()
-		{
-			return UnbiasedTime.Instance.Now();
-		}
-
 		// The component T of the object with the tag, or null.
 		public static T FindComponentByObjectTag<T>(string tag) where T : Component
 		{
 			GameObject go = GameObject.FindGameObjectWithTag(tag);
 			return go ? go.GetComponent<T>() : null;
-		}
-
-		// A number with thousands separators; one longer than maxChars is shortened to K, M or B.
-		public static string GetNumber(long value, int maxChars = 20)
-		{
-			string s = value.ToString("N0", CultureInfo.InvariantCulture);
-			string[] units = { "K", "M", "B" };
-			for (int i = 0; s.Length > maxChars && i < units.Length; i++)
-			{
-				value /= 1000;
-				s = value.ToString("N0", CultureInfo.InvariantCulture) + units[i];
-			}
-			return s;
 		}
 
 		// The banner's height in screen pixels.

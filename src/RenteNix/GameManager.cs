@@ -22,6 +22,12 @@ namespace RenteNix
 		public Dictionary<int, MachineInfo> machinesInfo = new Dictionary<int, MachineInfo>();
 		public MachineInfo machineInfo;
 		public Machine machine;
+		public Quests quests;
+		public TutorialInfo tutorial;
+		public MachineBundles bundle = new MachineBundles();
+		// The bets on offer, each with the level from which it is.
+		public Dictionary<int, int> bets = new Dictionary<int, int>();
+		public int lastSpinBet;
 
 		public ObscuredInt ActualLevel { get; set; }
 		public ObscuredLong ActualCredits { get; set; }
@@ -47,9 +53,7 @@ namespace RenteNix
 		public GameLogicEx gameLogic;
 		public Store store;
 		public Probabilities probabilities;
-		public Quests quests;
 		public ObscuredInt ActualBet { get; set; }
-		public ObscuredInt ActualMaxBet { get; set; }
 		public ObscuredLong ActualExperience { get; set; }
 		public ObscuredLong lastSpinWin;
 		public ObscuredInt specialGameValue;
@@ -85,6 +89,10 @@ namespace RenteNix
 				machinesInfo[mi.num] = mi;
 			}
 			worlds = new WorldsInfo(config.Element("worlds"));
+			foreach (XElement xel in config.Element("bets").Elements("bet"))
+			{
+				bets[xel.IntAttribute("value", 0)] = xel.IntAttribute("level", 1);
+			}
 
 			// A first start gets the config's starting level and credits.
 			ActualLevel = Storage.GetInt(LevelKey, config.IntAttribute("startLevel", 1));
@@ -102,9 +110,10 @@ namespace RenteNix
 			probabilities.Load(config);
 			freeCoins = new FreeCoins();
 			freeCoins.Load(config.Element("freeCoins"));
+			tutorial = new TutorialInfo();
+			tutorial.Load(Utils.LoadConfigXML("tutorial").Root);
 			quests = new Quests();
-			quests.Load(config.Element("quests"));
-			ActualMaxBet = (int)GetOldMaxBetForLevel();
+			quests.Load();
 			ActualBet = ActualMaxBet;
 			CreateGameLogic();
 		}
@@ -122,10 +131,10 @@ namespace RenteNix
 			gameLogic = TournamentMode ? (GameLogicEx)new GameLogicTournament() : new GameLogicGame();
 			gameLogic.LoadGame(config);
 			if (machineInfo != null)
-				gameLogic.LoadMachine(MachineConfig(machineInfo.num));
+				gameLogic.LoadMachine(MachineElement(machineInfo.num));
 		}
 
-		private XElement MachineConfig(int num)
+		private XElement MachineElement(int num)
 		{
 			foreach (XElement xel in config.Element("machines").Elements("machine"))
 				if (xel.IntAttribute("num", 0) == num)
@@ -133,27 +142,33 @@ namespace RenteNix
 			return null;
 		}
 
-		// The highest bet of a level as the config's bet table gives it (<maxBets><lvl num bet/></maxBets>).
-		public long GetOldMaxBetForLevel(int level)
-		{
-			long bet = 0;
-			XElement bets = config.Element("maxBets");
-			if (bets != null)
-				foreach (XElement xel in bets.Elements("lvl"))
-					if (xel.IntAttribute("num", 0) <= level)
-						bet = xel.IntAttribute("bet", 0);
-			return bet;
-		}
-
-		public long GetOldMaxBetForLevel()
-		{
-			return GetOldMaxBetForLevel(ActualLevel);
-		}
-
 		// The experience a level takes to finish.
 		public long GetLevelExperienceSize(int level)
 		{
 			return GetOldMaxBetForLevel(level) * 10;
+		}
+
+		public int QuestUnlockLevel
+		{
+			get { return quests.inGameQuestManager.UnlockLevel; }
+		}
+
+		public int ActualMaxBet
+		{
+			get { return GetOldMaxBetForLevel(); }
+		}
+
+		// The highest bet on offer at the level, by default the player's.
+		public int GetOldMaxBetForLevel(int? level = null)
+		{
+			int lvl = level ?? ActualLevel;
+			int max = 0;
+			foreach (KeyValuePair<int, int> b in bets)
+			{
+				if (b.Value <= lvl && b.Key > max)
+					max = b.Key;
+			}
+			return max;
 		}
 
 		public void IncActualCredits(long amount)
@@ -171,6 +186,27 @@ namespace RenteNix
 		{
 			if (machine)
 				machine.RefreshWeakSymbols(gameLogic.coefficients);
+		}
+
+		public void SaveStats()
+		{
+			SavePlayer();
+		}
+
+		public MachineConfig LoadConfig(int asset)
+		{
+			return new MachineConfig(Utils.LoadConfigXML("machine" + asset).Root);
+		}
+
+		public tk2dSpriteCollectionData MachineCollectionData
+		{
+			get { return machine != null ? machine.collectionData : null; }
+		}
+
+		public void ClearTournament()
+		{
+			GameManagerStatics.tournamentId = null;
+			GameManagerStatics.tournamentMachineId = 0;
 		}
 
 		public MachineInfo GetMachineInfo(int num)

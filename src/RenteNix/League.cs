@@ -8,5 +8,7 @@ namespace RenteNix
 			get { return long.Parse(Storage.GetString("leaguePoints", "0")); }
 			set { Storage.SetString("leaguePoints", value.ToString()); }
 		}
+
+		public string ActualLeagueName = "";
 	}
 }

@@ -70,5 +70,10 @@ namespace RenteNix
 			}
 			return new Crypt().GetCrypted(sb.ToString());
 		}
+
+		public string LeaguePositionString
+		{
+			get { return LastLeaguePosition > 0 ? LastLeaguePosition + "." : "offline"; }
+		}
 	}
 }

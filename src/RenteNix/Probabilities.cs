@@ -5,6 +5,7 @@ namespace RenteNix
 	// The config's base chances of the special symbols and the bonus game (<probabilites> attributes, percent).
 	public class Probabilities : ProbabilityReader, IXmlInfo
 	{
+		public float collectionItem;
 		public float specialScatter;
 		public float bonusGame;
 		// The bonus game's chance after the logic's override (-1 keeps the base).
@@ -17,6 +18,7 @@ namespace RenteNix
 				return;
 			specialScatter = LoadValue(prob, "specialScatter", 1, 0.01f);
 			bonusGame = LoadValue(prob, "bonusGame", 0.3f, 0.01f);
+			collectionItem = prob.FloatAttribute("collectionItem", 0f);
 			RefreshBonusGameSpins();
 		}
 

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using SolvoTix;
 
 namespace RenteNix
 {
@@ -271,7 +270,6 @@ namespace RenteNix
                     item = null;
                 }
                 
-                inGameQuestPrefab=null;
                 float spacing = inGameItems.InitDrag(2 * yOffset, 0);
             }
             else if (inGameQuestsToRemove.Count > 0)

@@ -11,6 +11,24 @@ namespace RenteNix
 		public float animationTime = 0.3f;
 
 		private Vector3 defaultScale = Vector3.one;
+		private Windows windowsRef;
+
+		// Off while a subclass moves the window itself.
+		protected bool useBaseMovement = true;
+
+		// The scene's windows (tag "windows").
+		protected Windows windows
+		{
+			get
+			{
+				if (windowsRef == null)
+				{
+					GameObject go = GameObject.FindGameObjectWithTag("windows");
+					windowsRef = go ? go.GetComponent<Windows>() : null;
+				}
+				return windowsRef;
+			}
+		}
 
 		// The machine of the game scene; null on the home screen.
 		protected Machine machine { get { return gm.machine; } }
@@ -45,6 +63,8 @@ namespace RenteNix
 			else
 			{
 				OnStartWindowHide();
+				if (!useBaseMovement)
+					return;
 				LeanTween.scale(gameObject, Vector3.zero, animationTime).setOnComplete(() =>
 				{
 					OnHideWindowEnd();
@@ -88,6 +108,9 @@ namespace RenteNix
 	{
 		public DialogVindow dialog;
 		public VideoRewardWindow videoRewardBooster;
+		public QuestsMenuWindow questsMenu;
+		public QuestBubbleSimple questBubble;
+		public QuestInfoWindow questInfoWindow;
 
 		public Window windowObject { get; private set; }
 
@@ -99,22 +122,21 @@ namespace RenteNix
 					return dialog;
 				case WindowType.videoRewardBooster:
 					return videoRewardBooster;
+				case WindowType.questsMenu:
+					return questsMenu;
+				case WindowType.questBubble:
+					return questBubble;
 			}
 			return null;
 		}
 
-		public void ShowWindow(WindowType type, Action onShowEnd = null)
+		public void ShowWindow(WindowType type, Action onShowEnd = null, Action onHideEnd = null, GameObject from = null)
 		{
 			Window w = GetWindowReferenceObject(type);
 			if (w == null)
 				return;
 			windowObject = w;
 			w.ShowWindow(true, onShowEnd);
-		}
-
-		public void ShowWindow(WindowType type, Action onShowEnd, Action onHideEnd, Action onHidden)
-		{
-			ShowWindow(type, onShowEnd);
 		}
 
 		public string GetSceneMode()
@@ -125,6 +147,16 @@ namespace RenteNix
 		public bool WindowOpened()
 		{
 			return windowObject != null && windowObject.gameObject.activeSelf;
+		}
+
+		public bool WindowOpenedAndActive()
+		{
+			return WindowOpened() && windowObject.isActiveAndEnabled;
+		}
+
+		public string OpenedWindowName()
+		{
+			return WindowOpened() ? windowObject.name : null;
 		}
 	}
 }

@@ -16,7 +16,7 @@ namespace Game.Tests
 			GameManager gm = GameManager.Instance;
 			gm.ActualLevel = level;
 			gm.ActualCredits = credits;
-			gm.ActualBet = gm.ActualMaxBet = (int)gm.GetOldMaxBetForLevel();
+			gm.ActualBet = gm.ActualMaxBet;
 			return gm;
 		}
 
@@ -119,7 +119,7 @@ namespace Game.Tests
 
 			// Collection items: four times the chance at the start, a quarter near the end.
 			gm.ActualBet = 1500;
-			gm.quests.collectionQuests[gm.machineInfo.assetNum] = new CollectionQuest { machineAsset = gm.machineInfo.assetNum, probability = 0.1f, needed = 10 };
+			gm.quests.collectionQuests[gm.machineInfo.assetNum] = new CollectionQuest(XElement.Parse("<collection machineAsset='" + gm.machineInfo.assetNum + "' prob='10'><lvl val='10' reward='0' /></collection>"));
 			Assert.Equal(0.4f, gm.gameLogic.CollectionItem, 4);
 			gm.quests.collectionQuests[gm.machineInfo.assetNum].collected = 9;
 			Assert.Equal(0.025f, gm.gameLogic.CollectionItem, 4);
