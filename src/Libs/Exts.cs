@@ -32,6 +32,31 @@ namespace Libs
 			return a != null ? a.Value : def;
 		}
 
+		public static string ChildStringValue(this XElement node, string name, string def = "")
+		{
+			XElement c = node.Element(name);
+			return c != null ? c.Value : def;
+		}
+
+		public static int ChildIntValue(this XElement node, string name, int def = 0)
+		{
+			XElement c = node.Element(name);
+			return c != null ? c.IntValue(def) : def;
+		}
+
+		public static long ChildLongValue(this XElement node, string name, long def = 0)
+		{
+			long value;
+			XElement c = node.Element(name);
+			return c != null && long.TryParse(c.Value, out value) ? value : def;
+		}
+
+		public static int IntValue(this XElement node, int def)
+		{
+			int value;
+			return int.TryParse(node.Value, out value) ? value : def;
+		}
+
 		#endregion
 
 		#region GameObject
@@ -46,6 +71,28 @@ namespace Libs
 			go.SetActive(false);
 		}
 
+		public static void Activate(this Component c)
+		{
+			c.gameObject.SetActive(true);
+		}
+
+		public static void Deactivate(this Component c)
+		{
+			c.gameObject.SetActive(false);
+		}
+
+		public static void SetActive(this Component c, bool active)
+		{
+			c.gameObject.SetActive(active);
+		}
+
+		public static void SetLocalPositionY(this GameObject go, float y)
+		{
+			Vector3 p = go.transform.localPosition;
+			p.y = y;
+			go.transform.localPosition = p;
+		}
+
 		public static void SetLocalPositionX(this GameObject go, float x)
 		{
 			Vector3 p = go.transform.localPosition;
@@ -56,6 +103,30 @@ namespace Libs
 		#endregion
 
 		#region tk2d
+
+		public static tk2dSprite Get2dSprite(GameObject go)
+		{
+			return go.GetComponent<tk2dSprite>();
+		}
+
+		public static void SetColor(this tk2dTextMesh textMesh, Color color)
+		{
+			textMesh.color = color;
+		}
+
+		// Sets the colour from 0-255 channels.
+		public static void SetColor(this tk2dTextMesh textMesh, byte r, byte g, byte b, float a = 1f)
+		{
+			textMesh.color = new Color(r / 255f, g / 255f, b / 255f, a);
+		}
+
+		// Shrinks the text to at most width units wide (and height units high), never growing it.
+		public static void ScaleToSize(this tk2dTextMesh textMesh, float width, float height = float.MaxValue)
+		{
+			Bounds b = textMesh.GetEstimatedMeshBoundsForString(textMesh.text);
+			float factor = Mathf.Min(1f, Mathf.Min(width / Mathf.Max(b.size.x, 0.001f), height / Mathf.Max(b.size.y, 0.001f)));
+			textMesh.scale = textMesh.scale * factor;
+		}
 
 		// Sets the text mesh's scale from its default scale as the translation's show modifier asks:
 		// scale by value percent, or shrink the text to value units wide.
@@ -76,5 +147,11 @@ namespace Libs
 		}
 
 		#endregion
+
+		// Empties the list; the callers destroy what needs destroying.
+		public static void ClearItems<T>(this System.Collections.Generic.List<T> list)
+		{
+			list.Clear();
+		}
 	}
 }

@@ -10,6 +10,8 @@ namespace RenteNix
 		public Windows windows;
 		public tk2dTextMesh levelText;
 		public tk2dTextMesh creditsText;
+		public tk2dTextMesh playerNameText;
+		public tk2dTextMesh tournamentsWinText;
 
 		void Start()
 		{
@@ -28,6 +30,44 @@ namespace RenteNix
 				levelText.text = gm.ActualLevel.ToString();
 			if (creditsText)
 				creditsText.text = gm.ActualCredits.ToString();
+		}
+
+		// Adds to the player's credits (saved if asked) and shows the new sum; countUp is the art's count-up.
+		public void AddCredits(long credits, bool countUp, bool save)
+		{
+			gm.IncRealCredits(credits, save);
+			RefreshCredits();
+		}
+
+		public void SetPlayerInfo()
+		{
+			if (playerNameText)
+				playerNameText.text = gm.DisplayPlayerName;
+		}
+
+		// The home hit to the game's server (its HTTP part).
+		public void CheckHit(bool force)
+		{
+		}
+
+		// Loads a machine by its asset number; a machine not entered as a tournament ends any tournament.
+		public void LoadMachineByAssetNumber(int assetNum, bool tournament)
+		{
+			if (!tournament)
+				gm.ClearTournament();
+			GameManagerStatics.machineToLoad = gm.GetMachineInfoByAssetNum(assetNum).num;
+			LoadingController.LoadingVisible = true;
+			Application.LoadLevel("loadergame");
+		}
+
+		// Shows how many finished tournaments wait for their prizes to be claimed.
+		public void RefreshTournamentsWinNumber()
+		{
+			StartCoroutine(Tournaments.Instance.HitForTournamentsHistory(list =>
+			{
+				if (list != null && tournamentsWinText)
+					tournamentsWinText.text = list.FindAll(t => t.hasWin).Count.ToString();
+			}));
 		}
 	}
 
@@ -61,6 +101,23 @@ namespace RenteNix
 	// A slot machine in the game scene (tag "machine").
 	public class Machine : MonoBehaviourGM
 	{
+		public bool autoSpin;
+		public Vector3 TournamentClockPos;
+		public tk2dUIItem[] menuButtons = new tk2dUIItem[0];
+
+		public void AddCredits(long credits, bool save)
+		{
+			gm.ActualCredits += credits;
+			if (save)
+				gm.SavePlayer();
+		}
+
+		public void EnableMenuButtons(bool enable)
+		{
+			foreach (tk2dUIItem b in menuButtons)
+				b.enabled = enable;
+		}
+
 		// Takes the machine chosen to load as the game's current machine.
 		public IEnumerator PrepareMachine()
 		{

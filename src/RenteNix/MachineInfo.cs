@@ -11,6 +11,8 @@ namespace RenteNix
 		public int unlockLevel;
 		public int assetNum;
 		public string name;
+		public string homeSpriteName;
+		public bool bundle;
 		public bool comingSoon;
 		public SpecialGameType specialGameType;
 
@@ -26,6 +28,8 @@ namespace RenteNix
 			unlockLevel = node.IntAttribute("unlockLevel", 1);
 			assetNum = node.IntAttribute("assetNum", num);
 			name = node.StringAttribute("name", "");
+			homeSpriteName = node.StringAttribute("homeSprite", "machine" + num);
+			bundle = node.BoolAttribute("bundle", false);
 			comingSoon = node.BoolAttribute("comingSoon", false);
 			specialGameType = (SpecialGameType)Enum.Parse(typeof(SpecialGameType), node.StringAttribute("specialGameType", "none"));
 		}
@@ -53,6 +57,11 @@ namespace RenteNix
 		{
 			string url;
 			return urls.TryGetValue(key, out url) ? url : null;
+		}
+
+		public void OpenUrl(string key)
+		{
+			UnityEngine.Application.OpenURL(Get(key));
 		}
 	}
 }

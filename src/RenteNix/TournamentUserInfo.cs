@@ -1,5 +1,4 @@
 using System.Xml.Linq;
-using P31RestKit;
 
 namespace RenteNix
 {

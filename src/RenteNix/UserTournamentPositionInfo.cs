@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Xml.Linq;
-using P31RestKit;
 
 namespace RenteNix
 {

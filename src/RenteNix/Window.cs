@@ -11,6 +11,21 @@ namespace RenteNix
 		public float animationTime = 0.3f;
 
 		private Vector3 defaultScale = Vector3.one;
+		private bool hiding;
+
+		public event Action OnStartWindowHideAction;
+
+		public Windows windows;
+		public Machine machine;
+
+		[Header("Facebook")]
+		public bool facebookIntegration;
+		public FCB fcb;
+		public tk2dUIItem fcbLoginButton;
+		public tk2dUIItem fcbLogoutButton;
+		public tk2dTextMesh fcbPlayerName;
+		public tk2dSpriteFromTexture fcbPicture;
+		public GameObject fcbGuestPicture;
 
 		public virtual void Awake()
 		{
@@ -23,6 +38,35 @@ namespace RenteNix
 
 		public virtual void OnDisable()
 		{
+		}
+
+		public virtual void Update()
+		{
+		}
+
+		public virtual void OnBecameVisible()
+		{
+		}
+
+		public virtual void FCBLogin()
+		{
+			fcb.Login();
+		}
+
+		public virtual void FCBLogout()
+		{
+			fcb.Logout();
+		}
+
+		public virtual void FCBOnSessionOpenedEvent()
+		{
+		}
+
+		// A failed login lets the player try again.
+		public virtual void FCBOnLoginFailedEvent(Prime31.P31Error error)
+		{
+			if (fcbLoginButton)
+				fcbLoginButton.enabled = true;
 		}
 
 		public virtual void ShowWindow(bool show, Action OnActionEnd = null)
@@ -41,12 +85,16 @@ namespace RenteNix
 			}
 			else
 			{
+				hiding = true;
 				OnStartWindowHide();
+				if (OnStartWindowHideAction != null)
+					OnStartWindowHideAction();
 				LeanTween.scale(gameObject, Vector3.zero, animationTime).setOnComplete(() =>
 				{
 					OnHideWindowEnd();
 					OnWindowHidden();
 					gameObject.SetActive(false);
+					hiding = false;
 					transform.localScale = defaultScale;
 					if (OnActionEnd != null)
 						OnActionEnd();
@@ -57,6 +105,24 @@ namespace RenteNix
 		public virtual void HideWindow()
 		{
 			ShowWindow(false, null);
+		}
+
+		// Shows the Facebook part for the player: login to a guest, logout and the name otherwise.
+		protected void Init()
+		{
+			if (fcbLoginButton)
+				fcbLoginButton.gameObject.SetActive(gm.PlayerIsGuest);
+			if (fcbLogoutButton)
+				fcbLogoutButton.gameObject.SetActive(!gm.PlayerIsGuest);
+			if (fcbPlayerName)
+				fcbPlayerName.text = gm.DisplayPlayerName;
+		}
+
+		// Hides the window unless it is already on its way out.
+		public void WannaHideWindow()
+		{
+			if (!hiding)
+				HideWindow();
 		}
 
 		public virtual void OnShowWindowStart()
@@ -84,6 +150,9 @@ namespace RenteNix
 	public class Windows : MonoBehaviourGM
 	{
 		public DialogVindow dialog;
+		public EnterNameWindow enterName;
+		public TournamentWinWindow tournamentWinWindow;
+		public QuestInfoWindow questInfoWindow;
 
 		public Window windowObject { get; private set; }
 
@@ -93,6 +162,10 @@ namespace RenteNix
 			{
 				case WindowType.dialog:
 					return dialog;
+				case WindowType.enterName:
+					return enterName;
+				case WindowType.tournamentWinWindow:
+					return tournamentWinWindow;
 			}
 			return null;
 		}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace RenteNix
+{
+	// The glow behind a bonus win; the panels hold it as scene art.
+	public class WinBonusEffect : MonoBehaviour
+	{
+	}
+}
