@@ -1,0 +1,131 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using GooglePlayGames;
+using Prime31;
+using RenteNix;
+using SolvoTix;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+	// The player's profile and league, the new-league window, login for coins, settings and rate-us.
+	public class ProfileTests : GameTest
+	{
+		public ProfileTests()
+		{
+			PlayGamesPlatform.OfferAccount(null, null, null);
+			PlayGamesPlatform.Instance.SignOut();
+		}
+
+		// A scene object as the inspector holds it: every empty object or component field gets a child
+		// object of its own (filled the same way, a few levels down); it wakes once filled.
+		internal static T Build<T>(Transform parent = null) where T : Component
+		{
+			GameObject go = new GameObject(typeof(T).Name);
+			go.SetActive(false);
+			go.transform.parent = parent;
+			T c = go.AddComponent<T>();
+			Fill(c, 3);
+			go.SetActive(true);
+			return c;
+		}
+
+		private static void Fill(Component c, int depth)
+		{
+			for (Type t = c.GetType(); t != typeof(MonoBehaviour) && t != null; t = t.BaseType)
+			{
+				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly))
+				{
+					Type ft = f.FieldType;
+					if ((f.GetValue(c) as UnityEngine.Object) != null || ft.IsAbstract || !(ft == typeof(GameObject) || ft == typeof(Transform) || typeof(Component).IsAssignableFrom(ft)))
+						continue;
+					GameObject child = new GameObject(f.Name);
+					child.transform.parent = c.transform;
+					if (ft == typeof(GameObject))
+						f.SetValue(c, child);
+					else if (ft == typeof(Transform))
+						f.SetValue(c, child.transform);
+					else if (depth > 0 || ft.Namespace != "RenteNix")
+					{
+						Component added = child.AddComponent(ft);
+						f.SetValue(c, added);
+						if (ft.Namespace == "RenteNix")
+							Fill(added, depth - 1);
+					}
+				}
+			}
+		}
+
+		// A win effect as the art holds it: particles that live a second.
+		internal static GameObject Effect()
+		{
+			GameObject fx = new GameObject("CFX");
+			fx.AddComponent<ParticleSystem>().startLifetime = 1f;
+			return fx;
+		}
+
+		private static T Shown<T>(T w) where T : Window
+		{
+			w.ShowWindow(true);
+			Host.Run(30);
+			return w;
+		}
+
+		[Fact]
+		public void NewLeagueShowsTheLeagueReachedAndRemembersIt()
+		{
+			GameManager.Instance.league.LeaguePoints = 6000;
+			NewLeagueWindow w = Build<NewLeagueWindow>();
+			w.leagueSprites = new List<string> { "l0", "l1", "l2", "l3" };
+			w.gameObject.SetActive(false);
+			Shown(w);
+			Assert.Equal("You are now in GOLD league!", w.leagueText.text);
+			Assert.Equal(" 10% chance of diamonds", w.diamondsText.text);
+			Assert.Equal(2, GameManager.Instance.league.LastNewLeagueWindow);
+		}
+	
+		private static EnterNameWindow Login()
+		{
+			Create<GoogleAnalyticsV3>();
+			EnterNameWindow w = Build<EnterNameWindow>();
+			w.CFX_EffectPrefab = Effect();
+			w.gameObject.SetActive(false);
+			Shown(w).SendMessage("EnableAll");
+			return w;
+		}
+
+		[Fact]
+		public void GoogleLoginNamesThePlayerAndPaysTheCoinsOnce()
+		{
+			EnterNameWindow w = Login();
+			PlayGamesPlatform.OfferAccount("Ann", "42", "http://127.0.0.1/ann.png");
+			w.googleButton.SimulateClick();
+			GameManager gm = GameManager.Instance;
+			Assert.Equal("Ann", gm.PlayerName);
+			Assert.Equal("g_42", gm.FcbId);
+			Assert.False(gm.PlayerIsGuest);
+			Assert.Equal("http://127.0.0.1/ann.png", gm.AvatarURL);
+			Assert.Equal(5000 + 20 * 10, (long)gm.ActualCredits);
+			w.FCBOnSessionOpenedEvent();
+			Assert.Equal(5200, (long)gm.ActualCredits);
+			Host.Run(120);
+			Assert.False(w.gameObject.activeSelf);
+			Assert.Equal("Ann", w.hc.playerNameText.text);
+		}
+
+		[Fact]
+		public void FailedGoogleLoginSaysSoAndLetsTryAgain()
+		{
+			EnterNameWindow w = Login();
+			w.googleButton.SimulateClick();
+			Assert.Equal("login failed", w.infoText.text);
+			Assert.True(w.infoText.gameObject.activeSelf);
+			Assert.True(w.googleButton.enabled);
+			Assert.True(GameManager.Instance.PlayerIsGuest);
+			Assert.Equal(5000, (long)GameManager.Instance.ActualCredits);
+		}
+	}
+}
