@@ -22,13 +22,14 @@ namespace Game.Tests
 
 		// A scene object as the inspector holds it: every empty object or component field gets a child
 		// object of its own (filled the same way, a few levels down); it wakes once filled.
-		internal static T Build<T>(Transform parent = null) where T : Component
+		internal static T Build<T>(Action<T> setUp = null) where T : Component
 		{
 			GameObject go = new GameObject(typeof(T).Name);
 			go.SetActive(false);
-			go.transform.parent = parent;
 			T c = go.AddComponent<T>();
 			Fill(c, 3);
+			if (setUp != null)
+				setUp(c);
 			go.SetActive(true);
 			return c;
 		}
@@ -126,6 +127,96 @@ namespace Game.Tests
 			Assert.True(w.googleButton.enabled);
 			Assert.True(GameManager.Instance.PlayerIsGuest);
 			Assert.Equal(5000, (long)GameManager.Instance.ActualCredits);
+		}
+	
+		private static SettingsWindow Settings()
+		{
+			new GameObject("Home") { tag = "homeController" }.AddComponent<HomeController>();
+			SettingsWindow w = Build<SettingsWindow>();
+			w.homeCollectionData = new tk2dSpriteCollectionData();
+			Host.Run(2);
+			return w;
+		}
+
+		[Fact]
+		public void SettingsChangeTheLanguageAndOpenTheLinks()
+		{
+			CTranslation.Instance.SetLanguage("en");
+			SettingsWindow w = Settings();
+			Transform cs = w.languages.transform.Find("cs");
+			Func<string, bool> lit = lang => w.languages.transform.Find(lang + "/highlight").gameObject.activeSelf;
+			Assert.Equal(2, w.languages.transform.childCount);
+			Assert.True(lit("en"));
+			Assert.False(lit("cs"));
+			cs.GetComponent<tk2dUIItem>().SimulateClick();
+			Assert.Equal("cs", CTranslation.Instance.CurrentLanguage);
+			Assert.Equal("cs", Libs.Storage.GetString("Language"));
+			Assert.False(lit("en"));
+			Assert.True(lit("cs"));
+			w.privacyPolicy.SimulateClick();
+			w.SendMessage("OpenHelpUrl");
+			Assert.Equal(new[] { "http://127.0.0.1:8642/privacy", "http://127.0.0.1:8642/help" }, Host.OpenedUrls);
+			Assert.False(w.debugText.gameObject.activeSelf);
+			Assert.False(w.fcbShareButton.activeSelf);
+			ConfigDebug.Instance.debugMode = true;
+			try
+			{
+				w = Settings();
+				Assert.True(w.debugText.gameObject.activeSelf && w.fcbShareButton.activeSelf && w.fcbInviteButton.activeSelf);
+			}
+			finally
+			{
+				ConfigDebug.Instance.debugMode = false;
+			}
+		}
+	
+		private static RateUsWindow RateUs(RateUsType type)
+		{
+			RateUsWindow w = Build<RateUsWindow>(r =>
+			{
+				r.rateType = type;
+				r.rateStars = new[] { new GameObject("star").AddComponent<tk2dSprite>() };
+				r.CFX_EffectPrefab = Effect();
+				r.gameObject.SetActive(false);
+			});
+			return Shown(w);
+		}
+
+		[Fact]
+		public void RateOpensTheStoreAndDontAskMarksTheGameRated()
+		{
+			RateUsWindow w = RateUs(RateUsType.request);
+			w.rateButton.SimulateClick();
+			Host.Run(30);
+			Assert.Equal(new[] { "market://details?id=com.example.game" }, Host.OpenedUrls);
+			Assert.False(w.gameObject.activeSelf);
+			Assert.False(GameManager.Instance.GameRated);
+			Shown(w).dontAskButton.SimulateClick();
+			Assert.True(GameManager.Instance.GameRated);
+		}
+
+		[Fact]
+		public void HavingFunPaysItsRewardOnlyAfterASuccessfulShare()
+		{
+			GameManager gm = GameManager.Instance;
+			Libs.Storage.SetInt("rateFunShown", 6);
+			gm.lastBigWin = 10000;
+			gm.machineInfo = gm.GetMachineInfo(1);
+			RateUsWindow w = RateUs(RateUsType.fun);
+			Assert.True(w.shareGroup.activeSelf);
+			Assert.False(w.rateButton.gameObject.activeSelf);
+			Assert.False(w.videoAddButton.gameObject.activeSelf);
+			Assert.Equal("+2,000", w.shareCoins.text);
+			w.shareButton.SimulateClick();
+			Assert.Equal(1, gm.ShareFCBCounter);
+			FacebookManager.EndShareDialog(null);
+			Assert.True(w.shareButton.enabled);
+			Assert.Equal(5000, (long)gm.ActualCredits);
+			w.shareButton.SimulateClick();
+			FacebookManager.EndShareDialog("post1");
+			Assert.Equal(7000, (long)gm.ActualCredits);
+			Host.Run(120);
+			Assert.False(w.gameObject.activeSelf);
 		}
 	}
 }
