@@ -218,5 +218,65 @@ namespace Game.Tests
 			Host.Run(120);
 			Assert.False(w.gameObject.activeSelf);
 		}
+	
+		private static ProfileWindow Profile()
+		{
+			return Build<ProfileWindow>(p =>
+			{
+				p.leagueSprites = new List<string> { "l0", "l1", "l2", "l3" };
+				p.page2.SetActive(false);
+				p.leagueItems = Enumerable.Range(0, 4).Select(i => Build<ProfileLeagueItem>()).ToList();
+				p.gameObject.SetActive(false);
+			});
+		}
+
+		private static void Swipe(float fromX, float toX)
+		{
+			Input.SetTouches(new Touch { position = new Vector2(fromX, 300), phase = TouchPhase.Began });
+			Host.Step(0.02f);
+			Input.SetTouches(new Touch { position = new Vector2(toX, 310), phase = TouchPhase.Ended });
+			Host.Step(0.02f);
+			Input.SetTouches();
+		}
+
+		[Fact]
+		public void ProfileShowsStatsLevelAndLeagueAndTurnsPagesBySwipe()
+		{
+			GameManager gm = GameManager.Instance;
+			gm.ActualLevel = 7;
+			gm.globalStats.IncStat(GlobalStatsConstants.SPINS, 1234);
+			gm.league.LeaguePoints = 1500;
+			gm.onlineInfo.LastLeaguePosition = 12;
+			gm.onlineInfo.LastLeaguePositionDiff = 3;
+			ProfileWindow w = Profile();
+			Application.internetReachability = NetworkReachability.NotReachable;
+			try
+			{
+				Shown(w);
+			}
+			finally
+			{
+				Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+			}
+			ProfileStatItem[] stats = w.statsGroup.GetComponentsInChildren<ProfileStatItem>();
+			Assert.Equal(14, stats.Length);
+			Assert.Equal("Spins", stats[3].statTitle.text);
+			Assert.Equal("1,234", stats[3].statValue.text);
+			Assert.Equal(100f, stats[3].transform.localPosition.y);
+			Assert.Equal("???", stats[13].statValue.text);
+			Assert.Equal("7", w.playerLevel.text);
+			Assert.Equal("12.", w.playerPosition.text);
+			Assert.True(w.playerPositionTrend.gameObject.activeSelf);
+			Assert.Equal("silver", w.playerLeague.text);
+			Assert.Equal("1,500/5,000", w.leagueProgressPoints.text);
+			Assert.Equal("Silver League", w.leagueItems[2].titleText.text);
+			Assert.Equal("Something went wrong.", w.leaguePostionInfoText.text);
+			Swipe(300, 320);
+			Assert.False(w.page2.activeSelf);
+			Swipe(500, 300);
+			Host.Run(60);
+			Assert.True(w.page2.activeSelf);
+			Assert.False(w.page1.activeSelf);
+		}
 	}
 }
