@@ -271,8 +271,8 @@ namespace RenteNix
         }
 
         /// <summary>
-        /// Updates the countdown once a second. ts.Minutes drops whole hours, so 1 h 05 min 09 s
-        /// shows as 05:09. Once the time has passed, it hides play, shows the completed label and
+        /// Updates the countdown once a second as minutes:seconds, so 1 h 05 min 09 s shows as
+        /// 65:09. Once the time has passed, it hides play, shows the completed label and
         /// stops.
         /// </summary>
         private IEnumerator RefreshTime()
@@ -282,7 +282,7 @@ namespace RenteNix
                 TimeSpan ts = endTime.Subtract(System.DateTime.Now);
                 if (ts.TotalSeconds >= 0)
                 {
-                    timeText.text = String.Format("{0,2:00}:{1,2:00}", ts.Minutes, ts.Seconds);
+                    timeText.text = String.Format("{0,2:00}:{1,2:00}", (int)ts.TotalMinutes, ts.Seconds);
                     timeText.Activate();
 
                     // Entering the last minute disables play to match the cut-off in Set, and

@@ -21,26 +21,29 @@ namespace Game.Tests
 		}
 
 		// A scene object as the inspector holds it: every empty object or component field gets a child
-		// object of its own (filled the same way, a few levels down); it wakes once filled.
+		// object of its own (filled the same way, a few levels down), or the object itself if of its
+		// type; it wakes once filled.
 		internal static T Build<T>(Action<T> setUp = null) where T : Component
 		{
 			GameObject go = new GameObject(typeof(T).Name);
 			go.SetActive(false);
 			T c = go.AddComponent<T>();
-			Fill(c, 3);
+			Fill(c, c, 3);
 			if (setUp != null)
 				setUp(c);
 			go.SetActive(true);
 			return c;
 		}
 
-		private static void Fill(Component c, int depth)
+		private static void Fill(Component root, Component c, int depth)
 		{
 			for (Type t = c.GetType(); t != typeof(MonoBehaviour) && t != null; t = t.BaseType)
 			{
 				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly))
 				{
 					Type ft = f.FieldType;
+					if (ft.IsInstanceOfType(root) && f.GetValue(c) == null)
+						f.SetValue(c, root);
 					if ((f.GetValue(c) as UnityEngine.Object) != null || ft.IsAbstract || !(ft == typeof(GameObject) || ft == typeof(Transform) || typeof(Component).IsAssignableFrom(ft)))
 						continue;
 					GameObject child = new GameObject(f.Name);
@@ -54,7 +57,7 @@ namespace Game.Tests
 						Component added = child.AddComponent(ft);
 						f.SetValue(c, added);
 						if (ft.Namespace == "RenteNix")
-							Fill(added, depth - 1);
+							Fill(root, added, depth - 1);
 					}
 				}
 			}

@@ -1,0 +1,85 @@
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using System.Xml.Linq;
+using RenteNix;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+	// The tournament windows on data as the server's replies parse into (the server's answers come later).
+	public class TournamentTests : GameTest
+	{
+		private static void Call(object target, string method, object arg)
+		{
+			target.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(target, new[] { arg });
+		}
+
+		// Runs the loop until the condition holds, giving a request to this machine the real time it takes.
+		internal static void AwaitReply(Func<bool> condition)
+		{
+			Assert.True(Host.RunUntil(() => { System.Threading.Thread.Sleep(1); return condition(); }, 5000));
+		}
+
+		private static long Now(int add)
+		{
+			return DateTimeOffset.UtcNow.ToUnixTimeSeconds() + add;
+		}
+
+		private static TournamentsMenuWindow Menu()
+		{
+			Example.Scenes.Register();
+			new GameObject("Home") { tag = "homeController" }.AddComponent<HomeController>();
+			TournamentsMenuWindow m = ProfileTests.Build<TournamentsMenuWindow>(w =>
+			{
+				w.tournamentItem.gameObject.AddComponent<BundleDownloader>();
+				w.gameObject.SetActive(false);
+			});
+			m.ShowWindow(true);
+			Host.Run(60);
+			return m;
+		}
+
+		[Fact]
+		public void MenuListsTheTournamentsAndPlaysOnlyThoseWithinReach()
+		{
+			TournamentsMenuWindow m = Menu();
+			AwaitReply(() => m.infoText.text != "Loading...");
+			Assert.Equal("No tournaments at the moment.", m.infoText.text);
+			List<TournamentInfo> list = new List<TournamentInfo>();
+			foreach (string t in new[] {
+				"<t><id>a</id><automat>1</automat><buyIn>1000</buyIn><maxBet>50</maxBet><finish>" + Now(3905) + "</finish><users>12</users><win>25000</win><beginner>1</beginner></t>",
+				"<t><id>b</id><automat>3</automat><buyIn>100</buyIn><finish>" + Now(600) + "</finish></t>",
+				"<t><id>c</id><automat>1</automat><buyIn>9000</buyIn><finish>" + Now(600) + "</finish></t>",
+				"<t><id>d</id><automat>1</automat><buyIn>100</buyIn><finish>" + Now(30) + "</finish></t>" })
+				list.Add(new TournamentInfo(XElement.Parse(t)));
+			Call(m, "ShowTournaments", list);
+			Host.Run(3);
+			TournamentItem[] rows = m.tournamentItem.transform.parent.GetComponentsInChildren<TournamentItem>(true);
+			Assert.Equal(4, rows.Length);
+			Assert.Equal(new[] { 140f, -110f }, new[] { rows[0].transform.localPosition.y, rows[1].transform.localPosition.y });
+			Assert.Equal("Machine 1", rows[0].descText.text);
+			Assert.Equal("Players 12", rows[0].playersText.text);
+			Assert.Equal("Buy-in 1,000", rows[0].buyInText.text);
+			Assert.Equal("Max bet 50", rows[0].maxBetText.text);
+			Assert.Equal("25,000", rows[0].prizeText.text);
+			Assert.StartsWith("65:0", rows[0].timeText.text);
+			Assert.True(rows[0].forBeginners.activeSelf && rows[0].playButton.gameObject.activeSelf);
+			Assert.Equal("Level 10", rows[1].unlockLevelText.text);
+			Assert.True(rows[1].lockObject.activeSelf);
+			Assert.False(rows[1].playButton.gameObject.activeSelf || rows[2].playButton.gameObject.activeSelf || rows[3].playButton.gameObject.activeSelf);
+			Assert.False(m.infoText.gameObject.activeSelf);
+
+			rows[0].playButton.SimulateClick();
+			Host.Run(60);
+			Assert.False(m.gameObject.activeSelf);
+			Assert.Equal("a", (string)GameManagerStatics.tournamentId);
+			Assert.Equal(1000L, (long)GameManagerStatics.tournamentCredits);
+			Assert.Equal(50, (int)GameManagerStatics.tournamentMaxBet);
+			Assert.True(GameManagerStatics.tournamentForBeginner);
+			Assert.True(Host.RunUntil(() => GameObject.FindWithTag("machine") != null, 600));
+			Assert.Equal(1, GameManagerStatics.machineToLoad);
+		}
+	}
+}
