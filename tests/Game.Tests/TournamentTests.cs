@@ -34,6 +34,8 @@ namespace Game.Tests
 			TournamentsMenuWindow m = ProfileTests.Build<TournamentsMenuWindow>(w =>
 			{
 				w.tournamentItem.gameObject.AddComponent<BundleDownloader>();
+				w.tournamentHistoryItem.errorMessage.gameObject.SetActive(false);
+				w.tournamentHistoryItem.gameObject.AddComponent<tk2dSprite>();
 				w.gameObject.SetActive(false);
 			});
 			m.ShowWindow(true);
@@ -80,6 +82,39 @@ namespace Game.Tests
 			Assert.True(GameManagerStatics.tournamentForBeginner);
 			Assert.True(Host.RunUntil(() => GameObject.FindWithTag("machine") != null, 600));
 			Assert.Equal(1, GameManagerStatics.machineToLoad);
+		}
+	
+		[Fact]
+		public void HistoryCountsTheUnclaimedWinsAndAFailedClaimCanBeRetried()
+		{
+			TournamentsMenuWindow m = Menu();
+			m.historyTab.SimulateClick();
+			AwaitReply(() => m.infoText.text != "Loading...");
+			Assert.Equal("Something went wrong.", m.infoText.text);
+			List<UserTournamentInfo> list = new List<UserTournamentInfo>();
+			foreach (string t in new[] {
+				"<t><id>a</id><automat>1</automat><finish>" + Now(-7200) + "</finish><position>2</position><win>500</win><hasWin>1</hasWin></t>",
+				"<t><id>b</id><automat>2</automat><finish>" + Now(-90000) + "</finish><position>40</position></t>" })
+				list.Add(new UserTournamentInfo(XElement.Parse(t)));
+			Call(m, "ShowTournamentsHistory", list);
+			Host.Run(3);
+			TournamentHistoryItem[] rows = m.tournamentHistoryItem.transform.parent.GetComponentsInChildren<TournamentHistoryItem>();
+			Assert.Equal(2, rows.Length);
+			Assert.Equal("1", m.historyNumero.text);
+			Assert.Equal(new[] { 190f, 140f }, new[] { rows[0].transform.localPosition.y, rows[1].transform.localPosition.y });
+			Assert.Equal(new[] { "2", "+500" }, new[] { rows[0].positionText.text, rows[0].prizesText.text });
+			Assert.True(rows[0].claimButton.gameObject.activeSelf);
+			Assert.False(rows[1].claimButton.gameObject.activeSelf);
+			Assert.True(rows[1].playedText.gameObject.activeSelf);
+
+			rows[0].claimButton.SimulateClick();
+			Assert.False(rows[0].claimButton.enabled);
+			AwaitReply(() => rows[0].claimButton.enabled);
+			Assert.True(rows[0].errorMessage.gameObject.activeSelf);
+			Assert.Equal(5000, (long)GameManager.Instance.ActualCredits);
+			Assert.Equal("1", m.historyNumero.text);
+			Host.Run(150);
+			Assert.False(rows[0].errorMessage.gameObject.activeSelf);
 		}
 	}
 }
