@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using System.Xml.Linq;
 using RenteNix;
@@ -115,6 +116,57 @@ namespace Game.Tests
 			Assert.Equal("1", m.historyNumero.text);
 			Host.Run(150);
 			Assert.False(rows[0].errorMessage.gameObject.activeSelf);
+		}
+	
+		private static List<TournamentUserItem> Rows(int n)
+		{
+			return Enumerable.Range(0, n).Select(i => ProfileTests.Build<TournamentUserItem>()).ToList();
+		}
+
+		private static UserTournamentPositionInfo Position(string end)
+		{
+			string user = "<user><uid>{0}</uid><name>{0}</name><points>{1}</points></user>";
+			return new UserTournamentPositionInfo(XElement.Parse("<r><users>25</users><remaining>300</remaining><tournamentWin>9000</tournamentWin>"
+				+ "<pos>3</pos><points>1500</points><timeLimit>5</timeLimit><usersUp>" + string.Format(user, "Ann", 2000) + string.Format(user, "Cid", 1800)
+				+ "</usersUp><usersDown>" + string.Format(user, "Bob", 900) + "</usersDown><top3Users>" + string.Format(user, "Ann", 2000) + "</top3Users>"
+				+ "<allPrizes><prize><win>5000</win></prize><prize><win>3000</win></prize><prize><win>1000</win></prize></allPrizes>" + end + "</r>"));
+		}
+
+		[Fact]
+		public void LeaderboardShowsThePositionAndAnUnconfirmedPrizeIsNotPaid()
+		{
+			Example.Scenes.Register();
+			GameManagerStatics.tournamentId = "a";
+			TournamentWindow w = ProfileTests.Build<TournamentWindow>(t =>
+			{
+				GameManager.Instance.machine = t.machine;
+				t.players = Rows(4);
+				t.top3items = Rows(3);
+				t.prizeItem.nameText = null;
+				t.windows.tournamentWinWindow = ProfileTests.Build<TournamentWinWindow>(d => d.top3items = Rows(3));
+				t.windows.tournamentWinWindow.gameObject.SetActive(false);
+			});
+			Call(w, "RefreshUserInfo", Position(""));
+			Assert.Equal("My position 3", w.positionText.text);
+			Assert.Equal("Players 25", w.playersText.text);
+			Assert.Equal("My prize +1,000", w.prizeText.text);
+			Assert.Equal(new[] { "Ann", "Cid", "Guest", "Bob" }, w.players.Select(p => p.nameText.text));
+			Assert.Equal(new[] { "1.", "2.", "3.", "4." }, w.players.Select(p => p.positionText.text));
+			Assert.Equal("Ann", w.top3items[0].nameText.text);
+			Host.Run(70);
+			Assert.Equal("04:59", w.timeText.text);
+
+			Call(w, "RefreshUserInfo", Position("<end><position>3</position><prize>1000</prize><points>1600</points></end>"));
+			Assert.True(w.TournamentDone);
+			TournamentWinWindow d = w.windows.tournamentWinWindow;
+			AwaitReply(() => d.gameObject.activeSelf);
+			Assert.True(d.errorMessage.activeSelf);
+			Assert.Equal("Position 3 of 25", d.posText.text);
+			Assert.Equal("You win +1,000", d.winText.text);
+			d.okButton.SimulateClick();
+			d.okButton.SimulateClick();
+			Assert.Equal(5000, (long)GameManager.Instance.ActualCredits);
+			Assert.True(Host.RunUntil(() => GameObject.FindWithTag("homeController") != null, 600));
 		}
 	}
 }
