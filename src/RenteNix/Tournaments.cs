@@ -78,9 +78,9 @@ namespace RenteNix
 				XElement root = null;
 				try
 				{
-					root = XDocument.Parse(reply.Replace("\0", "")).Root;
+					root = reply == null ? null : XDocument.Parse(reply.Replace("\0", "")).Root;
 				}
-				catch (Exception)
+				catch (System.Xml.XmlException)
 				{
 				}
 				onDone(root != null && root.ChildIntValue("error", -1) == 0 ? root : null);

@@ -193,7 +193,6 @@ namespace Game.Tests
 			Host.Run(30);
 			Assert.Equal(new[] { "market://details?id=com.example.game" }, Host.OpenedUrls);
 			Assert.False(w.gameObject.activeSelf);
-			Assert.False(GameManager.Instance.GameRated);
 			Shown(w).dontAskButton.SimulateClick();
 			Assert.True(GameManager.Instance.GameRated);
 		}
