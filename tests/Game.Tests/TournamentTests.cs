@@ -10,8 +10,15 @@ using Xunit;
 namespace Game.Tests
 {
 	// The tournament windows on data as the server's replies parse into (the server's answers come later).
-	public class TournamentTests : GameTest
+	public class TournamentTests : GameTest, IDisposable
 	{
+		// The tournament played is a static of the game's: no test leaves one behind.
+		void IDisposable.Dispose()
+		{
+			GameManagerStatics.tournamentId = null;
+			Dispose();
+		}
+
 		private static void Call(object target, string method, object arg)
 		{
 			target.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(target, new[] { arg });
