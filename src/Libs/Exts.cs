@@ -74,6 +74,25 @@ namespace Libs
 			return node.IntAttribute(name, 0);
 		}
 
+		public static string ChildStringValue(this XElement node, string name, string def = "")
+		{
+			XElement c = node.Element(name);
+			return c != null ? c.Value : def;
+		}
+
+		public static int ChildIntValue(this XElement node, string name, int def = 0)
+		{
+			XElement c = node.Element(name);
+			return c != null ? c.IntValue(def) : def;
+		}
+
+		public static long ChildLongValue(this XElement node, string name, long def = 0)
+		{
+			long value;
+			XElement c = node.Element(name);
+			return c != null && long.TryParse(c.Value, out value) ? value : def;
+		}
+
 		#endregion
 
 		#region GameObject
@@ -192,6 +211,21 @@ namespace Libs
 			textMesh.color = color;
 		}
 
+
+		// Sets the colour from 0-255 channels.
+		public static void SetColor(this tk2dTextMesh textMesh, byte r, byte g, byte b, float a = 1f)
+		{
+			textMesh.color = new Color(r / 255f, g / 255f, b / 255f, a);
+		}
+
+		// Shrinks the text to at most width units wide (and height units high), never growing it.
+		public static void ScaleToSize(this tk2dTextMesh textMesh, float width, float height = float.MaxValue)
+		{
+			Bounds b = textMesh.GetEstimatedMeshBoundsForString(textMesh.text);
+			float factor = Mathf.Min(1f, Mathf.Min(width / Mathf.Max(b.size.x, 0.001f), height / Mathf.Max(b.size.y, 0.001f)));
+			textMesh.scale = textMesh.scale * factor;
+		}
+
 		// Sets the text mesh's scale from its default scale as the translation's show modifier asks:
 		// scale by value percent, or shrink the text to value units wide.
 		public static void RefreshByTranslationShowModifier(this tk2dTextMesh textMesh, CTranslation.ShowModifier modifier, Vector3 defaultScale)
@@ -210,14 +244,8 @@ namespace Libs
 			textMesh.scale = defaultScale * factor;
 		}
 
-		// Shrinks the text to at most width units wide, never above maxScale.
-		public static void ScaleToSize(this tk2dTextMesh textMesh, float width, float maxScale = 1f)
-		{
-			float textWidth = textMesh.text.Length * (textMesh.font != null ? textMesh.font.lineHeight : 1f) * 0.5f;
-			float factor = Mathf.Min(maxScale, textWidth > 0 ? width / textWidth : maxScale);
-			textMesh.scale = new Vector3(factor, factor, 1f);
-		}
-
 		#endregion
+
+		// Empties the list; the callers destroy what needs destroying.
 	}
 }

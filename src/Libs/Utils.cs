@@ -134,6 +134,38 @@ namespace Libs
 			return DateTime.FromBinary(long.Parse(Storage.GetString(key, "0")));
 		}
 
+		// A big number shortened with K, M or B.
+		public static string GetBigNumberText(long n)
+		{
+			string[] units = { "", "K", "M", "B", "T" };
+			double v = n;
+			int u = 0;
+			while (Math.Abs(v) >= 1000 && u < units.Length - 1)
+			{
+				v /= 1000;
+				u++;
+			}
+			return v.ToString(u == 0 ? "0" : "0.#", CultureInfo.InvariantCulture) + units[u];
+		}
+
+		// The text cut to length characters, ending with "..." when cut.
+		public static string GetShortenedText(string s, int length)
+		{
+			return s == null || s.Length <= length ? s : s.Substring(0, length - 3) + "...";
+		}
+
+		// n rounded to the nearest multiple of step.
+		public static long RoundToNumber(long n, int step)
+		{
+			return (long)Math.Round((double)n / step) * step;
+		}
+
+		// Unix seconds to local time.
+		public static DateTime TimeStampToDateTime(long timeStamp)
+		{
+			return DateTimeOffset.FromUnixTimeSeconds(timeStamp).LocalDateTime;
+		}
+
 		public static void SetDateTimePref(string key, DateTime value)
 		{
 			Storage.SetString(key, value.ToBinary().ToString());
@@ -166,6 +198,18 @@ namespace Libs
 		// The reminders set as the game goes to the background belong to the notifications.
 		public static void SetStartNotifications()
 		{
+		}
+
+		public static bool IsOffline(string label)
+		{
+			return IsOffline();
+		}
+
+		// Tells analytics that the player shared on Facebook.
+		public static void GoogleAnalyticsFCBShareHit(string label = null)
+		{
+			if (GoogleAnalyticsV3.instance != null)
+				GoogleAnalyticsV3.instance.LogEvent("Facebook", "Share", label ?? GoogleAnalyticsGetSceneLabel(), 1);
 		}
 	}
 }

@@ -3,42 +3,62 @@ using UnityEngine;
 
 namespace RenteNix
 {
-	// Fades an object's sprites and texts in to an alpha, or sets it at once.
+	// Fades the sprites and texts under its object together.
 	public class AlphaHelper : MonoBehaviour
 	{
-		public float Alpha { get; private set; }
+		public float alpha { get; private set; } = 1f;
 
-		public void Show(Action onEnd, float t)
+		public void SetAlpha(float a)
 		{
-			Show(1f, onEnd, t);
+			alpha = a;
+			foreach (tk2dBaseSprite s in GetComponentsInChildren<tk2dBaseSprite>(true))
+				s.color = new Color(s.color.r, s.color.g, s.color.b, a);
+			foreach (tk2dTextMesh t in GetComponentsInChildren<tk2dTextMesh>(true))
+				t.color = new Color(t.color.r, t.color.g, t.color.b, a);
 		}
 
-		public void Show(float alpha, Action onEnd, float t)
+		// Shows the object from transparent to opaque.
+		public void Show(Action onEnd, float time)
+		{
+			Show(0f, 1f, onEnd, time);
+		}
+
+		public void Show(float to, Action onEnd, float time)
+		{
+			Show(alpha, to, onEnd, time);
+		}
+
+		public void Show(float from, float to, Action onEnd, float time)
 		{
 			gameObject.SetActive(true);
-			SetAlpha(0f);
-			LeanTween.value(gameObject, SetAlpha, 0f, alpha, t).setOnComplete(() =>
+			Fade(from, to, onEnd, time);
+		}
+
+		public void Hide(Action onEnd, float from, float to, float time)
+		{
+			Fade(from, to, onEnd, time);
+		}
+
+		public void Hide(float to, float time)
+		{
+			Fade(alpha, to, null, time);
+		}
+
+		// Fades out, then deactivates the object.
+		public void WannaHide()
+		{
+			Fade(alpha, 0f, () => gameObject.SetActive(false), 0.3f);
+		}
+
+		private void Fade(float from, float to, Action onEnd, float time)
+		{
+			LeanTween.cancel(gameObject);
+			SetAlpha(from);
+			LeanTween.value(gameObject, SetAlpha, from, to, time).setOnComplete(() =>
 			{
 				if (onEnd != null)
 					onEnd();
 			});
-		}
-
-		public void SetAlpha(float a)
-		{
-			Alpha = a;
-			foreach (tk2dBaseSprite s in GetComponentsInChildren<tk2dBaseSprite>(true))
-			{
-				Color c = s.color;
-				c.a = a;
-				s.color = c;
-			}
-			foreach (tk2dTextMesh tm in GetComponentsInChildren<tk2dTextMesh>(true))
-			{
-				Color c = tm.color;
-				c.a = a;
-				tm.color = c;
-			}
 		}
 	}
 }

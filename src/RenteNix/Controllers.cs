@@ -16,6 +16,8 @@ namespace RenteNix
 
 		// True while the machine tiles slide; nothing loads meanwhile.
 		public static bool slidingMachines;
+		public tk2dTextMesh playerNameText;
+		public tk2dTextMesh tournamentsWinText;
 
 		void Start()
 		{
@@ -80,6 +82,37 @@ namespace RenteNix
 				levelText.text = gm.ActualLevel.ToString();
 			if (creditsText)
 				creditsText.text = gm.ActualCredits.ToString();
+		}
+
+		public void SetPlayerInfo()
+		{
+			if (playerNameText)
+				playerNameText.text = gm.DisplayPlayerName;
+		}
+
+		// The home hit to the game's server (its HTTP part).
+		public void CheckHit(bool force)
+		{
+		}
+
+		// Loads a machine by its asset number; a machine not entered as a tournament ends any tournament.
+		public void LoadMachineByAssetNumber(int assetNum, bool tournament)
+		{
+			if (!tournament)
+				gm.ClearTournament();
+			GameManagerStatics.machineToLoad = gm.GetMachineInfoByAssetNum(assetNum).num;
+			LoadingController.LoadingVisible = true;
+			Application.LoadLevel("loadergame");
+		}
+
+		// Shows how many finished tournaments wait for their prizes to be claimed.
+		public void RefreshTournamentsWinNumber()
+		{
+			StartCoroutine(Tournaments.Instance.HitForTournamentsHistory(list =>
+			{
+				if (list != null && tournamentsWinText)
+					tournamentsWinText.text = list.FindAll(t => t.hasWin).Count.ToString();
+			}));
 		}
 	}
 
@@ -177,6 +210,15 @@ namespace RenteNix
 		public string GetSpriteName(char sign)
 		{
 			return Config.GetSpriteName(sign);
+		}
+
+		public Vector3 TournamentClockPos;
+		public tk2dUIItem[] menuButtons = new tk2dUIItem[0];
+
+		public void EnableMenuButtons(bool enable)
+		{
+			foreach (tk2dUIItem b in menuButtons)
+				b.enabled = enable;
 		}
 
 		// Takes the machine chosen to load as the game's current machine.

@@ -31,10 +31,60 @@ namespace RenteNix
 
 		public ObscuredInt ActualLevel { get; set; }
 		public ObscuredLong ActualCredits { get; set; }
+		public bool isSpinning;
+		public long lastBigWin;
+		public long lastSpecialGameWin;
+
+		#region player
+		// The name shown to the player and to rivals; a guest without a name is "Guest".
+		public string DisplayPlayerName
+		{
+			get { return string.IsNullOrEmpty(PlayerName) ? "Guest" : PlayerName; }
+		}
+		#endregion
+
+		#region rate and share
+		public bool GameRated { get { return Storage.GetInt("gameRated", 0) == 1; } set { Storage.SetInt("gameRated", value ? 1 : 0); } }
+		public System.DateTime LastRateHavingFunTime { get { return Utils.GetDateTimePref("lastRateHavingFunTime"); } set { Utils.SetDateTimePref("lastRateHavingFunTime", value); } }
+		public System.DateTime ShareFCBLastTime { get { return Utils.GetDateTimePref("shareFCBLastTime"); } set { Utils.SetDateTimePref("shareFCBLastTime", value); } }
+		public int ShareFCBCounter { get { return Storage.GetInt("shareFCBCounter", 0); } set { Storage.SetInt("shareFCBCounter", value); } }
+
+		// A share is offered at most once a day.
+		public bool CanShowFCBShare()
+		{
+			return (System.DateTime.Now - ShareFCBLastTime).TotalHours >= 24;
+		}
+
+		public void OpenRateUs()
+		{
+			Application.OpenURL(urls.Get("google_play"));
+		}
+		#endregion
+
+		#region tournament
+		public void ClearTournament()
+		{
+			GameManagerStatics.tournamentId = null;
+			GameManagerStatics.tournamentCredits = 0L;
+			GameManagerStatics.tournamentMachineId = 0;
+			GameManagerStatics.tournamentBuyIn = 0;
+			GameManagerStatics.tournamentBuyInOriginal = 0;
+			GameManagerStatics.tournamentMaxBet = 0;
+			GameManagerStatics.tournamentForBeginner = false;
+		}
+
+		// Adds to the player's own credits, not to a tournament's.
+		public void IncRealCredits(long credits, bool save)
+		{
+			ActualCredits += credits;
+			if (save)
+				SavePlayer();
+		}
+		#endregion
 
 		// The player towards the game's server.
 		public OnlineInfo onlineInfo = new OnlineInfo();
-		public League league = new League();
+		public League league;
 		public GlobalStats globalStats = new GlobalStats();
 		public FreeCoins freeCoins = new FreeCoins();
 		// Minutes between the timed posts of the player's stats.
@@ -89,6 +139,7 @@ namespace RenteNix
 				machinesInfo[mi.num] = mi;
 			}
 			worlds = new WorldsInfo(config.Element("worlds"));
+			league = new League(config.Element("leagues"));
 			foreach (XElement xel in config.Element("bets").Elements("bet"))
 			{
 				bets[xel.IntAttribute("value", 0)] = xel.IntAttribute("level", 1);
@@ -203,16 +254,20 @@ namespace RenteNix
 			get { return machine != null ? machine.collectionData : null; }
 		}
 
-		public void ClearTournament()
-		{
-			GameManagerStatics.tournamentId = null;
-			GameManagerStatics.tournamentMachineId = 0;
-		}
-
 		public MachineInfo GetMachineInfo(int num)
 		{
 			MachineInfo mi;
 			return machinesInfo.TryGetValue(num, out mi) ? mi : null;
+		}
+
+		public MachineInfo GetMachineInfoByAssetNum(int assetNum)
+		{
+			foreach (MachineInfo mi in machinesInfo.Values)
+			{
+				if (mi.assetNum == assetNum)
+					return mi;
+			}
+			return null;
 		}
 
 		// The machine spun most, as counted under machineSpins<num>; null before any.

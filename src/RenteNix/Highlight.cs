@@ -8,7 +8,9 @@ namespace RenteNix
 		lightUp,
 		upDown,
 		leftRight,
-		highlight3
+		highlight3,
+		highlight,
+		pulse
 	}
 
 	// Draws the eye to an object: turns it, pulses its sprite's brightness or bounces it by value.

@@ -11,11 +11,11 @@ namespace RenteNix
 		public int unlockLevel;
 		public int assetNum;
 		public string name;
+		public string homeSpriteName;
+		public bool bundle;
 		public bool comingSoon;
 		public SpecialGameType specialGameType;
-		public bool bundle;
 		public bool hasBonusGame;
-		public string homeSpriteName;
 
 		public int machineNumber
 		{
@@ -34,8 +34,8 @@ namespace RenteNix
 			unlockLevel = node.IntAttribute("unlockLevel", 1);
 			assetNum = node.IntAttribute("assetNum", num);
 			name = node.StringAttribute("name", "");
-			comingSoon = node.BoolAttribute("comingSoon", false);
 			bundle = node.BoolAttribute("bundle", false);
+			comingSoon = node.BoolAttribute("comingSoon", false);
 			hasBonusGame = node.BoolAttribute("hasBonusGame", false);
 			homeSpriteName = node.StringAttribute("homeSprite", "machine" + assetNum);
 			specialGameType = (SpecialGameType)Enum.Parse(typeof(SpecialGameType), node.StringAttribute("specialGameType", "none"));

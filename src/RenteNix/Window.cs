@@ -16,9 +16,10 @@ namespace RenteNix
 		// Off while a subclass moves the window itself.
 		protected bool useBaseMovement = true;
 
-		// The scene's windows (tag "windows").
-		protected Windows windows
+		// The scene's windows: those set in the inspector, else the object tagged "windows".
+		public Windows windows
 		{
+			set { windowsRef = value; }
 			get
 			{
 				if (windowsRef == null)
@@ -31,7 +32,20 @@ namespace RenteNix
 		}
 
 		// The machine of the game scene; null on the home screen.
-		protected Machine machine { get { return gm.machine; } }
+		public Machine machine { get { return machineRef != null ? machineRef : gm.machine; } set { machineRef = value; } }
+		private Machine machineRef;
+		private bool hiding;
+
+		public event Action OnStartWindowHideAction;
+
+		[Header("Facebook")]
+		public bool facebookIntegration;
+		public FCB fcb;
+		public tk2dUIItem fcbLoginButton;
+		public tk2dUIItem fcbLogoutButton;
+		public tk2dTextMesh fcbPlayerName;
+		public tk2dSpriteFromTexture fcbPicture;
+		public GameObject fcbGuestPicture;
 
 		public virtual void Awake()
 		{
@@ -44,6 +58,35 @@ namespace RenteNix
 
 		public virtual void OnDisable()
 		{
+		}
+
+		public virtual void Update()
+		{
+		}
+
+		public virtual void OnBecameVisible()
+		{
+		}
+
+		public virtual void FCBLogin()
+		{
+			fcb.Login();
+		}
+
+		public virtual void FCBLogout()
+		{
+			fcb.Logout();
+		}
+
+		public virtual void FCBOnSessionOpenedEvent()
+		{
+		}
+
+		// A failed login lets the player try again.
+		public virtual void FCBOnLoginFailedEvent(Prime31.P31Error error)
+		{
+			if (fcbLoginButton)
+				fcbLoginButton.enabled = true;
 		}
 
 		public virtual void ShowWindow(bool show, Action OnActionEnd = null)
@@ -62,14 +105,18 @@ namespace RenteNix
 			}
 			else
 			{
+				hiding = true;
 				OnStartWindowHide();
 				if (!useBaseMovement)
 					return;
+				if (OnStartWindowHideAction != null)
+					OnStartWindowHideAction();
 				LeanTween.scale(gameObject, Vector3.zero, animationTime).setOnComplete(() =>
 				{
 					OnHideWindowEnd();
 					OnWindowHidden();
 					gameObject.SetActive(false);
+					hiding = false;
 					transform.localScale = defaultScale;
 					if (OnActionEnd != null)
 						OnActionEnd();
@@ -80,6 +127,24 @@ namespace RenteNix
 		public virtual void HideWindow()
 		{
 			ShowWindow(false, null);
+		}
+
+		// Shows the Facebook part for the player: login to a guest, logout and the name otherwise.
+		protected void Init()
+		{
+			if (fcbLoginButton)
+				fcbLoginButton.gameObject.SetActive(gm.PlayerIsGuest);
+			if (fcbLogoutButton)
+				fcbLogoutButton.gameObject.SetActive(!gm.PlayerIsGuest);
+			if (fcbPlayerName)
+				fcbPlayerName.text = gm.DisplayPlayerName;
+		}
+
+		// Hides the window unless it is already on its way out.
+		public void WannaHideWindow()
+		{
+			if (!hiding)
+				HideWindow();
 		}
 
 		public virtual void OnShowWindowStart()
@@ -110,6 +175,8 @@ namespace RenteNix
 		public VideoRewardWindow videoRewardBooster;
 		public QuestsMenuWindow questsMenu;
 		public QuestBubbleSimple questBubble;
+		public EnterNameWindow enterName;
+		public TournamentWinWindow tournamentWinWindow;
 		public QuestInfoWindow questInfoWindow;
 
 		public Window windowObject { get; private set; }
@@ -126,6 +193,10 @@ namespace RenteNix
 					return questsMenu;
 				case WindowType.questBubble:
 					return questBubble;
+				case WindowType.enterName:
+					return enterName;
+				case WindowType.tournamentWinWindow:
+					return tournamentWinWindow;
 			}
 			return null;
 		}

@@ -6,14 +6,12 @@ namespace SolvoTix
 	[CAssetPath("VersionAsset")]
 	public class CVersionAsset : CScriptableSingleton<CVersionAsset>
 	{
-		[SerializeField]
-		private string version = "1.0";
-		[SerializeField]
-		private int build = 1;
+		public string BundleVersion = "1.0";
+		public int LastBuildId = 1;
 
 		public string GetFullVersion()
 		{
-			return version + "." + build;
+			return BundleVersion + "." + LastBuildId;
 		}
 	}
 }

@@ -19,6 +19,15 @@ namespace Prime31
 		public static event Action<string> shareDialogSucceededEvent;
 		public static event Action<P31Error> shareDialogFailedEvent;
 
+		// The host ends an open share dialog: with the post's id, or failed when null.
+		public static void EndShareDialog(string postId)
+		{
+			if (postId != null && shareDialogSucceededEvent != null)
+				shareDialogSucceededEvent(postId);
+			else if (postId == null && shareDialogFailedEvent != null)
+				shareDialogFailedEvent(new P31Error());
+		}
+
 		internal static void OnLogin(FacebookMeResult user)
 		{
 			if (user != null && sessionOpenedEvent != null)

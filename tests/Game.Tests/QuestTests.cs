@@ -409,7 +409,7 @@ namespace Game.Tests
 			Host.Run(60);
 			Assert.True(tut.IsActive);
 			Assert.Same(target, tut.TutObject);
-			Assert.Equal(0.7f, tut.shade.Alpha, 3);
+			Assert.Equal(0.7f, tut.shade.alpha, 3);
 			Assert.Equal(-1f, tut.arrow.transform.localScale.y);
 			Assert.Equal("Tap here to play!", tut.tutText.text);
 			Assert.True(tut.arrow.GetComponent<Highlight>().IsRunning);
