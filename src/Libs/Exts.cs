@@ -26,6 +26,13 @@ namespace Libs
 			return a.Value == "1" || a.Value.ToLowerInvariant() == "true";
 		}
 
+		public static float FloatAttribute(this XElement node, string name, float def)
+		{
+			float value;
+			XAttribute a = node.Attribute(name);
+			return a != null && float.TryParse(a.Value, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out value) ? value : def;
+		}
+
 		public static string StringAttribute(this XElement node, string name, string def)
 		{
 			XAttribute a = node.Attribute(name);
@@ -75,6 +82,110 @@ namespace Libs
 			textMesh.scale = defaultScale * factor;
 		}
 
+		#endregion
+
+		#region Map and bonus games
+		public static void Activate(this Component c)
+		{
+			c.gameObject.SetActive(true);
+		}
+
+		public static void Deactivate(this Component c)
+		{
+			c.gameObject.SetActive(false);
+		}
+
+		public static void SetActive(this Component c, bool active)
+		{
+			c.gameObject.SetActive(active);
+		}
+
+		public static void SetParent(this GameObject go, GameObject parent)
+		{
+			go.transform.parent = parent.transform;
+		}
+
+		public static void SetParent(this Component c, GameObject parent)
+		{
+			c.transform.parent = parent.transform;
+		}
+
+		public static void SetLocalPositionY(this GameObject go, float y)
+		{
+			Vector3 p = go.transform.localPosition;
+			p.y = y;
+			go.transform.localPosition = p;
+		}
+
+		public static void SetLocalPositionZ(this GameObject go, float z)
+		{
+			Vector3 p = go.transform.localPosition;
+			p.z = z;
+			go.transform.localPosition = p;
+		}
+
+		public static tk2dSprite Get2dSprite(this GameObject go)
+		{
+			return go.GetComponent<tk2dSprite>();
+		}
+
+		public static tk2dSprite Get2dSprite(this Component c)
+		{
+			return c.GetComponent<tk2dSprite>();
+		}
+
+		public static void SetAlpha(this tk2dBaseSprite sprite, float a)
+		{
+			Color c = sprite.color;
+			c.a = a;
+			sprite.color = c;
+		}
+
+		public static void SetAlpha(this tk2dTextMesh text, float a)
+		{
+			Color c = text.color;
+			c.a = a;
+			text.color = c;
+		}
+
+		// 0-255 RGB and an alpha of 0-1.
+		public static void SetColor(tk2dTextMesh text, int r, int g, int b, float a)
+		{
+			text.color = new Color(r / 255f, g / 255f, b / 255f, a);
+		}
+
+		public static void AnimateAlpha(this tk2dBaseSprite sprite, float from, float to, float time, System.Action onEnd = null)
+		{
+			LeanTween.value(sprite.gameObject, sprite.SetAlpha, from, to, time).setOnComplete(onEnd);
+		}
+
+		// Plays the named clip unless the source is muted.
+		public static void PlayWithVolumeCheck(this AudioSource source, string clipName)
+		{
+			if (source.volume > 0f)
+			{
+				source.clip = CSingleton<RenteNix.SoundManager>.Instance.GetClip(clipName);
+				source.Play();
+			}
+		}
+
+		public static void ClearItems<T>(this System.Collections.Generic.List<T> list)
+		{
+			list.Clear();
+		}
+
+		public static int RandomIndex<T>(this System.Collections.Generic.List<T> list)
+		{
+			return Random.Range(0, list.Count);
+		}
+
+		public static T RandomItemAndRemove<T>(this System.Collections.Generic.List<T> list)
+		{
+			int i = list.RandomIndex();
+			T item = list[i];
+			list.RemoveAt(i);
+			return item;
+		}
 		#endregion
 	}
 }

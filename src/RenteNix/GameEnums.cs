@@ -29,6 +29,19 @@ namespace RenteNix
 		wilds
 	}
 
+	// The scene that a tutorial step belongs to.
+	public enum TutorialMode
+	{
+		home,
+		game
+	}
+
+	// What the game's logic may steer a result towards.
+	public enum WinAction
+	{
+		bonusGame
+	}
+
 	// The player's counted stats.
 	public enum GlobalStatsConstants
 	{

@@ -20,7 +20,28 @@ namespace RenteNix
 		public WorldsInfo worlds;
 		public Dictionary<int, MachineInfo> machinesInfo = new Dictionary<int, MachineInfo>();
 		public MachineInfo machineInfo;
-		public Machine machine;
+		public MachineConfig machine;
+		public Probabilities probabilities;
+		public PayLines payLines;
+		public Dictionary<string, BonusGameInfo> bonusGames = new Dictionary<string, BonusGameInfo>();
+		public League league;
+		public Bundle bundle = new Bundle();
+		private XElement machinesConfig;
+		private int maxBetPerLevel;
+
+		// The world that the home map shows.
+		public int WorldIndex { get; set; }
+		public ObscuredLong ActualBet { get; set; }
+		public ObscuredLong MinimalBet { get; set; }
+		public ObscuredLong lastSpinBet { get; set; }
+		public ObscuredInt lastBonusGameScatterNum { get; set; }
+		// The chance that a bonus game steers to its big prizes.
+		public float bonusGameWinChance = 0.5f;
+
+		public bool TournamentMode
+		{
+			get { return GameManagerStatics.tournamentId != null; }
+		}
 
 		public ObscuredInt ActualLevel { get; set; }
 		public ObscuredLong ActualCredits { get; set; }
@@ -47,6 +68,14 @@ namespace RenteNix
 				machinesInfo[mi.num] = mi;
 			}
 			worlds = new WorldsInfo(config.Element("worlds"));
+			machinesConfig = config.Element("machines");
+			foreach (XElement xel in config.Element("bonusGames").Elements("bonusGame"))
+			{
+				bonusGames[xel.StringAttribute("name", "")] = new BonusGameInfo(xel);
+			}
+			league = new League(config.Element("leagues"));
+			MinimalBet = ActualBet = lastSpinBet = config.IntAttribute("minBet", 1);
+			maxBetPerLevel = config.IntAttribute("maxBetPerLevel", 1);
 
 			// A first start gets the config's starting level and credits.
 			ActualLevel = Storage.GetInt(LevelKey, config.IntAttribute("startLevel", 1));
@@ -59,6 +88,59 @@ namespace RenteNix
 		{
 			MachineInfo mi;
 			return machinesInfo.TryGetValue(num, out mi) ? mi : null;
+		}
+
+		// The machine with the highest unlock level that the level reaches.
+		public int GetMachineByLevel(int level)
+		{
+			int num = 0;
+			int best = int.MinValue;
+			foreach (KeyValuePair<int, MachineInfo> m in machinesInfo)
+			{
+				if (m.Value.unlockLevel <= level && m.Value.unlockLevel > best)
+				{
+					best = m.Value.unlockLevel;
+					num = m.Key;
+				}
+			}
+			return num;
+		}
+
+		// The highest bet of a level; null means the player's level.
+		public long GetOldMaxBetForLevel(int? level)
+		{
+			return maxBetPerLevel * (long)(level ?? (int)ActualLevel);
+		}
+
+		// Takes the machine's play config as the current machine's.
+		public void LoadMachineConfig(int num)
+		{
+			machineInfo = GetMachineInfo(num);
+			foreach (XElement xel in machinesConfig.Elements("machine"))
+			{
+				if (xel.IntAttribute("num", 0) == num)
+				{
+					machine = new MachineConfig(xel);
+					probabilities = new Probabilities(xel);
+					payLines = new PayLines(xel);
+				}
+			}
+		}
+
+		public bool WinActionWanted(WinAction action)
+		{
+			return UnityEngine.Random.value < bonusGameWinChance;
+		}
+
+		public void ClearTournament()
+		{
+			GameManagerStatics.tournamentId = null;
+			GameManagerStatics.tournamentMachineId = 0;
+		}
+
+		public void UnloadAssets()
+		{
+			UnityEngine.Resources.UnloadUnusedAssets();
 		}
 
 		public void SavePlayer()

@@ -13,6 +13,13 @@ namespace RenteNix
 		public string name;
 		public bool comingSoon;
 		public SpecialGameType specialGameType;
+		public bool specialGame;
+		public bool hasBonusGame;
+		public bool bundle;
+		public bool popular;
+		public string homeSpriteName;
+		public string iconEffectName;
+		public string banner;
 
 		public MachineInfo(XElement xel)
 		{
@@ -27,6 +34,13 @@ namespace RenteNix
 			assetNum = node.IntAttribute("assetNum", num);
 			name = node.StringAttribute("name", "");
 			comingSoon = node.BoolAttribute("comingSoon", false);
+			hasBonusGame = node.Attribute("bonusGame") != null;
+			bundle = node.BoolAttribute("bundle", false);
+			popular = node.BoolAttribute("popular", false);
+			homeSpriteName = node.StringAttribute("homeSprite", "machine" + assetNum);
+			iconEffectName = node.StringAttribute("iconEffect", "");
+			banner = node.StringAttribute("banner", "banner" + assetNum);
+			specialGame = node.Attribute("specialGameType") != null;
 			specialGameType = (SpecialGameType)Enum.Parse(typeof(SpecialGameType), node.StringAttribute("specialGameType", "none"));
 		}
 	}

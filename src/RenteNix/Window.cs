@@ -21,6 +21,10 @@ namespace RenteNix
 		{
 		}
 
+		public virtual void Update()
+		{
+		}
+
 		public virtual void OnDisable()
 		{
 		}
@@ -84,6 +88,7 @@ namespace RenteNix
 	public class Windows : MonoBehaviourGM
 	{
 		public DialogVindow dialog;
+		public MachineInfoWindow machineInfo;
 
 		public Window windowObject { get; private set; }
 
@@ -93,6 +98,8 @@ namespace RenteNix
 			{
 				case WindowType.dialog:
 					return dialog;
+				case WindowType.machineInfo:
+					return machineInfo;
 			}
 			return null;
 		}
@@ -104,6 +111,12 @@ namespace RenteNix
 				return;
 			windowObject = w;
 			w.ShowWindow(true, onShowEnd);
+		}
+
+		// The window opens the same from any button.
+		public void ShowWindow(WindowType type, Action onShowEnd, Action onHideEnd, GameObject from)
+		{
+			ShowWindow(type, onShowEnd);
 		}
 
 		public bool WindowOpened()

@@ -6,6 +6,13 @@ using UnityEngine;
 public class tk2dUIItem : MonoBehaviour
 {
 	public event Action OnClick;
+	public event Action OnDown;
+	public event Action OnUp;
+
+	// Stand-in only: the host presses or releases the item.
+	public void SimulateDown() { if (isActiveAndEnabled && OnDown != null) OnDown(); }
+
+	public void SimulateUp() { if (OnUp != null) OnUp(); }
 
 	// Stand-in only: the host's click on the item, raised as the toolkit's UI manager would. An item
 	// that is disabled or inactive gets no click, nor one on a layer that no enabled UI camera raycasts.

@@ -69,7 +69,7 @@ namespace Game.Tests
 			GameManagerStatics.machineToLoad = 2;
 			StartAt("loadergame");
 			Assert.Equal(2, GameManager.Instance.machineInfo.num);
-			Assert.Same(GameObject.FindWithTag("machine").GetComponent<Machine>(), GameManager.Instance.machine);
+			Assert.Equal(2, GameManager.Instance.machine.AssetNumber);
 			Assert.Null(GameObject.Find("LoaderCamera"));
 			Assert.False(GameObject.FindWithTag("loading").GetComponent<LoadingController>().screen.activeSelf);
 			Assert.Equal(SceneMode.game, GameManagerStatics.sceneMode);
