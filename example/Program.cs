@@ -21,6 +21,17 @@ namespace Example
 			System.Console.WriteLine(saved ? "Start with the saved player" : "First start");
 			System.Console.WriteLine("Level: " + home.levelText.text);
 			System.Console.WriteLine("Credits: " + home.creditsText.text);
+			Host.Run(60);
+			System.Console.WriteLine("World " + GameManager.Instance.WorldIndex + ":");
+			foreach (MachineIcon icon in home.MachineIcons)
+			{
+				if (icon.machineInfo.world == GameManager.Instance.WorldIndex)
+				{
+					System.Console.WriteLine("  " + icon.machineInfo.name + ": " + (icon.playButton.gameObject.activeSelf ? "playable"
+						: icon.lockBG.activeSelf ? "locked, " + icon.unlockText.text
+						: icon.downloadButton.gameObject.activeSelf ? "to download" : "coming soon"));
+				}
+			}
 			Host.Quit();
 			return 0;
 		}

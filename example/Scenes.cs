@@ -1,3 +1,4 @@
+using System.Linq;
 using RenteNix;
 using UnityEngine;
 
@@ -17,7 +18,7 @@ namespace Example
 		// A loader scene's loading screen; the loader itself goes on the object handed back.
 		private static GameObject LoadingScreen()
 		{
-			GameObject loading = new GameObject("loading") { tag = "loading" };
+			GameObject loading = new GameObject("loadingController") { tag = "loading" };
 			LoadingController controller = loading.AddComponent<LoadingController>();
 			controller.screen = new GameObject("screen");
 			controller.screen.transform.SetParent(loading.transform);
@@ -32,6 +33,69 @@ namespace Example
 			home.windows = windows;
 			home.levelText = new GameObject("LevelText").AddComponent<tk2dTextMesh>();
 			home.creditsText = new GameObject("CreditsText").AddComponent<tk2dTextMesh>();
+			Map(home);
+		}
+
+		// A part under a parent, as the scene holds it.
+		public static T Part<T>(Component parent, string name) where T : Component
+		{
+			GameObject go = new GameObject(name);
+			go.transform.SetParent(parent.transform);
+			return go.AddComponent<T>();
+		}
+
+		// The home map: two worlds side by side under "machines", each with its way to the next
+		// world, and the machine tile that the home controller copies for each machine. The parts
+		// are set while the map is hidden, before they wake; the tile waits in a hidden holder.
+		public static void Map(HomeController home)
+		{
+			home.machines = new GameObject("machines");
+			home.machines.SetActive(false);
+			home.worlds = new World[2];
+			for (int i = 0; i < 2; i++)
+			{
+				World w = Part<World>(home.machines.transform, "World" + i);
+				w.worldIndex = i;
+				w.transform.localPosition = new Vector3(i * w.backgroundWidth, 0f, 0f);
+				w.mapParallax = Part<MapParallax>(w, "parallax");
+				Part<Transform>(w.mapParallax, "hills");
+				w.worldNext = Part<WorldAnother>(w, "next");
+				w.worldNext.gameObject.AddComponent<BundleDownloader>();
+				w.worldNext.world = w;
+				w.worldNext.gotoWorldIndex = i + 1;
+				w.worldNext.anotherWorldButton = Part<tk2dUIItem>(w.worldNext, "button");
+				w.worldNext.downloadButton = Part<tk2dUIItem>(w.worldNext, "download");
+				w.worldNext.progressBar = Part<ProgressBar>(w.worldNext, "progress");
+				home.worlds[i] = w;
+			}
+			GameObject prefabs = new GameObject("prefabs");
+			prefabs.SetActive(false);
+			MachineIcon icon = Part<MachineIcon>(prefabs.transform, "MachineIcon");
+			icon.gameObject.AddComponent<tk2dUIItem>();
+			icon.gameObject.AddComponent<Highlight>();
+			icon.iconSprite = Part<tk2dSprite>(icon, "icon");
+			icon.playButton = Part<tk2dUIItem>(icon, "play");
+			icon.lockBG = Part<Transform>(icon, "lock").gameObject;
+			icon.unlockText = Part<tk2dTextMesh>(icon.lockBG.transform, "level");
+			icon.popular = Part<Transform>(icon, "popular").gameObject;
+			icon.infoButton = Part<tk2dUIItem>(icon, "info");
+			icon.infoButtonNormal = Part<tk2dSprite>(icon.infoButton, "normal");
+			icon.infoButtonActive = Part<tk2dSprite>(icon.infoButton, "active");
+			icon.downloadButton = Part<tk2dUIItem>(icon, "download");
+			icon.downloadButtonNormal = Part<tk2dSprite>(icon.downloadButton, "normal");
+			icon.downloadButtonActive = Part<tk2dSprite>(icon.downloadButton, "active");
+			icon.downloadProgress = Part<ProgressBar>(icon, "progress");
+			icon.normalMaterial = new Material(null);
+			icon.grayMaterial = new Material(null);
+			icon.CFXM_starPrefab = new GameObject("star");
+			// The tile's sprite collection.
+			tk2dSpriteCollectionData art = new tk2dSpriteCollectionData();
+			art.spriteDefinitions = new[] { "machine1", "machine2", "machine3", "machine4", "machine5", "infoBtn03", "infoBtn04", "infoBtn07", "infoBtn08",
+				"DownloadBtn", "DownloadBtn01", "DownloadBtnLock", "DownloadBtnLock01" }.Select(n => new tk2dSpriteDefinition { name = n }).ToArray();
+			foreach (tk2dSprite sprite in icon.GetComponentsInChildren<tk2dSprite>(true))
+				sprite.SetSprite(art, "machine1");
+			home.machineIconPrefab = icon;
+			home.machines.SetActive(true);
 		}
 
 		private static void Game()
