@@ -29,11 +29,27 @@ namespace Example
 		private static void Home()
 		{
 			Windows windows = new GameObject("windows") { tag = "windows" }.AddComponent<Windows>();
-			HomeController home = new GameObject("HomeController") { tag = "homeController" }.AddComponent<HomeController>();
+			windows.dialog = Part<DialogVindow>(Hidden("dialog").transform, "dialog");
+			windows.dialog.title = Part<tk2dTextMesh>(windows.dialog, "title");
+			windows.dialog.shadow = Part<tk2dTextMesh>(windows.dialog, "shadow");
+			windows.dialog.message = Part<tk2dTextMesh>(windows.dialog, "message");
+			windows.dialog.okButton = Part<tk2dUIItem>(windows.dialog, "ok");
+			windows.dialog.cancelButton = Part<tk2dUIItem>(windows.dialog, "cancel");
+			windows.dialog.gameObject.SetActive(false);
+			windows.dialog.transform.parent = windows.transform;
+			HomeController home = new GameObject("homeController") { tag = "homeController" }.AddComponent<HomeController>();
 			home.windows = windows;
 			home.levelText = new GameObject("LevelText").AddComponent<tk2dTextMesh>();
 			home.creditsText = new GameObject("CreditsText").AddComponent<tk2dTextMesh>();
 			Map(home);
+		}
+
+		// A hidden holder: what is put under it waits, unwoken, to be taken out or copied.
+		public static GameObject Hidden(string name)
+		{
+			GameObject go = new GameObject(name);
+			go.SetActive(false);
+			return go;
 		}
 
 		// A part under a parent, as the scene holds it.
@@ -68,9 +84,7 @@ namespace Example
 				w.worldNext.progressBar = Part<ProgressBar>(w.worldNext, "progress");
 				home.worlds[i] = w;
 			}
-			GameObject prefabs = new GameObject("prefabs");
-			prefabs.SetActive(false);
-			MachineIcon icon = Part<MachineIcon>(prefabs.transform, "MachineIcon");
+			MachineIcon icon = Part<MachineIcon>(Hidden("prefabs").transform, "MachineIcon");
 			icon.gameObject.AddComponent<tk2dUIItem>();
 			icon.gameObject.AddComponent<Highlight>();
 			icon.iconSprite = Part<tk2dSprite>(icon, "icon");

@@ -1,0 +1,147 @@
+using System.IO;
+using System.Linq;
+using RenteNix;
+using UnityEngine;
+using Xunit;
+using Part = Example.Scenes;
+
+namespace Game.Tests
+{
+	// The home map: the worlds from the config, the way between them, the machine tiles and the
+	// machine info window.
+	public class MapTests : GameTest
+	{
+		private static HomeController StartHome(int level)
+		{
+			GameManager.Instance.InitGameManager();
+			GameManager.Instance.ActualLevel = level;
+			GameStartTests.StartAt("loaderhome");
+			Host.Run(60);
+			return GameObject.FindWithTag("homeController").GetComponent<HomeController>();
+		}
+
+		private static MachineIcon Tile(HomeController home, int num)
+		{
+			return home.MachineIcons.Single(i => i.machineInfo.num == num);
+		}
+
+		private static DialogVindow Dialog()
+		{
+			return GameObject.FindWithTag("windows").GetComponent<Windows>().dialog;
+		}
+
+		[Fact]
+		public void WorldsComeFromTheConfigWithTheirMachines()
+		{
+			StartHome(1);
+			WorldsInfo worlds = GameManager.Instance.worlds;
+			Assert.Equal(2, worlds.Count);
+			Assert.Equal((1, 1, 4, 6, false), (worlds[0].firstMachine, worlds[0].firstMachineLevel, worlds[0].lastMachine, worlds[0].lastMachineLevel, worlds[0].hasComingSoon));
+			Assert.Equal((3, 10, 5, 12, true, true), (worlds[1].firstMachine, worlds[1].firstMachineLevel, worlds[1].lastMachine, worlds[1].lastMachineLevel, worlds[1].hasComingSoon, worlds[1].bundle));
+			Assert.Null(worlds[2]);
+		}
+
+		[Fact]
+		public void NextWorldDownloadsItsBundleFirstAndTheParallaxFollows()
+		{
+			HomeController home = StartHome(1);
+			WorldAnother next = home.worlds[0].worldNext;
+			Assert.True(next.downloadButton.gameObject.activeSelf);
+
+			// No server here: the download fails and says so.
+			next.anotherWorldButton.SimulateClick();
+			Host.Run(30);
+			Assert.Equal("World 1 needs a download.", Dialog().message.text);
+			Dialog().okButton.SimulateClick();
+			Assert.True(Host.RunUntil(() => Dialog().message.text.StartsWith("Unable to download World 1"), 3000));
+			Assert.Equal(0, GameManager.Instance.WorldIndex);
+
+			// With the bundle in, the map slides to the next world and the parallax goes along.
+			WorldInfo w1 = GameManager.Instance.worlds[1];
+			File.WriteAllText(GameManager.Instance.bundle.GetWorldLocalFileName(w1), "bundle");
+			GameManager.Instance.bundle.SetWorldToDownloaded(w1);
+			Host.Run(60);
+			next.anotherWorldButton.SimulateClick();
+			Host.Run(60);
+			Assert.Equal(1, GameManager.Instance.WorldIndex);
+			Assert.Equal(-1268f, home.machines.transform.localPosition.x, 1);
+			Assert.Equal(-253.6f, home.worlds[0].mapParallax.transform.GetChild(0).localPosition.x, 1);
+			home.worlds[1].worldNext.anotherWorldButton.SimulateClick();
+			Host.Run(60);
+			Assert.Equal(1, GameManager.Instance.WorldIndex);
+		}
+
+		[Fact]
+		public void ThePickerMarksTheCurrentWorldAndMovesToAnother()
+		{
+			HomeController home = StartHome(1);
+			GoToWorldWindow picker = Part.Part<GoToWorldWindow>(Part.Hidden("picker").transform, "picker");
+			picker.homeController = home;
+			picker.worldInfoCollectionData = new tk2dSpriteCollectionData { spriteDefinitions = new[] { "world_prev", "world_1", "Map_comingSoon" }.Select(n => new tk2dSpriteDefinition { name = n }).ToArray() };
+			picker.worlds = new WorldItem[3];
+			for (int i = 0; i < 3; i++)
+			{
+				WorldItem item = Part.Part<WorldItem>(picker, "world" + i);
+				item.gameObject.AddComponent<BundleDownloader>();
+				item.gotoSpecific = true;
+				item.worldIcon = Part.Part<tk2dSprite>(item, "icon");
+				item.openIcon = Part.Part<Transform>(item, "open").gameObject;
+				item.currentWorld = Part.Part<Transform>(item, "current").gameObject;
+				item.anotherWorldButton = Part.Part<tk2dUIItem>(item, "button");
+				item.downloadButton = Part.Part<tk2dUIItem>(item, "download");
+				item.progressBar = Part.Part<ProgressBar>(item, "progress");
+				picker.worlds[i] = item;
+			}
+			picker.gameObject.SetActive(false);
+			picker.transform.parent = null;
+			home.goToWorldWindow = picker;
+			home.GoToSpecificWorld(1);
+			picker.ShowWindow(true);
+			Host.Run(60);
+
+			Assert.Equal(new[] { "world_prev", "world_1", "Map_comingSoon" }, picker.worlds.Select(w => w.worldIcon.CurrentSprite.name));
+			Assert.Equal(new[] { true, false, false }, picker.worlds.Select(w => w.anotherWorldButton.enabled && w.anotherWorldButton.gameObject.activeSelf));
+			Assert.True(picker.worlds[1].currentWorld.activeSelf);
+			picker.worlds[0].anotherWorldButton.SimulateClick();
+			Host.Run(60);
+			Assert.False(picker.gameObject.activeSelf);
+			Assert.Equal(0, GameManager.Instance.WorldIndex);
+		}
+
+		[Fact]
+		public void TilesLockBelowTheirLevelAndPlayLoadsTheMachine()
+		{
+			HomeController home = StartHome(4);
+			Assert.Equal(new[] { 1, 2, 4, 3, 5 }, home.MachineIcons.Select(i => i.machineInfo.num));
+			Assert.True(Tile(home, 2).playButton.gameObject.activeSelf);
+			MachineIcon locked = Tile(home, 4);
+			Assert.True(locked.lockBG.activeSelf);
+			Assert.False(locked.playButton.gameObject.activeSelf);
+			Assert.Equal("Level 6", locked.unlockText.text);
+			Assert.Equal("DownloadBtnLock", locked.downloadButtonNormal.CurrentSprite.name);
+			locked.GetComponent<tk2dUIItem>().SimulateClick();
+			Host.Run(10);
+			Assert.False(Dialog().gameObject.activeSelf);
+
+			Tile(home, 2).playButton.SimulateClick();
+			Assert.True(Host.RunUntil(() => GameObject.FindWithTag("machine") != null && GameObject.Find("Loader") == null, 600));
+			Assert.Equal(2, GameManager.Instance.machine.AssetNumber);
+			Assert.Null(GameObject.FindWithTag("homeController"));
+		}
+
+		[Fact]
+		public void AMissingMachineBundleDownloadsFirst()
+		{
+			HomeController home = StartHome(6);
+			MachineIcon tile = Tile(home, 4);
+			Assert.False(tile.playButton.gameObject.activeSelf);
+			Assert.Equal("DownloadBtn", tile.downloadButtonNormal.CurrentSprite.name);
+			tile.GetComponent<tk2dUIItem>().SimulateClick();
+			Host.Run(30);
+			Assert.Equal("Machine 4 will be downloaded.", Dialog().message.text);
+			Dialog().okButton.SimulateClick();
+			Assert.True(Host.RunUntil(() => Dialog().message.text.StartsWith("Unable to download Machine 4"), 3000));
+			Assert.True(tile.downloadButton.gameObject.activeSelf && tile.downloadButton.enabled);
+		}
+	}
+}
