@@ -129,6 +129,50 @@ namespace Game.Tests
 			Assert.Null(GameObject.FindWithTag("homeController"));
 		}
 
+		private static tk2dSpriteCollectionData Art(params string[] names)
+		{
+			return new tk2dSpriteCollectionData { spriteDefinitions = names.Select(n => new tk2dSpriteDefinition { name = n }).ToArray() };
+		}
+
+		[Fact]
+		public void MachineInfoShowsTheMachinesFeatures()
+		{
+			HomeController home = StartHome(3);
+			GameManager.Instance.league.LeaguePoints = 150;
+			MachineInfoWindow w = Part.Part<MachineInfoWindow>(Part.Hidden("info").transform, "machineInfo");
+			w.infoText = Part.Part<tk2dTextMesh>(w, "title");
+			w.infoIcon = Part.Part<Transform>(w, "i").gameObject;
+			w.banner = Part.Part<tk2dSprite>(w, "banner");
+			w.titleIcon = Part.Part<tk2dSprite>(w, "titleIcon");
+			w.titleIcon.SetSprite(Art("diamant_big", "PayLine"), "PayLine");
+			w.symbolIcon = Part.Part<tk2dSprite>(w, "symbolIcon");
+			w.symbolIcon.SetSprite(Art("Hunter", "Wolf", "Eagle", "Bear"), "Hunter");
+			w.diamondPercents = Part.Part<Transform>(w, "league").gameObject;
+			w.leagueIcon = Part.Part<tk2dSprite>(w.diamondPercents.transform, "icon");
+			w.leagueText = Part.Part<tk2dTextMesh>(w.diamondPercents.transform, "text");
+			w.leagueSprites.AddRange(new[] { "league0", "league1", "league2" });
+			for (int i = 0; i < 8; i++)
+			{
+				MachineInfoItem item = Part.Part<MachineInfoItem>(w, "row" + i);
+				item.icon = Part.Part<tk2dSprite>(item, "icon");
+				item.text = Part.Part<tk2dTextMesh>(item, "text");
+				w.infoItems.Add(item);
+			}
+			w.gameObject.SetActive(false);
+			w.transform.parent = GameObject.FindWithTag("windows").transform;
+			GameObject.FindWithTag("windows").GetComponent<Windows>().machineInfo = w;
+
+			Tile(home, 2).infoButton.SimulateClick();
+			Host.Run(60);
+			Assert.Equal("Machine 2", w.infoText.text);
+			MachineInfoItem[] rows = w.infoItems.Where(i => i.gameObject.activeSelf).ToArray();
+			Assert.Equal(new[] { "Normal bonus chance", "1.5% diamonds", "5 paylines", "Super wild", "Mystery", "Mega win" }, rows.Select(r => r.text.text));
+			Assert.Equal(new[] { "Hunter", "diamant_big", "PayLine", "Wolf", "Eagle", "Bear" }, rows.Select(r => r.icon.CurrentSprite.name));
+			Assert.Equal(new[] { 150f, 150f, 50f, 50f, -50f, -50f }, rows.Select(r => r.transform.localPosition.y));
+			Assert.Equal("+5%", w.leagueText.text);
+			Assert.True(w.diamondPercents.activeSelf);
+		}
+
 		[Fact]
 		public void AMissingMachineBundleDownloadsFirst()
 		{
