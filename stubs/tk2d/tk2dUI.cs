@@ -6,6 +6,9 @@ using UnityEngine;
 public class tk2dUIItem : MonoBehaviour
 {
 	public event Action OnClick;
+	// The inspector's wiring: a click also sends this message to the target.
+	public GameObject sendMessageTarget;
+	public string SendMessageOnClickMethodName = "";
 	public event Action OnDown;
 	public event Action OnUp;
 
@@ -26,6 +29,10 @@ public class tk2dUIItem : MonoBehaviour
 		if (OnClick != null)
 		{
 			OnClick();
+		}
+		if (sendMessageTarget != null && SendMessageOnClickMethodName != "")
+		{
+			sendMessageTarget.SendMessage(SendMessageOnClickMethodName);
 		}
 	}
 }
