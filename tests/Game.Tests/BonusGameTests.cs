@@ -91,5 +91,127 @@ namespace Game.Tests
 			Assert.Equal(credits + expected, (long)gm.ActualCredits);
 			Assert.Equal("+" + Libs.Utils.GetNumber(expected, 9), jb.winBonusEffect.winText.text);
 		}
+
+		[Fact]
+		public void AlaskaHuntMovesItsSymbolsAtTheirPaceAndPaysTheHits()
+		{
+			GameManager gm = Gm(10);
+			long credits = gm.ActualCredits;
+			BonusGameAlaska hunt = Part.Part<BonusGameAlaska>(Part.Hidden("bonus").transform, "alaska");
+			Base(hunt, "alaska");
+			hunt.gun = Part.Part<Transform>(hunt, "gun").gameObject;
+			hunt.shot = Part.Part<tk2dSprite>(hunt.gun.transform, "shot");
+			hunt.infoArrows = Part.Part<Transform>(hunt, "arrows").gameObject;
+			hunt.info1 = Part.Part<Transform>(hunt, "info1").gameObject;
+			hunt.info2 = Part.Part<Transform>(hunt, "info2").gameObject;
+			hunt.info3 = Part.Part<Transform>(hunt, "info3").gameObject;
+			tk2dSpriteCollectionData art = new tk2dSpriteCollectionData { spriteDefinitions = new[] { "Bear", "K", "9" }.Select(n => new tk2dSpriteDefinition { name = n }).ToArray() };
+			foreach (string symbol in new[] { "Bear", "K", "9" })
+			{
+				tk2dSprite item = Part.Part<tk2dSprite>(hunt, symbol);
+				item.SetSprite(art, symbol);
+				hunt.items.Add(item);
+			}
+			hunt.probability = 1.25f;
+			hunt.shots = 2;
+			hunt.gameObject.SetActive(false);
+			hunt.transform.parent = null;
+			hunt.ShowWindow(true);
+			Host.Run(105);
+
+			// 1.45 s after the window is in: Bear steps each 0.35 s, K each 0.4 s, 9 each 0.5 s.
+			Assert.Equal(new[] { 80f, 60f, 40f }, hunt.items.Select(i => i.transform.localPosition.x));
+			Assert.Equal((0f, -366f, 366f, -630f), (hunt.infoArrows.transform.localPosition.y, hunt.info1.transform.localPosition.x, hunt.info2.transform.localPosition.x, hunt.info3.transform.localPosition.y));
+			Assert.Equal(-100f, hunt.slots.transform.localPosition.y);
+			Assert.False(hunt.shot.gameObject.activeSelf);
+
+			// K hits at 1.25 x 0.8 and 9 at 1.25: each pays its coins times the bet.
+			hunt.Shoot(2);
+			hunt.Shoot(2);
+			Assert.Equal("100", hunt.totalWinText.text);
+			hunt.Shoot(1);
+			Assert.Equal("200", hunt.totalWinText.text);
+			Assert.False(hunt.items[1].gameObject.activeSelf);
+			Assert.Equal(credits + 200, (long)gm.ActualCredits);
+			Assert.True(Host.RunUntil(() => !hunt.gameObject.activeSelf, 400));
+		}
+
+		private static GameObject Trigger<T>(Component owner, string name) where T : Component
+		{
+			T t = Part.Part<T>(owner, name);
+			t.gameObject.AddComponent<Collider2D>();
+			return t.gameObject;
+		}
+
+		[Fact]
+		public void MexicoPinballChargesShootsAndPaysEachTargetOnce()
+		{
+			GameManager gm = Gm(10);
+			long credits = gm.ActualCredits;
+			BonusGameMexicoPinball p = Part.Part<BonusGameMexicoPinball>(Part.Hidden("bonus").transform, "mexico");
+			Base(p, "mexico");
+			foreach (string f in new[] { "sidePanel", "bottomPanel", "pins", "valueMultipliers", "coinEffect", "infoBoxHighLight", "mainRope", "pipe" })
+				Set(p, f, Part.Part<Transform>(p, f).gameObject);
+			foreach (string f in new[] { "displaySprite", "shootButtonNormalSprite", "shootButtonActiveSprite", "logo", "sideRope", "gearTop" })
+				Set(p, f, Part.Part<tk2dSprite>(p, f));
+			foreach (string f in new[] { "shootButtonNormalText", "shootButtonActiveText", "numOfTriesNormal", "numOfTriesActive", "displayValueText" })
+				Set(p, f, Part.Part<tk2dTextMesh>(p, f));
+			p.shootButton = Part.Part<tk2dUIItem>(p, "shoot");
+			p.tubeExitCollider = Part.Part<Collider2D>(p, "tubeExit");
+			p.bottomTubeExitCollider = Part.Part<Collider2D>(p, "bottomTubeExit");
+			p.startPositionTrigger = Part.Part<Collider2D>(p, "start");
+			p.biggestValueTrigger = Trigger<tk2dTextMesh>(p, "biggest");
+			p.middleValueTrigger = Trigger<Transform>(p, "middle");
+			p.middleLeftValueTrigger = Trigger<Transform>(p, "middleLeft");
+			p.lowestValueTrigger = Trigger<Transform>(p, "lowest");
+			foreach (GameObject t in new[] { p.middleValueTrigger, p.middleLeftValueTrigger, p.lowestValueTrigger })
+				Part.Part<tk2dTextMesh>(t.transform, "label");
+			p.pipe.transform.localPosition = new Vector3(0f, 125f, 0f);
+			p.ballSpawnPosition = Part.Part<Transform>(p, "spawn");
+			p.ballPrefab = Part.Part<Ball>(Part.Hidden("prefabs").transform, "ball");
+			p.ballPrefab.gameObject.AddComponent<Collider2D>();
+			p.ballPrefab.gameObject.AddComponent<Rigidbody2D>();
+			p.numOfTries = 2;
+			p.gameObject.SetActive(false);
+			p.transform.parent = null;
+			p.ShowWindow(true);
+			Host.Run(30);
+			Assert.Equal(new[] { "x10", "x3", "x5", "x7" }, new[] { p.biggestValueTrigger, p.middleValueTrigger, p.middleLeftValueTrigger, p.lowestValueTrigger }.Select(t => t.GetComponentInChildren<tk2dTextMesh>().text));
+
+			// Held for 3 s the shot charges to its cap; released, the ball goes.
+			p.shootButton.SimulateDown();
+			Host.Run(180);
+			Assert.InRange(p.mainRope.transform.localPosition.y, 200f, 203f);
+			p.shootButton.SimulateUp();
+			Host.Run(120);
+			Ball ball = Object.FindObjectsOfType<Ball>().Single(b => b.bgp == p);
+			Assert.Equal(new Vector2(0f, -15000f), ball.BallRigidbody.velocity);
+			Assert.Equal("1", p.numOfTriesNormal.text);
+
+			// In, out and in again: the target pays once.
+			Collider2D lowest = p.lowestValueTrigger.GetComponent<Collider2D>();
+			ball.SendMessage("OnTriggerEnter2D", lowest);
+			ball.SendMessage("OnTriggerExit2D", lowest);
+			ball.SendMessage("OnTriggerEnter2D", lowest);
+			Assert.Equal("70", p.displayValueText.text);
+			ball.SendMessage("OnTriggerEnter2D", p.startPositionTrigger);
+			ball.SendMessage("OnTriggerEnter2D", p.startPositionTrigger);
+			Host.Run(2);
+
+			ball = Object.FindObjectsOfType<Ball>().Single(b => b.bgp == p);
+			p.shootButton.SimulateDown();
+			Host.Run(30);
+			p.shootButton.SimulateUp();
+			Host.Run(120);
+			ball.SendMessage("OnTriggerEnter2D", p.biggestValueTrigger.GetComponent<Collider2D>());
+			Assert.Equal("170", p.displayValueText.text);
+			ball.SendMessage("OnTriggerEnter2D", p.startPositionTrigger);
+			ball.SendMessage("OnTriggerEnter2D", p.startPositionTrigger);
+			Assert.Equal(credits + 170, (long)gm.ActualCredits);
+			p.shootButton.SimulateDown();
+			p.shootButton.SimulateUp();
+			Assert.Equal("0", p.numOfTriesNormal.text);
+			Assert.True(Host.RunUntil(() => !p.gameObject.activeSelf, 400));
+		}
 	}
 }
