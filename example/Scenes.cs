@@ -26,7 +26,7 @@ namespace Example
 			return new GameObject("Loader");
 		}
 
-		private static void Home()
+		public static void Home()
 		{
 			Windows windows = new GameObject("windows") { tag = "windows" }.AddComponent<Windows>();
 			windows.dialog = Part<DialogVindow>(Hidden("dialog").transform, "dialog");

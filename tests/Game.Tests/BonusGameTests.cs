@@ -213,5 +213,89 @@ namespace Game.Tests
 			Assert.Equal("0", p.numOfTriesNormal.text);
 			Assert.True(Host.RunUntil(() => !p.gameObject.activeSelf, 400));
 		}
+
+		private static DailyBonus DailyBonusWindow(HomeController home)
+		{
+			DailyBonus d = Part.Part<DailyBonus>(Part.Hidden("daily").transform, "dailyBonus");
+			d.homeController = home;
+			d.closeButton = Part.Part<tk2dUIItem>(d, "close");
+			d.wheelArrow = Part.Part<Transform>(d, "arrow").gameObject;
+			d.wheel = Part.Part<Transform>(d, "wheel").gameObject;
+			d.wheelStartButton = Part.Part<tk2dUIItem>(d, "start");
+			d.whellStartNormal = Part.Part<tk2dSprite>(d.wheelStartButton, "normal");
+			d.wheelBack = Part.Part<Highlight>(d, "wheelBack");
+			d.spinHelp = Part.Part<tk2dSprite>(d, "help");
+			d.spinHelpHighlight = d.spinHelp.gameObject.AddComponent<Highlight>();
+			d.CFX_EffectPrefab = new GameObject("effect");
+			d.title = Part.Part<tk2dSprite>(d, "title");
+			d.bet = Part.Part<tk2dTextMesh>(d.wheel.transform, "bet");
+			d.bet.transform.localPosition = new Vector3(0f, 163f, -0.1f);
+			d.wheelAudioAction = Audio(d);
+			d.bonusStart = Part.Part<tk2dUIItem>(d, "bonusStart");
+			d.bonusStartButton = d.bonusStart.gameObject.AddComponent<AlphaHelper>();
+			for (int i = 0; i < 3; i++)
+			{
+				DailyBonusGame g = Part.Part<DailyBonusGame>(d, "game" + i);
+				g.bonusIcon = Part.Part<tk2dSprite>(g, "icon");
+				g.ram = Part.Part<Transform>(g, "ram").gameObject;
+				g.startButton = d.bonusStartButton;
+				d.bonusGames.Add(g);
+			}
+			d.winBetText = Part.Part<tk2dTextMesh>(d, "winBet");
+			d.flyingInfo = Part.Part<tk2dTextMesh>(d, "flying");
+			d.gameObject.SetActive(false);
+			d.transform.parent = null;
+			SolvoTix.CSingleton<SoundManager>.Instance.clips.AddRange(new[] { AudioClip.Create("bonusWheelLoop", 44100, 1, 44100, false), AudioClip.Create("bonusWheelEnd", 5 * 44100, 1, 44100, false) });
+			return d;
+		}
+
+		[Fact]
+		public void DailyBonusWheelStopsOnTheDrawnMultiplierAndLoadsABonusGame()
+		{
+			// A day and more since the last daily bonus; the machine's bonus game waits in the game scene.
+			Libs.Storage.SetString("dailyBonusTime", System.DateTime.UtcNow.AddDays(-2).ToBinary().ToString());
+			GameManager.Instance.InitGameManager();
+			GameManager.Instance.ActualLevel = 12;
+			DailyBonus d = null;
+			WindowGame bonusGame = null;
+			Part.Register();
+			Host.RegisterScene("home", () =>
+			{
+				Part.Home();
+				HomeController home = GameObject.FindWithTag("homeController").GetComponent<HomeController>();
+				home.dailyBonus = d = DailyBonusWindow(home);
+			});
+			Host.RegisterScene("game", () =>
+			{
+				Machine m = new GameObject("Machine") { tag = "machine" }.AddComponent<Machine>();
+				m.bonusGame = bonusGame = Part.Part<WindowGame>(Part.Hidden("bonus").transform, "bonusGame");
+				bonusGame.gameName = "jukebox";
+				bonusGame.gameObject.SetActive(false);
+				bonusGame.transform.parent = m.transform;
+			});
+			Host.LoadScene("loaderhome");
+			Assert.True(Host.RunUntil(() => GameObject.Find("Loader") == null, 600));
+			Host.Run(60);
+			Assert.True(d.gameObject.activeSelf);
+
+			// Max bet 120 x 25 / 60 gives the base bet 50; the wheel holds 1, 2, 2, 3, 3, 3, 4 and 6 at most.
+			tk2dTextMesh[] slots = d.wheel.GetComponentsInChildren<tk2dTextMesh>();
+			Assert.Equal(8, slots.Length);
+			Assert.All(slots, t => Assert.Contains(t.text, new[] { "1x", "2x", "3x", "4x", "6x" }));
+			Assert.Equal("? x 50 = ?", d.winBetText.text);
+			d.wheelStartButton.SimulateClick();
+			Assert.True(Host.RunUntil(() => d.bonusStartButton.gameObject.activeSelf, 3000));
+			int n = GameManagerStatics.dailyBonusBet / 50;
+			Assert.Equal(n + " x 50 = " + n * 50, d.winBetText.text);
+			Assert.Equal(n + "x", slots.OrderByDescending(t => t.transform.position.y).First().text);
+
+			// Two bonus machines are unlocked and in; the third slot has none.
+			Assert.False(d.bonusGames[2].bonusIcon.gameObject.activeSelf);
+			DailyBonusGame picked = d.bonusGames.Single(g => g.ram.activeSelf);
+			d.bonusStart.SimulateClick();
+			Assert.True(Host.RunUntil(() => bonusGame != null && bonusGame.gameObject.activeSelf, 600));
+			Assert.Equal(picked.BonusGameId, GameManagerStatics.machineToLoad);
+			Assert.Equal(n * 50, (long)GameManager.Instance.ActualBet);
+		}
 	}
 }
