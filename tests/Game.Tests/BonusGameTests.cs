@@ -297,5 +297,45 @@ namespace Game.Tests
 			Assert.Equal(picked.BonusGameId, GameManagerStatics.machineToLoad);
 			Assert.Equal(n * 50, (long)GameManager.Instance.ActualBet);
 		}
+
+		// Three resting sprites of one kind, rising; a host-set simulator wakes with them.
+		private static Transform[] Rising<T>(object types, float speed) where T : MonoBehaviour
+		{
+			T sim = Part.Part<T>(Part.Hidden("holder").transform, typeof(T).Name);
+			Set(sim, "particlesList", types);
+			Set(sim, "vertical", true);
+			if (sim is ParticleSimulator1)
+			{
+				Set(sim, "particleSpeed", speed);
+				Set(sim, "rotate", false);
+			}
+			else
+				Set(sim, "averageSpeed", speed);
+			sim.transform.parent = null;
+			return sim.GetComponentsInChildren<tk2dSprite>().Select(x => x.transform).ToArray();
+		}
+
+		private static void StartsOneAtATimeAndWraps(Transform[] sprites, float bottom)
+		{
+			Assert.Equal(3, sprites.Length);
+			Assert.All(sprites, t => Assert.Equal(bottom, t.position.y));
+			Host.Run(1);
+			Transform first = sprites.Single(t => t.position.y > bottom);
+			Host.Run(100);
+			Assert.Equal(2, sprites.Count(t => t.position.y > bottom));
+			float last = first.position.y;
+			Assert.True(Host.RunUntil(() => { bool back = first.position.y < last; last = first.position.y; return back; }, 6000));
+			Assert.Equal(bottom, first.position.y, 1);
+		}
+
+		[Fact]
+		public void AmbientSpritesStartAtTheirIntervalAndWrapAtTheBounds()
+		{
+			tk2dSprite prefab = Part.Part<tk2dSprite>(Part.Hidden("prefabs").transform, "bubble");
+			StartsOneAtATimeAndWraps(Rising<ParticleSimulator>(new[] { new ParticleSimulator.ParticleType { count = 3, prefab = prefab.gameObject } }, 200f), -15f);
+			Host.Reset();
+			prefab = Part.Part<tk2dSprite>(Part.Hidden("prefabs").transform, "bubble");
+			StartsOneAtATimeAndWraps(Rising<ParticleSimulator1>(new[] { new ParticleSimulator1.ParticleType { count = 3, prefab = prefab.gameObject } }, 200f), -400f);
+		}
 	}
 }
