@@ -350,7 +350,7 @@ namespace RenteNix
 			int index = allBets.RandomIndex();
 			int bet = allBets[index];
 			betsInWhell.Add(bet);
-			if(allBets.Count > betsInWhell.Count)
+			if(allBets.Count > 1)
 				allBets.RemoveAt(index);
 
 			return bet;

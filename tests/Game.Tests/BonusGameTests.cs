@@ -278,10 +278,9 @@ namespace Game.Tests
 			Host.Run(60);
 			Assert.True(d.gameObject.activeSelf);
 
-			// Max bet 120 x 25 / 60 gives the base bet 50; the wheel holds 1, 2, 2, 3, 3, 3, 4 and 6 at most.
+			// Max bet 120 x 25 / 60 gives the base bet 50; the wheel holds 1, 2, 2, 3, 3, 3, 4 and 6.
 			tk2dTextMesh[] slots = d.wheel.GetComponentsInChildren<tk2dTextMesh>();
-			Assert.Equal(8, slots.Length);
-			Assert.All(slots, t => Assert.Contains(t.text, new[] { "1x", "2x", "3x", "4x", "6x" }));
+			Assert.Equal(new[] { "1x", "2x", "2x", "3x", "3x", "3x", "4x", "6x" }, slots.Select(t => t.text).OrderBy(t => t));
 			Assert.Equal("? x 50 = ?", d.winBetText.text);
 			d.wheelStartButton.SimulateClick();
 			Assert.True(Host.RunUntil(() => d.bonusStartButton.gameObject.activeSelf, 3000));
