@@ -43,13 +43,9 @@ namespace Game.Tests
 			return a;
 		}
 
-		[Fact]
-		public void JukeboxPaysEachStopTimesTheBetAndCreditsTheTotalOnce()
+		// The jukebox over a machine: twelve wheel items, from 100 coins down to "+1 spin" and empty.
+		private static BonusGameJukeBox JukeBox()
 		{
-			GameManager gm = Gm(10);
-			gm.lastBonusGameScatterNum = 3;
-			gm.bonusGameWinChance = 1f;
-			long credits = gm.ActualCredits;
 			BonusGameJukeBox jb = Part.Part<BonusGameJukeBox>(Part.Hidden("bonus").transform, "jukebox");
 			Base(jb, "jukebox");
 			jb.wheelAudioAction = Audio(jb);
@@ -73,12 +69,28 @@ namespace Game.Tests
 			jb.transform.parent = null;
 			jb.ShowWindow(true);
 			Host.Run(30);
+			return jb;
+		}
+
+		private static JukeBoxWheelItem Target(BonusGameJukeBox jb)
+		{
+			return (JukeBoxWheelItem)typeof(BonusGameJukeBox).GetField("wannaFindObject", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(jb);
+		}
+
+		[Fact]
+		public void JukeboxPaysEachStopTimesTheBetAndCreditsTheTotalOnce()
+		{
+			GameManager gm = Gm(10);
+			gm.lastBonusGameScatterNum = 3;
+			gm.bonusGameWinChance = 1f;
+			long credits = gm.ActualCredits;
+			BonusGameJukeBox jb = JukeBox();
 			Assert.Equal("3 spins", jb.spinsLeftText.text);
 
 			long expected = 0;
 			for (int spin = 0; spin < 3; spin++)
 			{
-				JukeBoxWheelItem target = (JukeBoxWheelItem)typeof(BonusGameJukeBox).GetField("wannaFindObject", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(jb);
+				JukeBoxWheelItem target = Target(jb);
 				Assert.True(target.winAmount >= 40);
 				expected += target.winAmount * 10;
 				jb.startButton.SimulateClick();
@@ -90,6 +102,20 @@ namespace Game.Tests
 			Assert.True(Host.RunUntil(() => !jb.gameObject.activeSelf, 1000));
 			Assert.Equal(credits + expected, (long)gm.ActualCredits);
 			Assert.Equal("+" + Libs.Utils.GetNumber(expected, 9), jb.winBonusEffect.winText.text);
+		}
+
+		[Fact]
+		public void JukeboxPlusOneSpinGivesTheSpinBackAndOneMore()
+		{
+			GameManager gm = Gm(10);
+			gm.lastBonusGameScatterNum = 2;
+			BonusGameJukeBox jb = JukeBox();
+			Set(jb, "wannaFindObject", jb.wantedItemsCoins.Single(i => i.winAmount == -1));
+			jb.startButton.SimulateClick();
+			Host.Run(240);
+			Assert.Equal("3 spins", jb.spinsLeftText.text);
+			Assert.Equal("0", jb.actualWinText.text);
+			Assert.True(jb.startButton.enabled);
 		}
 
 		[Fact]
