@@ -247,5 +247,50 @@ namespace Libs
 		#endregion
 
 		// Empties the list; the callers destroy what needs destroying.
+		#region Map and bonus games
+
+		public static void SetParent(this Component c, GameObject parent)
+		{
+			c.transform.parent = parent.transform;
+		}
+
+		public static void SetAlpha(this tk2dBaseSprite sprite, float a)
+		{
+			Color c = sprite.color;
+			c.a = a;
+			sprite.color = c;
+		}
+
+		public static void SetAlpha(this tk2dTextMesh text, float a)
+		{
+			Color c = text.color;
+			c.a = a;
+			text.color = c;
+		}
+
+		// 0-255 RGB and an alpha of 0-1.
+		public static void SetColor(tk2dTextMesh text, int r, int g, int b, float a)
+		{
+			text.color = new Color(r / 255f, g / 255f, b / 255f, a);
+		}
+
+		public static void AnimateAlpha(this tk2dBaseSprite sprite, float from, float to, float time, System.Action onEnd = null)
+		{
+			LeanTween.value(sprite.gameObject, sprite.SetAlpha, from, to, time).setOnComplete(onEnd);
+		}
+
+		public static int RandomIndex<T>(this System.Collections.Generic.List<T> list)
+		{
+			return Random.Range(0, list.Count);
+		}
+
+		public static T RandomItemAndRemove<T>(this System.Collections.Generic.List<T> list)
+		{
+			int i = list.RandomIndex();
+			T item = list[i];
+			list.RemoveAt(i);
+			return item;
+		}
+		#endregion
 	}
 }

@@ -211,5 +211,32 @@ namespace Libs
 			if (GoogleAnalyticsV3.instance != null)
 				GoogleAnalyticsV3.instance.LogEvent("Facebook", "Share", label ?? GoogleAnalyticsGetSceneLabel(), 1);
 		}
+		#region Numbers and objects
+
+		// Keeps the two leading digits: 41 stays 41, 1234 becomes 1200.
+		public static long RoundToNiceNumber(long n)
+		{
+			long step = 1;
+			while (n / step >= 100)
+				step *= 10;
+			return RoundToNumber(n, step);
+		}
+
+		public static long Random(long min, long max)
+		{
+			return min + (long)(UnityEngine.Random.value * (max - min));
+		}
+
+		// Sine and cosine of an angle in degrees.
+		public static float Sin(float degrees)
+		{
+			return Mathf.Sin(degrees * Mathf.Deg2Rad);
+		}
+
+		public static float Cos(float degrees)
+		{
+			return Mathf.Cos(degrees * Mathf.Deg2Rad);
+		}
+		#endregion
 	}
 }

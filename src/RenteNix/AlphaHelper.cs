@@ -18,6 +18,11 @@ namespace RenteNix
 		}
 
 		// Shows the object from transparent to opaque.
+		public void Show()
+		{
+			Show(null, 0.3f);
+		}
+
 		public void Show(Action onEnd, float time)
 		{
 			Show(0f, 1f, onEnd, time);

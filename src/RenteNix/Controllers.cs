@@ -1,4 +1,7 @@
+using System;
 using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 
 namespace RenteNix
@@ -19,12 +22,36 @@ namespace RenteNix
 		public tk2dTextMesh playerNameText;
 		public tk2dTextMesh tournamentsWinText;
 
+		[Space(10)]
+		// The map: the worlds side by side under machines, which slides to the world on show.
+		public GameObject machines;
+		public World[] worlds;
+		public MachineIcon machineIconPrefab;
+		public float machineSpacing = 360f;
+		public GameObject levelProgressArrow;
+		public GoToWorldWindow goToWorldWindow;
+		public DailyBonus dailyBonus;
+
+
+		private const string DailyBonusKey = "dailyBonusTime";
+		private readonly List<MachineIcon> machineIcons = new List<MachineIcon>();
+
+		public List<MachineIcon> MachineIcons
+		{
+			get { return machineIcons; }
+		}
+
 		void Start()
 		{
 			Libs.Assert.IsAssigned(windows);
 			RefreshCredits();
 			GenerateInGameQuests();
 			RefreshQuestNumber();
+			if (machines)
+			{
+				InitMap();
+				CheckDailyBonus();
+			}
 			if (GameManagerStatics.openWindowAtSceneStart != WindowType.none)
 			{
 				// Flag 1 asks the quests menu for its in-game tab.
@@ -114,6 +141,72 @@ namespace RenteNix
 					tournamentsWinText.text = list.FindAll(t => t.hasWin).Count.ToString();
 			}));
 		}
+
+		// Puts each world's machine tiles in it, each tile's progress from the previous machine's level.
+		private void InitMap()
+		{
+			int prevLevel = 0;
+			foreach (World world in worlds)
+			{
+				int i = 0;
+				foreach (MachineInfo mi in gm.machinesInfo.Values.Where(m => m.world == world.worldIndex).OrderBy(m => m.num))
+				{
+					MachineIcon icon = Instantiate(machineIconPrefab);
+					icon.transform.parent = world.transform;
+					icon.transform.localPosition = new Vector3(i++ * machineSpacing, 0f, 0f);
+					icon.Init(mi.num, prevLevel, world);
+					prevLevel = mi.unlockLevel;
+					machineIcons.Add(icon);
+				}
+				WorldInfo next = gm.worlds[world.worldIndex + 1];
+				world.LevelToNextWorld = next != null ? next.firstMachineLevel : world.WorldInfo.lastMachineLevel;
+				world.InitLevelProgress(levelProgressArrow, world.worldIndex % 2 == 0);
+				world.InitParallax(machines);
+				if (next == null)
+					world.ShowDisabledStateInNext();
+			}
+			SetWorld(gm.WorldIndex);
+		}
+
+		// Slides the map to the world; the clicks wait until it is there.
+		private void SetWorld(int index)
+		{
+			gm.WorldIndex = index;
+			slidingMachines = true;
+			LeanTween.moveLocalX(machines, -index * worlds[index].backgroundWidth, 0.5f).setOnComplete(() => slidingMachines = false);
+			if (goToWorldWindow)
+				goToWorldWindow.SetWorld(worlds[index]);
+		}
+
+		public void GoToNextWorld()
+		{
+			if (gm.WorldIndex + 1 < worlds.Length)
+				SetWorld(gm.WorldIndex + 1);
+		}
+
+		public void GoToPrevWorld()
+		{
+			if (gm.WorldIndex > 0)
+				SetWorld(gm.WorldIndex - 1);
+		}
+
+		public void GoToSpecificWorld(int index)
+		{
+			SetWorld(index);
+		}
+
+		// The daily bonus comes once a day; a first start only starts the day.
+		private void CheckDailyBonus()
+		{
+			DateTime now = DateTime.UtcNow;
+			string last = Libs.Storage.GetString(DailyBonusKey, "");
+			if (last == "" || now - DateTime.FromBinary(long.Parse(last)) >= TimeSpan.FromDays(1))
+			{
+				Libs.Storage.SetString(DailyBonusKey, now.ToBinary().ToString());
+				if (last != "" && dailyBonus)
+					dailyBonus.ShowWindow(true);
+			}
+		}
 	}
 
 	// The loading screen (tag "loading"), shown until a loader tells it that its scene is in.
@@ -158,7 +251,6 @@ namespace RenteNix
 	// A slot machine in the game scene (tag "machine").
 	public class Machine : MonoBehaviourGM
 	{
-		public int NumberOfSlots = 5;
 		public bool autoSpin { get; private set; }
 		public GameObject needCoins;
 		// The odds the reels' weak symbols were last built with.
@@ -188,31 +280,7 @@ namespace RenteNix
 		}
 
 		public tk2dSpriteCollectionData collectionData;
-		public float HighlightAnimationTime = 0.5f;
 
-		private MachineConfig config;
-
-		public int AssetNumber
-		{
-			get { return gm.machineInfo.assetNum; }
-		}
-
-		public System.Collections.Generic.IList<char> BigWinItems
-		{
-			get { return Config.BigWinItems; }
-		}
-
-		private MachineConfig Config
-		{
-			get { return config ?? (config = gm.LoadConfig(AssetNumber)); }
-		}
-
-		public string GetSpriteName(char sign)
-		{
-			return Config.GetSpriteName(sign);
-		}
-
-		public Vector3 TournamentClockPos;
 		public tk2dUIItem[] menuButtons = new tk2dUIItem[0];
 
 		public void EnableMenuButtons(bool enable)
@@ -221,12 +289,15 @@ namespace RenteNix
 				b.enabled = enable;
 		}
 
-		// Takes the machine chosen to load as the game's current machine.
+		public WindowGame bonusGame;
+
+		// Loads the chosen machine's config and odds; a daily bonus opens its bonus game.
 		public IEnumerator PrepareMachine()
 		{
-			gm.machine = this;
-			gm.machineInfo = gm.GetMachineInfo(GameManagerStatics.machineToLoad);
+			gm.LoadMachineConfig(GameManagerStatics.machineToLoad);
 			gm.CreateGameLogic();
+			if (GameManagerStatics.dailyBonusLoadBonusGame && bonusGame)
+				bonusGame.ShowWindow(true);
 			yield return null;
 		}
 	}

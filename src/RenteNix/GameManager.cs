@@ -21,13 +21,23 @@ namespace RenteNix
 		public WorldsInfo worlds;
 		public Dictionary<int, MachineInfo> machinesInfo = new Dictionary<int, MachineInfo>();
 		public MachineInfo machineInfo;
-		public Machine machine;
+		public MachineConfig machine;
 		public Quests quests;
 		public TutorialInfo tutorial;
-		public MachineBundles bundle = new MachineBundles();
+		public Bundle bundle = new Bundle();
 		// The bets on offer, each with the level from which it is.
 		public Dictionary<int, int> bets = new Dictionary<int, int>();
 		public int lastSpinBet;
+		public PayLines payLines;
+		public Dictionary<string, BonusGameInfo> bonusGames = new Dictionary<string, BonusGameInfo>();
+		private XElement machinesConfig;
+
+		// The world that the home map shows.
+		public int WorldIndex { get; set; }
+		public ObscuredLong MinimalBet { get; set; }
+		public ObscuredInt lastBonusGameScatterNum { get; set; }
+		// The chance that a bonus game steers to its big prizes.
+		public float bonusGameWinChance = 0.5f;
 
 		public ObscuredInt ActualLevel { get; set; }
 		public ObscuredLong ActualCredits { get; set; }
@@ -144,6 +154,12 @@ namespace RenteNix
 			{
 				bets[xel.IntAttribute("value", 0)] = xel.IntAttribute("level", 1);
 			}
+			machinesConfig = config.Element("machines");
+			foreach (XElement xel in config.Element("bonusGames").Elements("bonusGame"))
+			{
+				bonusGames[xel.StringAttribute("name", "")] = new BonusGameInfo(xel);
+			}
+			MinimalBet = config.IntAttribute("minBet", 1);
 
 			// A first start gets the config's starting level and credits.
 			ActualLevel = Storage.GetInt(LevelKey, config.IntAttribute("startLevel", 1));
@@ -235,8 +251,9 @@ namespace RenteNix
 		// The weak-symbol tables follow the coefficients when a machine spins them.
 		public void RefreshWeakSymbolsProbabilities()
 		{
-			if (machine)
-				machine.RefreshWeakSymbols(gameLogic.coefficients);
+			Machine m = Utils.FindComponentByObjectTag<Machine>("machine");
+			if (m)
+				m.RefreshWeakSymbols(gameLogic.coefficients);
 		}
 
 		public void SaveStats()
@@ -246,18 +263,61 @@ namespace RenteNix
 
 		public MachineConfig LoadConfig(int asset)
 		{
-			return new MachineConfig(Utils.LoadConfigXML("machine" + asset).Root);
+			foreach (XElement xel in machinesConfig.Elements("machine"))
+				if (xel.IntAttribute("assetNum", xel.IntAttribute("num", 0)) == asset)
+					return new MachineConfig(xel);
+			return null;
 		}
 
 		public tk2dSpriteCollectionData MachineCollectionData
 		{
-			get { return machine != null ? machine.collectionData : null; }
+			get
+			{
+				Machine m = Utils.FindComponentByObjectTag<Machine>("machine");
+				return m ? m.collectionData : null;
+			}
 		}
 
 		public MachineInfo GetMachineInfo(int num)
 		{
 			MachineInfo mi;
 			return machinesInfo.TryGetValue(num, out mi) ? mi : null;
+		}
+
+		// The machine with the highest unlock level that the level reaches.
+		public int GetMachineByLevel(int level)
+		{
+			int num = 0;
+			int best = int.MinValue;
+			foreach (KeyValuePair<int, MachineInfo> m in machinesInfo)
+			{
+				if (m.Value.unlockLevel <= level && m.Value.unlockLevel > best)
+				{
+					best = m.Value.unlockLevel;
+					num = m.Key;
+				}
+			}
+			return num;
+		}
+
+		// Takes the machine's play config as the current machine's.
+		public void LoadMachineConfig(int num)
+		{
+			machineInfo = GetMachineInfo(num);
+			foreach (XElement xel in machinesConfig.Elements("machine"))
+			{
+				if (xel.IntAttribute("num", 0) == num)
+				{
+					machine = new MachineConfig(xel);
+					probabilities.LoadMachine(xel);
+					payLines = new PayLines(xel);
+				}
+			}
+		}
+
+		public bool WinActionWanted(WinAction action)
+		{
+			return UnityEngine.Random.value < bonusGameWinChance;
 		}
 
 		public MachineInfo GetMachineInfoByAssetNum(int assetNum)

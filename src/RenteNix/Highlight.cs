@@ -10,7 +10,8 @@ namespace RenteNix
 		leftRight,
 		highlight3,
 		highlight,
-		pulse
+		pulse,
+		lightUpOriginColor
 	}
 
 	// Draws the eye to an object: turns it, pulses its sprite's brightness or bounces it by value.

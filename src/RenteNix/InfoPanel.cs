@@ -6,6 +6,12 @@ namespace RenteNix
 	public class InfoPanel : MonoBehaviourGM
 	{
 		public event Action<int> OnLevelUp;
+		public long Experience { get; private set; }
+
+		public void AddExperience(int amount)
+		{
+			Experience += amount;
+		}
 
 		public void LevelUp(int level)
 		{

@@ -21,6 +21,10 @@ namespace RenteNix
 		{
 			get { return num; }
 		}
+		public bool specialGame;
+		public bool popular;
+		public string iconEffectName;
+		public string banner;
 
 		public MachineInfo(XElement xel)
 		{
@@ -36,8 +40,12 @@ namespace RenteNix
 			name = node.StringAttribute("name", "");
 			bundle = node.BoolAttribute("bundle", false);
 			comingSoon = node.BoolAttribute("comingSoon", false);
-			hasBonusGame = node.BoolAttribute("hasBonusGame", false);
+			hasBonusGame = node.Attribute("bonusGame") != null;
+			popular = node.BoolAttribute("popular", false);
 			homeSpriteName = node.StringAttribute("homeSprite", "machine" + assetNum);
+			iconEffectName = node.StringAttribute("iconEffect", "");
+			banner = node.StringAttribute("banner", "banner" + assetNum);
+			specialGame = node.Attribute("specialGameType") != null;
 			specialGameType = (SpecialGameType)Enum.Parse(typeof(SpecialGameType), node.StringAttribute("specialGameType", "none"));
 		}
 	}

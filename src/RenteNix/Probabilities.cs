@@ -7,6 +7,7 @@ namespace RenteNix
 	{
 		public float collectionItem;
 		public float specialScatter;
+		public float diamonds;
 		public float bonusGame;
 		// The bonus game's chance after the logic's override (-1 keeps the base).
 		public float bonusGameWanted;
@@ -20,6 +21,20 @@ namespace RenteNix
 			bonusGame = LoadValue(prob, "bonusGame", 0.3f, 0.01f);
 			collectionItem = prob.FloatAttribute("collectionItem", 0f);
 			RefreshBonusGameSpins();
+		}
+
+		// A machine's own bonus-game and diamond chances (fractions).
+		public void LoadMachine(XElement machine)
+		{
+			bonusGame = machine.FloatAttribute("bonusGameWanted", bonusGame);
+			diamonds = machine.FloatAttribute("diamonds", 0f);
+			RefreshBonusGameSpins();
+		}
+
+		// 0.015 gives "1.5".
+		public string GetProbabilityInPercents(float p)
+		{
+			return (p * 100f).ToString("0.##", System.Globalization.CultureInfo.InvariantCulture);
 		}
 
 		public void RefreshBonusGameSpins()

@@ -32,7 +32,7 @@ namespace RenteNix
 		}
 
 		// The machine of the game scene; null on the home screen.
-		public Machine machine { get { return machineRef != null ? machineRef : gm.machine; } set { machineRef = value; } }
+		public Machine machine { get { return machineRef != null ? machineRef : Utils.FindComponentByObjectTag<Machine>("machine"); } set { machineRef = value; } }
 		private Machine machineRef;
 		private bool hiding;
 
@@ -56,11 +56,11 @@ namespace RenteNix
 		{
 		}
 
-		public virtual void OnDisable()
+		public virtual void Update()
 		{
 		}
 
-		public virtual void Update()
+		public virtual void OnDisable()
 		{
 		}
 
@@ -178,6 +178,7 @@ namespace RenteNix
 		public EnterNameWindow enterName;
 		public TournamentWinWindow tournamentWinWindow;
 		public QuestInfoWindow questInfoWindow;
+		public MachineInfoWindow machineInfo;
 
 		public Window windowObject { get; private set; }
 
@@ -197,6 +198,8 @@ namespace RenteNix
 					return enterName;
 				case WindowType.tournamentWinWindow:
 					return tournamentWinWindow;
+				case WindowType.machineInfo:
+					return machineInfo;
 			}
 			return null;
 		}

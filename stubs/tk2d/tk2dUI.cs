@@ -6,6 +6,16 @@ using UnityEngine;
 public class tk2dUIItem : MonoBehaviour
 {
 	public event Action OnClick;
+	// The inspector's wiring: a click also sends this message to the target.
+	public GameObject sendMessageTarget;
+	public string SendMessageOnClickMethodName = "";
+	public event Action OnDown;
+	public event Action OnUp;
+
+	// Stand-in only: the host presses or releases the item.
+	public void SimulateDown() { if (isActiveAndEnabled && OnDown != null) OnDown(); }
+
+	public void SimulateUp() { if (OnUp != null) OnUp(); }
 
 	// Stand-in only: the host's click on the item, raised as the toolkit's UI manager would. An item
 	// that is disabled or inactive gets no click, nor one on a layer that no enabled UI camera raycasts.
@@ -19,6 +29,10 @@ public class tk2dUIItem : MonoBehaviour
 		if (OnClick != null)
 		{
 			OnClick();
+		}
+		if (sendMessageTarget != null && SendMessageOnClickMethodName != "")
+		{
+			sendMessageTarget.SendMessage(SendMessageOnClickMethodName);
 		}
 	}
 }

@@ -76,7 +76,7 @@ namespace Game.Tests
 		public void SafeCombinationsOnlyWhereTheirRulesSay()
 		{
 			GameManager gm = Player(1, 150);
-			gm.machine = Create<Machine>();
+			gm.LoadMachineConfig(1);
 			int value;
 			// Low credits at a low level: a rescue win, three times ever.
 			for (int i = 0; i < 3; i++)
@@ -86,7 +86,7 @@ namespace Game.Tests
 			PlayerPrefs.SetString("stat_SPINS", "2");
 			Assert.Equal(GameSafeCombination.winPattern, gm.gameLogic.WannaSafeCombination(out value));
 			Assert.Equal(5, value);
-			gm.machine.NumberOfSlots = 3;
+			gm.LoadMachineConfig(1);
 			Assert.Equal(GameSafeCombination.none, gm.gameLogic.WannaSafeCombination(out value));
 
 			PlayerPrefs.SetString("stat_SPINS", "4");

@@ -616,7 +616,7 @@ namespace Game.Tests
 		{
 			GameManager gm = Gm(30);
 			gm.machineInfo = gm.GetMachineInfo(1);
-			gm.machine = Create<Machine>();
+			gm.LoadMachineConfig(1);
 			StoreQuest(1, "SYMBOLS", 2, 500, 45, Utils.Now());
 			InGameQuest q = Reload(gm).GetQuest(1);
 			char sign = q.GetSymbol().Value;

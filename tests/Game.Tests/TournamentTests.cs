@@ -146,7 +146,6 @@ namespace Game.Tests
 			GameManagerStatics.tournamentId = "a";
 			TournamentWindow w = ProfileTests.Build<TournamentWindow>(t =>
 			{
-				GameManager.Instance.machine = t.machine;
 				t.players = Rows(4);
 				t.top3items = Rows(3);
 				t.prizeItem.nameText = null;

@@ -1,9 +1,0 @@
-namespace RenteNix
-{
-	// The scene whose tutorial steps apply.
-	public enum TutorialMode
-	{
-		game,
-		home
-	}
-}

@@ -1,8 +1,0 @@
-namespace RenteNix
-{
-	// An outcome the odds may want for the next play.
-	public enum WinAction
-	{
-		bonusGame
-	}
-}
