@@ -32,7 +32,11 @@ namespace Game.Tests
 					else if (ft == typeof(tk2dSpriteCollectionData))
 						f.SetValue(c, new tk2dSpriteCollectionData());
 					else if (typeof(Component).IsAssignableFrom(ft) && (ft.Namespace == null || parts.Contains(ft)))
+					{
 						f.SetValue(c, ft == typeof(Transform) ? go.transform : go.AddComponent(ft));
+						if (ft == typeof(tk2dTextMesh))
+							((tk2dTextMesh)f.GetValue(c)).font = new tk2dFontData { name = "coll_Arial32 data" };
+					}
 					else
 						UnityEngine.Object.DestroyImmediate(go);
 				}
@@ -126,8 +130,8 @@ namespace Game.Tests
 				InGameQuest q;
 				while ((q = m.GenerateInGameQuest()) != null)
 					made.Add(q);
-				// Machines 1-3 are unlocked at 30; each gets one quest and no more.
-				Assert.Equal(new[] { 1, 2, 3 }, made.Select(x => x.AssetNumber).OrderBy(a => a));
+				// Machines 1-5 are unlocked at 30; each gets one quest and no more.
+				Assert.Equal(new[] { 1, 2, 3, 4, 5 }, made.Select(x => x.AssetNumber).OrderBy(a => a));
 				foreach (InGameQuest x in made)
 				{
 					InGameQuestInfo info = x.QuestInfo;
@@ -139,8 +143,8 @@ namespace Game.Tests
 					Assert.Equal(gm.bets.Keys.OrderBy(b => Math.Abs(b - want)).First(), x.QuestBet);
 					Assert.Equal(Utils.RoundToNumber(Storage.GetInt("ingamequest_" + x.AssetNumber + "_questReward") * 5000L, 5), x.GetReward());
 				}
-				// Machine 2 has no bonus game.
-				Assert.NotEqual("BONUS_GAMES", made.Single(x => x.AssetNumber == 2).QuestInfo.type);
+				// Machines 3 and 5 have no bonus game.
+				Assert.DoesNotContain(made, x => (x.AssetNumber == 3 || x.AssetNumber == 5) && x.QuestInfo.type == "BONUS_GAMES");
 				foreach (InGameQuest x in made)
 					m.RemoveQuest(x);
 			}
@@ -362,7 +366,7 @@ namespace Game.Tests
 
 			QuestBubbleSimple simple = Bubble(windows);
 			simple.questButton = questButton;
-			simple.newQuests.font = simple.youHave.font = new tk2dFontData { lineHeight = 20 };
+			simple.newQuests.font = simple.youHave.font = new tk2dFontData { name = "coll_Arial32 data", lineHeight = 20 };
 			// Each Init centres the two lines from the same place.
 			simple.Init(1);
 			float x = simple.textGroup.transform.localPosition.x;
@@ -596,13 +600,13 @@ namespace Game.Tests
 			};
 			try
 			{
-				Assert.Equal(3, homeStart());
+				Assert.Equal(5, homeStart());
 				Assert.True(bubble.gameObject.activeSelf);
-				Assert.Equal("3", bubble.numText.text);
+				Assert.Equal("5", bubble.numText.text);
 				m.RemoveQuest(m.InGameQuests[0]);
-				Assert.Equal(2, homeStart());
+				Assert.Equal(4, homeStart());
 				UnbiasedTime.HostNow = DateTime.Now.AddHours(7);
-				Assert.Equal(3, homeStart());
+				Assert.Equal(5, homeStart());
 				Assert.Equal("1", bubble.numText.text);
 			}
 			finally
