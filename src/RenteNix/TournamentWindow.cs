@@ -378,6 +378,8 @@ namespace RenteNix
 		
 		void RefreshUserInfo(UserTournamentPositionInfo posInfo)
 		{
+			// A failed poll lets the next one through.
+			canHit = true;
 			if (posInfo == null) return;
 
 			userTournamentPositionInfo = posInfo;

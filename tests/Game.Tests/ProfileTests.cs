@@ -12,7 +12,7 @@ using Xunit;
 namespace Game.Tests
 {
 	// The player's profile and league, the new-league window, login for coins, settings and rate-us.
-	public class ProfileTests : GameTest
+	public class ProfileTests : ServerTest
 	{
 		public ProfileTests()
 		{
@@ -56,6 +56,8 @@ namespace Game.Tests
 					{
 						Component added = child.AddComponent(ft);
 						f.SetValue(c, added);
+						if (added is tk2dTextMesh)
+							((tk2dTextMesh)added).font = new tk2dFontData { name = "coll_Arial32 data" };
 						if (ft.Namespace == "RenteNix")
 							Fill(root, added, depth - 1);
 					}
@@ -112,9 +114,9 @@ namespace Game.Tests
 			Assert.Equal("g_42", gm.FcbId);
 			Assert.False(gm.PlayerIsGuest);
 			Assert.Equal("http://127.0.0.1/ann.png", gm.AvatarURL);
-			Assert.Equal(5000 + 20 * 10, (long)gm.ActualCredits);
+			Assert.Equal(5000 + 20 * 200, (long)gm.ActualCredits);
 			w.FCBOnSessionOpenedEvent();
-			Assert.Equal(5200, (long)gm.ActualCredits);
+			Assert.Equal(9000, (long)gm.ActualCredits);
 			Host.Run(120);
 			Assert.False(w.gameObject.activeSelf);
 			Assert.Equal("Ann", w.hc.playerNameText.text);
@@ -158,7 +160,7 @@ namespace Game.Tests
 			Assert.True(lit("cs"));
 			w.privacyPolicy.SimulateClick();
 			w.SendMessage("OpenHelpUrl");
-			Assert.Equal(new[] { "http://127.0.0.1:8642/privacy", "http://127.0.0.1:8642/help" }, Host.OpenedUrls);
+			Assert.Equal(new[] { "http://game-server.example/privacy", "http://game-server.example/help" }, Host.OpenedUrls);
 			Assert.False(w.debugText.gameObject.activeSelf);
 			Assert.False(w.fcbShareButton.activeSelf);
 			ConfigDebug.Instance.debugMode = true;
@@ -204,6 +206,7 @@ namespace Game.Tests
 			Libs.Storage.SetInt("rateFunShown", 6);
 			gm.lastBigWin = 10000;
 			gm.machineInfo = gm.GetMachineInfo(1);
+			new GameObject("Machine") { tag = "machine" }.AddComponent<Machine>();
 			RateUsWindow w = RateUs(RateUsType.fun);
 			Assert.True(w.shareGroup.activeSelf);
 			Assert.False(w.rateButton.gameObject.activeSelf);
@@ -279,6 +282,29 @@ namespace Game.Tests
 			Host.Run(60);
 			Assert.True(w.page2.activeSelf);
 			Assert.False(w.page1.activeSelf);
+		}
+
+		[Fact]
+		public void LeagueBoardComesFromTheServerWithThePlayerHighlighted()
+		{
+			ProfileWindow unknown = Shown(Profile());
+			RunUntilAnswered(() => unknown.leaguePostionInfoText.text == "Something went wrong.");
+			Assert.True(unknown.leaguePostionInfoText.gameObject.activeSelf);
+
+			GameManager.Instance.league.LeaguePoints = 1500;
+			GameManager.Instance.onlineInfo.LastLeaguePosition = 3;
+			foreach (GameServer.Player p in new[] { new GameServer.Player { Uid = GameManager.Instance.onlineInfo.UserId, Name = "Me", Points = 1500 },
+				new GameServer.Player { Uid = "a", Name = "Ann", Points = 1900 }, new GameServer.Player { Uid = "c", Name = "Cid", Points = 1700 },
+				new GameServer.Player { Uid = "b", Name = "Bob", Points = 1200 }, new GameServer.Player { Uid = "d", Name = "Dan", Points = 500 } })
+				Server.Players[p.Uid] = p;
+			ProfileWindow w = Shown(Profile());
+			RunUntilAnswered(() => w.leaguPosFocus.transform.parent == w.leaguePosItem.transform);
+			ProfileLeaguePositionItem[] rows = w.leaguePosItem.transform.parent.GetComponentsInChildren<ProfileLeaguePositionItem>(true).OrderByDescending(r => r.transform.localPosition.y).ToArray();
+			Assert.Equal(new[] { "Ann", "Cid", "Guest", "Bob" }, rows.Select(r => r.nameText.text));
+			Assert.Equal(new[] { "1.", "2.", "3.", "4." }, rows.Select(r => r.positionText.text));
+			Assert.Same(w.leaguePosItem, rows[2]);
+			Assert.True(w.leaguPosFocus.activeSelf);
+			Assert.False(w.leaguePostionInfoText.gameObject.activeSelf);
 		}
 	}
 }
