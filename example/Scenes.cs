@@ -60,7 +60,11 @@ namespace Example
 		{
 			GameObject go = new GameObject(name);
 			go.transform.SetParent(parent.transform);
-			return go.AddComponent<T>();
+			T part = go.AddComponent<T>();
+			// A text comes in its font.
+			if (part is tk2dTextMesh)
+				(part as tk2dTextMesh).font = new tk2dFontData { name = "coll_Arial32 data" };
+			return part;
 		}
 
 		// The home map: two worlds side by side under "machines", each with its way to the next

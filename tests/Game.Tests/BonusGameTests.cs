@@ -305,14 +305,14 @@ namespace Game.Tests
 			Host.Run(60);
 			Assert.True(d.gameObject.activeSelf);
 
-			// Max bet 120 x 25 / 60 gives the base bet 50; the wheel holds 1, 2, 2, 3, 3, 3, 4 and 6.
+			// Max bet 1000 x 25 / 60 gives the base bet 420; the wheel holds 1, 2, 2, 3, 3, 3, 4 and 6.
 			tk2dTextMesh[] slots = d.wheel.GetComponentsInChildren<tk2dTextMesh>();
 			Assert.Equal(new[] { "1x", "2x", "2x", "3x", "3x", "3x", "4x", "6x" }, slots.Select(t => t.text).OrderBy(t => t));
-			Assert.Equal("? x 50 = ?", d.winBetText.text);
+			Assert.Equal("? x 420 = ?", d.winBetText.text);
 			d.wheelStartButton.SimulateClick();
 			Assert.True(Host.RunUntil(() => d.bonusStartButton.gameObject.activeSelf, 3000));
-			int n = GameManagerStatics.dailyBonusBet / 50;
-			Assert.Equal(n + " x 50 = " + n * 50, d.winBetText.text);
+			int n = GameManagerStatics.dailyBonusBet / 420;
+			Assert.Equal(n + " x 420 = " + Libs.Utils.GetNumber(n * 420, 9), d.winBetText.text);
 			Assert.Equal(n + "x", slots.OrderByDescending(t => t.transform.position.y).First().text);
 
 			// Two bonus machines are unlocked and in; the third slot has none.
@@ -321,7 +321,7 @@ namespace Game.Tests
 			d.bonusStart.SimulateClick();
 			Assert.True(Host.RunUntil(() => bonusGame != null && bonusGame.gameObject.activeSelf, 600));
 			Assert.Equal(picked.BonusGameId, GameManagerStatics.machineToLoad);
-			Assert.Equal(n * 50, (long)GameManager.Instance.ActualBet);
+			Assert.Equal(n * 420, (long)GameManager.Instance.ActualBet);
 		}
 
 		// Three resting sprites of one kind, rising; a host-set simulator wakes with them.

@@ -138,7 +138,7 @@ namespace Game.Tests
 		public void MachineInfoShowsTheMachinesFeatures()
 		{
 			HomeController home = StartHome(3);
-			GameManager.Instance.league.LeaguePoints = 150;
+			GameManager.Instance.league.LeaguePoints = 1000;
 			MachineInfoWindow w = Part.Part<MachineInfoWindow>(Part.Hidden("info").transform, "machineInfo");
 			w.infoText = Part.Part<tk2dTextMesh>(w, "title");
 			w.infoIcon = Part.Part<Transform>(w, "i").gameObject;
