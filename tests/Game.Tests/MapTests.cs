@@ -8,8 +8,8 @@ using Part = Example.Scenes;
 namespace Game.Tests
 {
 	// The home map: the worlds from the config, the way between them, the machine tiles and the
-	// machine info window.
-	public class MapTests : GameTest
+	// machine info window; bundles come from the server stand-in.
+	public class MapTests : ServerTest
 	{
 		private static HomeController StartHome(int level)
 		{
@@ -48,19 +48,24 @@ namespace Game.Tests
 			WorldAnother next = home.worlds[0].worldNext;
 			Assert.True(next.downloadButton.gameObject.activeSelf);
 
-			// No server here: the download fails and says so.
+			// The server lacks the bundle: the download fails and says so.
 			next.anotherWorldButton.SimulateClick();
 			Host.Run(30);
 			Assert.Equal("World 1 needs a download.", Dialog().message.text);
 			Dialog().okButton.SimulateClick();
-			Assert.True(Host.RunUntil(() => Dialog().message.text.StartsWith("Unable to download World 1"), 3000));
+			RunUntilAnswered(() => Dialog().message.text.StartsWith("Unable to download World 1"));
 			Assert.Equal(0, GameManager.Instance.WorldIndex);
 
-			// With the bundle in, the map slides to the next world and the parallax goes along.
-			WorldInfo w1 = GameManager.Instance.worlds[1];
-			File.WriteAllText(GameManager.Instance.bundle.GetWorldLocalFileName(w1), "bundle");
-			GameManager.Instance.bundle.SetWorldToDownloaded(w1);
-			Host.Run(60);
+			// With the bundle on the server it downloads; then the map slides to the next world and the parallax goes along.
+			Server.Bundles["world1"] = new byte[] { 1, 2, 3 };
+			Dialog().okButton.SimulateClick();
+			Host.Run(30);
+			next.anotherWorldButton.SimulateClick();
+			Host.Run(30);
+			Dialog().okButton.SimulateClick();
+			RunUntilAnswered(() => !next.downloadButton.gameObject.activeSelf);
+			Assert.Equal(new byte[] { 1, 2, 3 }, File.ReadAllBytes(GameManager.Instance.bundle.GetWorldLocalFileName(GameManager.Instance.worlds[1])));
+			Assert.Equal(0, GameManager.Instance.WorldIndex);
 			next.anotherWorldButton.SimulateClick();
 			Host.Run(60);
 			Assert.Equal(1, GameManager.Instance.WorldIndex);
@@ -72,7 +77,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void ThePickerMarksTheCurrentWorldAndMovesToAnother()
+		public void ThePickerMarksTheCurrentWorldAndMovesToAnotherDownloadingItFirst()
 		{
 			HomeController home = StartHome(1);
 			GoToWorldWindow picker = Part.Part<GoToWorldWindow>(Part.Hidden("picker").transform, "picker");
@@ -95,17 +100,23 @@ namespace Game.Tests
 			picker.gameObject.SetActive(false);
 			picker.transform.parent = null;
 			home.goToWorldWindow = picker;
-			home.GoToSpecificWorld(1);
+			home.GoToSpecificWorld(0);
 			picker.ShowWindow(true);
 			Host.Run(60);
 
 			Assert.Equal(new[] { "world_prev", "world_1", "Map_comingSoon" }, picker.worlds.Select(w => w.worldIcon.CurrentSprite.name));
-			Assert.Equal(new[] { true, false, false }, picker.worlds.Select(w => w.anotherWorldButton.enabled && w.anotherWorldButton.gameObject.activeSelf));
-			Assert.True(picker.worlds[1].currentWorld.activeSelf);
-			picker.worlds[0].anotherWorldButton.SimulateClick();
+			Assert.Equal(new[] { false, true, false }, picker.worlds.Select(w => w.anotherWorldButton.enabled && w.anotherWorldButton.gameObject.activeSelf));
+			Assert.True(picker.worlds[0].currentWorld.activeSelf);
+
+			// World 1's bundle is missing: the picker downloads it without asking, and the next click moves there.
+			Server.Bundles["world1"] = new byte[] { 1 };
+			picker.worlds[1].anotherWorldButton.SimulateClick();
+			RunUntilAnswered(() => !picker.worlds[1].downloadButton.gameObject.activeSelf);
+			Assert.True(picker.gameObject.activeSelf);
+			picker.worlds[1].anotherWorldButton.SimulateClick();
 			Host.Run(60);
 			Assert.False(picker.gameObject.activeSelf);
-			Assert.Equal(0, GameManager.Instance.WorldIndex);
+			Assert.Equal(1, GameManager.Instance.WorldIndex);
 		}
 
 		[Fact]
@@ -174,18 +185,34 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void AMissingMachineBundleDownloadsFirst()
+		public void AMissingMachineBundleDownloadsFirstThenPlays()
 		{
 			HomeController home = StartHome(6);
 			MachineIcon tile = Tile(home, 4);
 			Assert.False(tile.playButton.gameObject.activeSelf);
 			Assert.Equal("DownloadBtn", tile.downloadButtonNormal.CurrentSprite.name);
+
+			// The server lacks the bundle: an error, and the tile offers the download again.
 			tile.GetComponent<tk2dUIItem>().SimulateClick();
 			Host.Run(30);
 			Assert.Equal("Machine 4 will be downloaded.", Dialog().message.text);
 			Dialog().okButton.SimulateClick();
-			Assert.True(Host.RunUntil(() => Dialog().message.text.StartsWith("Unable to download Machine 4"), 3000));
+			RunUntilAnswered(() => Dialog().message.text.StartsWith("Unable to download Machine 4"));
 			Assert.True(tile.downloadButton.gameObject.activeSelf && tile.downloadButton.enabled);
+
+			// With the bundle on the server it downloads, and then the machine plays.
+			Server.Bundles["machine4"] = new byte[] { 4 };
+			Dialog().okButton.SimulateClick();
+			Host.Run(30);
+			tile.GetComponent<tk2dUIItem>().SimulateClick();
+			Host.Run(30);
+			Dialog().okButton.SimulateClick();
+			RunUntilAnswered(() => tile.playButton.gameObject.activeSelf);
+			Assert.False(tile.downloadButton.gameObject.activeSelf);
+			Assert.Equal(new byte[] { 4 }, File.ReadAllBytes(GameManager.Instance.bundle.GetMachineLocalFileName(tile.machineInfo)));
+			tile.playButton.SimulateClick();
+			Assert.True(Host.RunUntil(() => GameObject.FindWithTag("machine") != null && GameObject.Find("Loader") == null, 600));
+			Assert.Equal(4, GameManager.Instance.machine.AssetNumber);
 		}
 	}
 }
