@@ -304,6 +304,8 @@ namespace Game.Tests
 			Assert.True(Host.RunUntil(() => GameObject.Find("Loader") == null, 600));
 			Host.Run(60);
 			Assert.True(d.gameObject.activeSelf);
+			// The next one waits a day from now.
+			Assert.True(System.DateTime.FromBinary(long.Parse(Libs.Storage.GetString("dailyBonusTime", "0"))) > System.DateTime.UtcNow.AddMinutes(-1));
 
 			// Max bet 1000 x 25 / 60 gives the base bet 420; the wheel holds 1, 2, 2, 3, 3, 3, 4 and 6.
 			tk2dTextMesh[] slots = d.wheel.GetComponentsInChildren<tk2dTextMesh>();
