@@ -98,7 +98,6 @@ namespace Example
 			icon.playButton = Part<tk2dUIItem>(icon, "play");
 			icon.lockBG = Part<Transform>(icon, "lock").gameObject;
 			icon.unlockText = Part<tk2dTextMesh>(icon.lockBG.transform, "level");
-			icon.unlockText.font = new tk2dFontData { name = "coll_Arial32 data" };
 			icon.popular = Part<Transform>(icon, "popular").gameObject;
 			icon.infoButton = Part<tk2dUIItem>(icon, "info");
 			icon.infoButtonNormal = Part<tk2dSprite>(icon.infoButton, "normal");
