@@ -26,9 +26,9 @@ namespace Game.Tests
 			GameManager gm = Player(1, 5000);
 			Assert.IsType<GameLogicGame>(gm.gameLogic);
 			Assert.Equal(0.10f, gm.gameLogic.coefficients.DefaultWinProbability, 3);
-			// Brain B at level 1: 5000 credits against 80 max bets of 100 gives 1 + (8000/5000 - 1)/2.
+			// Brain B at level 1: 5000 credits against 80 max bets of 200 gives 1 + (16000/5000 - 1)/2.
 			gm.gameLogic.RefreshValues();
-			Assert.Equal(1.3f, gm.gameLogic.coefficients.OverallWin, 3);
+			Assert.Equal(2.1f, gm.gameLogic.coefficients.OverallWin, 3);
 			Assert.Equal(1f, gm.gameLogic.coefficients.WeakCoefficient, 3);
 
 			// A machine of its own chance; a running multiply game overrides the multiplier.
@@ -60,9 +60,9 @@ namespace Game.Tests
 			GameManager gm = Player(1, 5000, GameLogicEx.Logics.brainP);
 			gm.CoinsPurchased = 4000;
 			gm.gameLogic.RefreshValues();
-			// 1000 won of 2500: 1 + (2.5 - 1)/2 = 1.75, held to 1.4.
+			// 1000 won of 5000: 1 + (5 - 1)/2 = 3, held to 1.4.
 			Assert.Equal(1.4f, gm.gameLogic.coefficients.OverallWin, 3);
-			Assert.Equal(4000 - 20, gm.CoinsPurchased);
+			Assert.Equal(4000 - 40, gm.CoinsPurchased);
 
 			// A player from before the cut-off date above level 180 plays neutral odds.
 			gm.StartDate = "20160101";
@@ -83,7 +83,9 @@ namespace Game.Tests
 				Assert.Equal(GameSafeCombination.rescueWin, gm.gameLogic.WannaSafeCombination(out value));
 			Assert.Equal(GameSafeCombination.none, gm.gameLogic.WannaSafeCombination(out value));
 
+			// The third spin's win pattern is for 5 slots: machine 2, not machine 1 of 3.
 			PlayerPrefs.SetString("stat_SPINS", "2");
+			gm.LoadMachineConfig(2);
 			Assert.Equal(GameSafeCombination.winPattern, gm.gameLogic.WannaSafeCombination(out value));
 			Assert.Equal(5, value);
 			gm.LoadMachineConfig(1);
