@@ -10,7 +10,7 @@ using Xunit;
 namespace Game.Tests
 {
 	// Purchases, ads and the coins that videos and free-coin rows pay.
-	public class RewardsTests : GameTest, IDisposable
+	public class RewardsTests : ServerTest, IDisposable
 	{
 		private readonly GameManager gm;
 
@@ -49,11 +49,13 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void PurchaseIsUnpaidUntilTheMarketPaysThenQueuedAndSavedOnce()
+		public void PurchaseIsUnpaidUntilTheMarketPaysThenVerifiedAndGrantedOnce()
 		{
 			// No verification is sent while the loading screen is up.
 			LoadingController.LoadingVisible = true;
 			StoreInventory.Pending.Clear();
+			PlayerPrefs.SetInt("curentLogic", (int)GameLogicEx.Logics.brainB);
+			new GameObject("Home") { tag = "homeController" }.AddComponent<HomeController>();
 			long credits = gm.ActualCredits;
 			ShopEvents.Instance.BuyItem("coins_pack_big");
 			Host.Run(5);
@@ -64,14 +66,26 @@ namespace Game.Tests
 
 			Assert.True(StoreInventory.CompletePurchase("coins_pack_big", "o1", "tok1"));
 			Host.Run(5);
-			const string saved = "tok1\ncoins_pack_big|coins|18000|$9.99|o1";
-			Assert.Equal(saved, PlayerPrefs.GetString("prch"));
+			Assert.Equal("tok1\ncoins_pack_big|coins|18000|$9.99|o1", PlayerPrefs.GetString("prch"));
 			Assert.Equal(credits, (long)gm.ActualCredits);
 			Assert.True(gm.gameLogic.PlayerIsPayer);
+			Assert.Equal(GameLogicEx.Logics.brainB, gm.gameLogic.CurentLogic);
 			// The market telling the same token again queues nothing more.
 			ShopEvents.Instance.BuyItem("coins_pack_big");
 			StoreInventory.CompletePurchase("coins_pack_big", "o1", "tok1");
-			Assert.Equal(saved, PlayerPrefs.GetString("prch"));
+
+			// The server grants it once to the home screen; the first verified purchase makes a payer's odds.
+			LoadingController.LoadingVisible = false;
+			RunUntilAnswered(() => PlayerPrefs.GetString("prch") == "");
+			Assert.Equal(credits + 18000, (long)gm.ActualCredits);
+			Assert.Equal(18000, (long)gm.CoinsPurchased);
+			Assert.Contains(gm.gameLogic.CurentLogic, new[] { GameLogicEx.Logics.brainP, GameLogicEx.Logics.brainS });
+
+			// A token the server has granted grants nothing again.
+			ShopEvents.Instance.BuyItem("coins_pack_big");
+			StoreInventory.CompletePurchase("coins_pack_big", "o2", "tok1");
+			RunUntilAnswered(() => PlayerPrefs.GetString("prch") == "");
+			Assert.Equal(credits + 18000, (long)gm.ActualCredits);
 		}
 
 		[Fact]
@@ -159,17 +173,6 @@ namespace Game.Tests
 			Assert.False(b.Enabled);
 		}
 
-		// Runs the loop in real time too, until the server's answer is in.
-		private static bool RunUntilAnswered(Func<bool> answered)
-		{
-			for (int i = 0; i < 200 && !answered(); i++)
-			{
-				Host.Step(0.05f);
-				System.Threading.Thread.Sleep(10);
-			}
-			return answered();
-		}
-
 		private FreeCoinsItem Row(FreeCoins.FreeCoinsEnum type, Window menu)
 		{
 			FreeCoinsItem item = Inactive<FreeCoinsItem>(type.ToString());
@@ -219,7 +222,7 @@ namespace Game.Tests
 			int answers = 0;
 			ServerTimeInfo.Instance.OnGetServerTime += (t, valid) => answers++;
 			Assert.True(video.CheckShow());
-			Assert.True(RunUntilAnswered(() => answers == 1));
+			RunUntilAnswered(() => answers == 1);
 			Assert.False(video.getButton.gameObject.activeSelf);
 			GameServer.Server server = new GameServer.Server();
 			server.Start(port);
@@ -227,7 +230,7 @@ namespace Game.Tests
 			{
 				video.gameObject.SetActive(false);
 				video.gameObject.SetActive(true);
-				Assert.True(RunUntilAnswered(() => answers == 2));
+				RunUntilAnswered(() => answers == 2);
 				Assert.True(video.getButton.gameObject.activeSelf);
 			}
 			finally
