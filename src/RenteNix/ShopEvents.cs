@@ -357,7 +357,7 @@ namespace RenteNix
 
 		/// <summary>
 		/// Credits go to the machine scene if one is loaded, otherwise to the home screen; with
-		/// neither present nothing is added.
+		/// neither present, straight to the player.
 		/// </summary>
 		public void AddCredits(long amt)
 		{
@@ -384,6 +384,8 @@ namespace RenteNix
 					gomb = null;
 					controller = null;
 				}
+				else
+					GameManager.Instance.IncActualCredits(amt);
 			}
 		}
 

@@ -55,7 +55,8 @@ namespace Game.Tests
 			LoadingController.LoadingVisible = true;
 			StoreInventory.Pending.Clear();
 			PlayerPrefs.SetInt("curentLogic", (int)GameLogicEx.Logics.brainB);
-			new GameObject("Home") { tag = "homeController" }.AddComponent<HomeController>();
+			GameObject home = new GameObject("Home") { tag = "homeController" };
+			home.AddComponent<HomeController>();
 			long credits = gm.ActualCredits;
 			ShopEvents.Instance.BuyItem("coins_pack_big");
 			Host.Run(5);
@@ -86,6 +87,13 @@ namespace Game.Tests
 			StoreInventory.CompletePurchase("coins_pack_big", "o2", "tok1");
 			RunUntilAnswered(() => PlayerPrefs.GetString("prch") == "");
 			Assert.Equal(credits + 18000, (long)gm.ActualCredits);
+
+			// A grant that comes while neither the home screen nor a machine is up still reaches the player.
+			UnityEngine.Object.Destroy(home);
+			ShopEvents.Instance.BuyItem("coins_pack_small2");
+			StoreInventory.CompletePurchase("coins_pack_small2", "o3", "tok2");
+			RunUntilAnswered(() => PlayerPrefs.GetString("prch") == "");
+			Assert.Equal(credits + 19500, (long)gm.ActualCredits);
 		}
 
 		[Fact]
