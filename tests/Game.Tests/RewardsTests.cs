@@ -10,7 +10,7 @@ using Xunit;
 namespace Game.Tests
 {
 	// Purchases, ads and the coins that videos and free-coin rows pay.
-	public class RewardsTests : ServerTest, IDisposable
+	public class RewardsTests : GameTest, IDisposable
 	{
 		private readonly GameManager gm;
 
@@ -46,54 +46,6 @@ namespace Game.Tests
 			if (text != null)
 				text.font = new tk2dFontData { name = "coll_Arial32 data" };
 			return c;
-		}
-
-		[Fact]
-		public void PurchaseIsUnpaidUntilTheMarketPaysThenVerifiedAndGrantedOnce()
-		{
-			// No verification is sent while the loading screen is up.
-			LoadingController.LoadingVisible = true;
-			StoreInventory.Pending.Clear();
-			PlayerPrefs.SetInt("curentLogic", (int)GameLogicEx.Logics.brainB);
-			GameObject home = new GameObject("Home") { tag = "homeController" };
-			home.AddComponent<HomeController>();
-			long credits = gm.ActualCredits;
-			ShopEvents.Instance.BuyItem("coins_pack_big");
-			Host.Run(5);
-			Assert.Equal(credits, (long)gm.ActualCredits);
-			Assert.False(gm.gameLogic.PlayerIsPayer);
-			Assert.Equal("", PlayerPrefs.GetString("prch"));
-			Assert.False(StoreInventory.CompletePurchase("coins_pack_mega", "o0", "t0"));
-
-			Assert.True(StoreInventory.CompletePurchase("coins_pack_big", "o1", "tok1"));
-			Host.Run(5);
-			Assert.Equal("tok1\ncoins_pack_big|coins|18000|$9.99|o1", PlayerPrefs.GetString("prch"));
-			Assert.Equal(credits, (long)gm.ActualCredits);
-			Assert.True(gm.gameLogic.PlayerIsPayer);
-			Assert.Equal(GameLogicEx.Logics.brainB, gm.gameLogic.CurentLogic);
-			// The market telling the same token again queues nothing more.
-			ShopEvents.Instance.BuyItem("coins_pack_big");
-			StoreInventory.CompletePurchase("coins_pack_big", "o1", "tok1");
-
-			// The server grants it once to the home screen; the first verified purchase makes a payer's odds.
-			LoadingController.LoadingVisible = false;
-			RunUntilAnswered(() => PlayerPrefs.GetString("prch") == "");
-			Assert.Equal(credits + 18000, (long)gm.ActualCredits);
-			Assert.Equal(18000, (long)gm.CoinsPurchased);
-			Assert.Contains(gm.gameLogic.CurentLogic, new[] { GameLogicEx.Logics.brainP, GameLogicEx.Logics.brainS });
-
-			// A token the server has granted grants nothing again.
-			ShopEvents.Instance.BuyItem("coins_pack_big");
-			StoreInventory.CompletePurchase("coins_pack_big", "o2", "tok1");
-			RunUntilAnswered(() => PlayerPrefs.GetString("prch") == "");
-			Assert.Equal(credits + 18000, (long)gm.ActualCredits);
-
-			// A grant that comes while neither the home screen nor a machine is up still reaches the player.
-			UnityEngine.Object.Destroy(home);
-			ShopEvents.Instance.BuyItem("coins_pack_small2");
-			StoreInventory.CompletePurchase("coins_pack_small2", "o3", "tok2");
-			RunUntilAnswered(() => PlayerPrefs.GetString("prch") == "");
-			Assert.Equal(credits + 19500, (long)gm.ActualCredits);
 		}
 
 		[Fact]
@@ -181,6 +133,17 @@ namespace Game.Tests
 			Assert.False(b.Enabled);
 		}
 
+		// Runs the loop in real time too, until the server's answer is in.
+		private static bool RunUntilAnswered(Func<bool> answered)
+		{
+			for (int i = 0; i < 200 && !answered(); i++)
+			{
+				Host.Step(0.05f);
+				System.Threading.Thread.Sleep(10);
+			}
+			return answered();
+		}
+
 		private FreeCoinsItem Row(FreeCoins.FreeCoinsEnum type, Window menu)
 		{
 			FreeCoinsItem item = Inactive<FreeCoinsItem>(type.ToString());
@@ -200,14 +163,20 @@ namespace Game.Tests
 		[Fact]
 		public void FreeCoinsRowsShowCappedRewardsAndPayOnlyWhenDue()
 		{
+			// A port that no server holds yet (a stopped one may still hold connections).
+			int port = ServerTest.FreePort();
 			gm.ActualLevel = 20;
 			AdManager.Instance.InitAdManager();
 			FreeCoinsWindow menu = Inactive<FreeCoinsWindow>();
 			FreeCoinsItem video = Row(FreeCoins.FreeCoinsEnum.video, menu);
 			FreeCoinsItem like = Row(FreeCoins.FreeCoinsEnum.fcbLike, menu);
 			menu.items = new List<FreeCoinsItem> { video, like };
+			// Each ask for the server's time is answered before the next (the hidden video row asks once at the start).
+			int answers = 0;
+			ServerTimeInfo.Instance.OnGetServerTime += (t, valid) => answers++;
 			menu.ShowWindow(true);
 			Host.Run(30);
+			Assert.True(RunUntilAnswered(() => answers == 1));
 			// Level coefficient 5 times the reward; the video row is hidden without an ad.
 			Assert.Equal("1,500", like.coinsText.text);
 			Assert.Equal(170f, like.transform.localPosition.y);
@@ -225,12 +194,9 @@ namespace Game.Tests
 
 			// With an ad the video row is due; without the server's time it cannot be claimed.
 			AdNetwork.Fill = true;
-			int port = ServerTest.FreePort();
 			Host.Run(1250);
-			int answers = 0;
-			ServerTimeInfo.Instance.OnGetServerTime += (t, valid) => answers++;
 			Assert.True(video.CheckShow());
-			RunUntilAnswered(() => answers == 1);
+			Assert.True(RunUntilAnswered(() => answers == 2));
 			Assert.False(video.getButton.gameObject.activeSelf);
 			GameServer.Server server = new GameServer.Server();
 			server.Start(port);
@@ -238,7 +204,7 @@ namespace Game.Tests
 			{
 				video.gameObject.SetActive(false);
 				video.gameObject.SetActive(true);
-				RunUntilAnswered(() => answers == 2);
+				Assert.True(RunUntilAnswered(() => answers == 3));
 				Assert.True(video.getButton.gameObject.activeSelf);
 			}
 			finally
@@ -304,6 +270,60 @@ namespace Game.Tests
 			// The third chest finds no video within its wait: the window closes.
 			Host.Run(400);
 			Assert.False(window.gameObject.activeSelf);
+		}
+	}
+
+	// A purchase against the server stand-in, from the market's answer to the coins.
+	public class PurchaseTests : ServerTest
+	{
+		[Fact]
+		public void PurchaseIsUnpaidUntilTheMarketPaysThenVerifiedAndGrantedOnce()
+		{
+			GameManager gm = GameManager.Instance;
+			Create<GoogleAnalyticsV3>();
+			// No verification is sent while the loading screen is up.
+			LoadingController.LoadingVisible = true;
+			StoreInventory.Pending.Clear();
+			PlayerPrefs.SetInt("curentLogic", (int)GameLogicEx.Logics.brainB);
+			GameObject home = new GameObject("Home") { tag = "homeController" };
+			home.AddComponent<HomeController>();
+			long credits = gm.ActualCredits;
+			ShopEvents.Instance.BuyItem("coins_pack_big");
+			Host.Run(5);
+			Assert.Equal(credits, (long)gm.ActualCredits);
+			Assert.False(gm.gameLogic.PlayerIsPayer);
+			Assert.Equal("", PlayerPrefs.GetString("prch"));
+			Assert.False(StoreInventory.CompletePurchase("coins_pack_mega", "o0", "t0"));
+
+			Assert.True(StoreInventory.CompletePurchase("coins_pack_big", "o1", "tok1"));
+			Host.Run(5);
+			Assert.Equal("tok1\ncoins_pack_big|coins|18000|$9.99|o1", PlayerPrefs.GetString("prch"));
+			Assert.Equal(credits, (long)gm.ActualCredits);
+			Assert.True(gm.gameLogic.PlayerIsPayer);
+			Assert.Equal(GameLogicEx.Logics.brainB, gm.gameLogic.CurentLogic);
+			// The market telling the same token again queues nothing more.
+			ShopEvents.Instance.BuyItem("coins_pack_big");
+			StoreInventory.CompletePurchase("coins_pack_big", "o1", "tok1");
+
+			// The server grants it once to the home screen; the first verified purchase makes a payer's odds.
+			LoadingController.LoadingVisible = false;
+			RunUntilAnswered(() => PlayerPrefs.GetString("prch") == "");
+			Assert.Equal(credits + 18000, (long)gm.ActualCredits);
+			Assert.Equal(18000, (long)gm.CoinsPurchased);
+			Assert.Contains(gm.gameLogic.CurentLogic, new[] { GameLogicEx.Logics.brainP, GameLogicEx.Logics.brainS });
+
+			// A token the server has granted grants nothing again.
+			ShopEvents.Instance.BuyItem("coins_pack_big");
+			StoreInventory.CompletePurchase("coins_pack_big", "o2", "tok1");
+			RunUntilAnswered(() => PlayerPrefs.GetString("prch") == "");
+			Assert.Equal(credits + 18000, (long)gm.ActualCredits);
+
+			// A grant that comes while neither the home screen nor a machine is up still reaches the player.
+			UnityEngine.Object.Destroy(home);
+			ShopEvents.Instance.BuyItem("coins_pack_small2");
+			StoreInventory.CompletePurchase("coins_pack_small2", "o3", "tok2");
+			RunUntilAnswered(() => PlayerPrefs.GetString("prch") == "");
+			Assert.Equal(credits + 19500, (long)gm.ActualCredits);
 		}
 	}
 }
