@@ -274,7 +274,7 @@ namespace Game.Tests
 	}
 
 	// A purchase against the server stand-in, from the market's answer to the coins.
-	public class PurchaseTests : ServerTest
+	public class PurchaseRewardsTests : ServerTest
 	{
 		[Fact]
 		public void PurchaseIsUnpaidUntilTheMarketPaysThenVerifiedAndGrantedOnce()
