@@ -183,6 +183,7 @@ namespace RenteNix
 			quests.Load();
 			ActualBet = ActualMaxBet;
 			CreateGameLogic();
+			CSingleton<AdManager>.Instance.InitAdManager();
 		}
 
 		private static long LongPref(string key)

@@ -12,14 +12,14 @@ namespace Game.Tests
 	// Purchases, ads and the coins that videos and free-coin rows pay.
 	public class RewardsTests : GameTest, IDisposable
 	{
-		private readonly GameManager gm;
+		// The game starts at its first use, which prepares the ads on the network and prefs that the test has set.
+		private GameManager gm { get { return GameManager.Instance; } }
 
 		public RewardsTests()
 		{
 			AdNetwork.Fill = false;
 			LoadingController.LoadingVisible = false;
 			Create<GoogleAnalyticsV3>();
-			gm = GameManager.Instance;
 		}
 
 		// The network's ads end with the test.
@@ -54,7 +54,6 @@ namespace Game.Tests
 			AdNetwork.Fill = true;
 			gm.ActualLevel = 7;
 			AdManager ads = AdManager.Instance;
-			ads.InitAdManager();
 			Host.Run(10);
 			Assert.Equal(AdManager.ShowAdType.none, ads.IsAdAvailable());
 			gm.ActualLevel = 8;
@@ -69,12 +68,13 @@ namespace Game.Tests
 		{
 			Camera cam = Create<Camera>();
 			cam.gameObject.AddComponent<AdBannerCameraMain>();
-			gm.ActualLevel = 2;
+			// A player saved at level 2 gets a banner from the start.
+			PlayerPrefs.SetInt("level", 2);
+			AdNetwork.Fill = true;
+			_ = gm;
 			AdManager ads = AdManager.Instance;
 			List<AdManager.RewardedVideoSource> paid = new List<AdManager.RewardedVideoSource>();
 			ads.OnRewardVideoSucces += (p, s) => paid.Add(s);
-			AdNetwork.Fill = true;
-			ads.InitAdManager();
 			Host.Run(70);
 			// A 90 dp banner at 320 dpi is 180 px of the 768 that the camera keeps.
 			Assert.Equal(180f, ads.BannerSize);
@@ -106,7 +106,7 @@ namespace Game.Tests
 		public void VideoButtonFadesInAndPaysTheVideoReward()
 		{
 			AdNetwork.Fill = true;
-			AdManager.Instance.InitAdManager();
+			_ = gm;
 			Host.Run(10);
 			PlayerPrefs.SetInt("videoRewardChestShowNumber", 2);
 			FreeCoinsButton b = Inactive<FreeCoinsButton>();
@@ -166,7 +166,6 @@ namespace Game.Tests
 			// A port that no server holds yet (a stopped one may still hold connections).
 			int port = ServerTest.FreePort();
 			gm.ActualLevel = 20;
-			AdManager.Instance.InitAdManager();
 			FreeCoinsWindow menu = Inactive<FreeCoinsWindow>();
 			FreeCoinsItem video = Row(FreeCoins.FreeCoinsEnum.video, menu);
 			FreeCoinsItem like = Row(FreeCoins.FreeCoinsEnum.fcbLike, menu);
@@ -239,7 +238,7 @@ namespace Game.Tests
 		public void ClaimedChestPlaysAVideoPaysItAndOpensTheNextElseTheWindowCloses()
 		{
 			AdNetwork.Fill = true;
-			AdManager.Instance.InitAdManager();
+			_ = gm;
 			VideoRewardWindow window = Inactive<VideoRewardWindow>();
 			Chests chests = Create<Chests>();
 			List<TreasureChest> row = new List<TreasureChest>();
