@@ -261,13 +261,6 @@ namespace Libs
 			sprite.color = c;
 		}
 
-		public static void SetAlpha(this tk2dTextMesh text, float a)
-		{
-			Color c = text.color;
-			c.a = a;
-			text.color = c;
-		}
-
 		// 0-255 RGB and an alpha of 0-1.
 		public static void SetColor(tk2dTextMesh text, int r, int g, int b, float a)
 		{

@@ -7,13 +7,8 @@ namespace RenteNix
 	{
 		public float duration = 2f;
 
-		public string spriteName { get; private set; }
-		public float spriteScale { get; private set; }
-
 		public void Init(string sprite, float scale)
 		{
-			spriteName = sprite;
-			spriteScale = scale;
 		}
 
 		void OnEnable()

@@ -253,9 +253,6 @@ namespace RenteNix
 	{
 		public bool autoSpin { get; private set; }
 		public GameObject needCoins;
-		// The odds the reels' weak symbols were last built with.
-		public float weakCoefficient;
-		public int weakSymbolsNumber;
 
 		public void AddCredits(long amount, bool animate)
 		{
@@ -271,12 +268,6 @@ namespace RenteNix
 		{
 			if (needCoins)
 				needCoins.SetActive(!hide);
-		}
-
-		public void RefreshWeakSymbols(GameLogicEx.Coefficients coefficients)
-		{
-			weakCoefficient = coefficients.WeakCoefficient;
-			weakSymbolsNumber = coefficients.WeakSymbolsNumber;
 		}
 
 		public tk2dSpriteCollectionData collectionData;

@@ -248,12 +248,9 @@ namespace RenteNix
 			CoinsPurchased += coins;
 		}
 
-		// The weak-symbol tables follow the coefficients when a machine spins them.
+		// No machine here keeps weak-symbol tables: nothing reads them.
 		public void RefreshWeakSymbolsProbabilities()
 		{
-			Machine m = Utils.FindComponentByObjectTag<Machine>("machine");
-			if (m)
-				m.RefreshWeakSymbols(gameLogic.coefficients);
 		}
 
 		public void SaveStats()

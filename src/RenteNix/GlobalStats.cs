@@ -15,7 +15,7 @@ namespace RenteNix
 
 		public long GetStat(GlobalStatsLongReloadConstants stat)
 		{
-			return long.Parse(Storage.GetString("stat_" + stat, "0"));
+			return GetStat(stat.ToString());
 		}
 
 		public float CREDITS_BUY_MONEY

@@ -5,7 +5,6 @@ namespace RenteNix
 	// A part of the game that reads its settings from the config XML.
 	public interface IXmlInfo
 	{
-		void Load(XElement node);
 	}
 
 	// Reads a probability from an attribute of the config: (value or def) times scale.

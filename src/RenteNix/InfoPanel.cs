@@ -12,11 +12,5 @@ namespace RenteNix
 		{
 			Experience += amount;
 		}
-
-		public void LevelUp(int level)
-		{
-			if (OnLevelUp != null)
-				OnLevelUp(level);
-		}
 	}
 }

@@ -53,11 +53,9 @@ namespace RenteNix
 		// Players online; -1 when unknown.
 		public int LastOnlineInfo = -1;
 		public string SID;
-		public bool IsCheater { get; private set; }
 
 		public void SetCheater(bool cheater)
 		{
-			IsCheater = cheater;
 		}
 
 		// Name, value pairs as an encrypted query "n=v&n=v".

@@ -5,11 +5,8 @@ namespace RenteNix
 	// The scroll bar beside a list: its knob runs from the top (0) to the bottom (1).
 	public class Slider : MonoBehaviour
 	{
-		public float position { get; private set; }
-
 		public void InitPositionToMax()
 		{
-			position = 0f;
 		}
 	}
 }
