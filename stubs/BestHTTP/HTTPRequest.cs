@@ -1,4 +1,4 @@
-// Stand-in for BestHTTP: a real form POST or GET over HttpClient; the game yields on the request until it ends.
+// Stand-in for BestHTTP: a real form POST over HttpClient; the game yields on the request until it ends.
 using System;
 using System.Collections.Generic;
 using System.Net.Http;
@@ -9,7 +9,6 @@ namespace BestHTTP
 {
 	public enum HTTPMethods
 	{
-		Get,
 		Post
 	}
 
@@ -33,14 +32,12 @@ namespace BestHTTP
 	{
 		private static readonly HttpClient client = new HttpClient();
 		private readonly Uri uri;
-		private readonly HTTPMethods method;
 		private readonly List<KeyValuePair<string, string>> fields = new List<KeyValuePair<string, string>>();
 		private HTTPResponse response;
 
 		public HTTPRequest(Uri uri, HTTPMethods method)
 		{
 			this.uri = uri;
-			this.method = method;
 		}
 
 		public bool DisableRetry { get; set; }
@@ -66,11 +63,8 @@ namespace BestHTTP
 		{
 			try
 			{
-				HttpRequestMessage request = new HttpRequestMessage(method == HTTPMethods.Post ? HttpMethod.Post : HttpMethod.Get, ServerHost.Redirect(uri));
-				if (method == HTTPMethods.Post)
-				{
-					request.Content = new FormUrlEncodedContent(fields);
-				}
+				HttpRequestMessage request = new HttpRequestMessage(HttpMethod.Post, ServerHost.Redirect(uri));
+				request.Content = new FormUrlEncodedContent(fields);
 				HttpResponseMessage answer = await client.SendAsync(request).ConfigureAwait(false);
 				response = new HTTPResponse { StatusCode = (int)answer.StatusCode, DataAsText = await answer.Content.ReadAsStringAsync().ConfigureAwait(false) };
 				Finish(HTTPRequestStates.Finished);

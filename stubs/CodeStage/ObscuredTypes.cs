@@ -20,13 +20,11 @@ namespace CodeStage.AntiCheat.ObscuredTypes
 		public static implicit operator ObscuredInt(int value) { return new ObscuredInt(value); }
 		public static implicit operator int(ObscuredInt value) { return value.Value; }
 		public static ObscuredInt operator ++(ObscuredInt value) { return new ObscuredInt(value.Value + 1); }
-		public static ObscuredInt operator --(ObscuredInt value) { return new ObscuredInt(value.Value - 1); }
 
 		public bool Equals(ObscuredInt other) { return Value == other.Value; }
 		public override bool Equals(object obj) { return obj is ObscuredInt o && Equals(o); }
 		public override int GetHashCode() { return Value.GetHashCode(); }
 		public override string ToString() { return Value.ToString(); }
-		public string ToString(string format) { return Value.ToString(format); }
 		public string ToString(string format, IFormatProvider provider) { return Value.ToString(format, provider); }
 	}
 
@@ -45,14 +43,11 @@ namespace CodeStage.AntiCheat.ObscuredTypes
 
 		public static implicit operator ObscuredLong(long value) { return new ObscuredLong(value); }
 		public static implicit operator long(ObscuredLong value) { return value.Value; }
-		public static ObscuredLong operator ++(ObscuredLong value) { return new ObscuredLong(value.Value + 1); }
-		public static ObscuredLong operator --(ObscuredLong value) { return new ObscuredLong(value.Value - 1); }
 
 		public bool Equals(ObscuredLong other) { return Value == other.Value; }
 		public override bool Equals(object obj) { return obj is ObscuredLong o && Equals(o); }
 		public override int GetHashCode() { return Value.GetHashCode(); }
 		public override string ToString() { return Value.ToString(); }
-		public string ToString(string format) { return Value.ToString(format); }
 		public string ToString(string format, IFormatProvider provider) { return Value.ToString(format, provider); }
 	}
 
@@ -72,14 +67,11 @@ namespace CodeStage.AntiCheat.ObscuredTypes
 
 		public static implicit operator ObscuredFloat(float value) { return new ObscuredFloat(value); }
 		public static implicit operator float(ObscuredFloat value) { return value.Value; }
-		public static ObscuredFloat operator ++(ObscuredFloat value) { return new ObscuredFloat(value.Value + 1f); }
-		public static ObscuredFloat operator --(ObscuredFloat value) { return new ObscuredFloat(value.Value - 1f); }
 
 		public bool Equals(ObscuredFloat other) { return Value.Equals(other.Value); }
 		public override bool Equals(object obj) { return obj is ObscuredFloat o && Equals(o); }
 		public override int GetHashCode() { return Value.GetHashCode(); }
 		public override string ToString() { return Value.ToString(); }
-		public string ToString(string format) { return Value.ToString(format); }
 		public string ToString(string format, IFormatProvider provider) { return Value.ToString(format, provider); }
 	}
 

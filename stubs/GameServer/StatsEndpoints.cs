@@ -10,7 +10,7 @@ namespace GameServer
 	{
 		public string Uid, Name, Sid;
 		public long Points, Credits;
-		public int Level, Spins;
+		public int Level;
 		public DateTime LastSeen;
 	}
 
@@ -70,7 +70,6 @@ namespace GameServer
 			p.Name = r.Data["name"];
 			p.Points = points;
 			p.Level = int.Parse(r.Data["level"] ?? "0");
-			p.Spins = int.Parse(r.Data["spins"] ?? "0");
 			p.Credits = long.Parse(r.Data["cr"] ?? p.Credits.ToString());
 			p.LastSeen = DateTime.UtcNow;
 			int pos = Board(p).IndexOf(p) + 1;

@@ -64,32 +64,27 @@ public class EventHitBuilder : HitBuilder<EventHitBuilder>
 {
 	public string EventCategory { get; private set; }
 	public string EventAction { get; private set; }
-	public string EventLabel { get; private set; }
-	public long EventValue { get; private set; }
 
 	internal bool Valid { get { return !string.IsNullOrEmpty(EventCategory) && !string.IsNullOrEmpty(EventAction); } }
 
 	public EventHitBuilder SetEventCategory(string eventCategory) { EventCategory = eventCategory; return this; }
 	public EventHitBuilder SetEventAction(string eventAction) { EventAction = eventAction; return this; }
-	public EventHitBuilder SetEventLabel(string eventLabel) { EventLabel = eventLabel; return this; }
-	public EventHitBuilder SetEventValue(long eventValue) { EventValue = eventValue; return this; }
+	public EventHitBuilder SetEventLabel(string eventLabel) { return this; }
+	public EventHitBuilder SetEventValue(long eventValue) { return this; }
 }
 
 public class TransactionHitBuilder : HitBuilder<TransactionHitBuilder>
 {
 	public string TransactionID { get; private set; }
 	public string Affiliation { get; private set; }
-	public double Revenue { get; private set; }
-	public double Tax { get; private set; }
-	public double Shipping { get; private set; }
 
 	internal bool Valid { get { return !string.IsNullOrEmpty(TransactionID) && !string.IsNullOrEmpty(Affiliation); } }
 
 	public TransactionHitBuilder SetTransactionID(string transactionID) { TransactionID = transactionID; return this; }
 	public TransactionHitBuilder SetAffiliation(string affiliation) { Affiliation = affiliation; return this; }
-	public TransactionHitBuilder SetRevenue(double revenue) { Revenue = revenue; return this; }
-	public TransactionHitBuilder SetTax(double tax) { Tax = tax; return this; }
-	public TransactionHitBuilder SetShipping(double shipping) { Shipping = shipping; return this; }
+	public TransactionHitBuilder SetRevenue(double revenue) { return this; }
+	public TransactionHitBuilder SetTax(double tax) { return this; }
+	public TransactionHitBuilder SetShipping(double shipping) { return this; }
 }
 
 public class ItemHitBuilder : HitBuilder<ItemHitBuilder>
@@ -97,14 +92,12 @@ public class ItemHitBuilder : HitBuilder<ItemHitBuilder>
 	public string TransactionID { get; private set; }
 	public string Name { get; private set; }
 	public string SKU { get; private set; }
-	public double Price { get; private set; }
-	public long Quantity { get; private set; }
 
 	internal bool Valid { get { return !string.IsNullOrEmpty(TransactionID) && !string.IsNullOrEmpty(Name) && !string.IsNullOrEmpty(SKU); } }
 
 	public ItemHitBuilder SetTransactionID(string transactionID) { TransactionID = transactionID; return this; }
 	public ItemHitBuilder SetName(string name) { Name = name; return this; }
 	public ItemHitBuilder SetSKU(string sku) { SKU = sku; return this; }
-	public ItemHitBuilder SetPrice(double price) { Price = price; return this; }
-	public ItemHitBuilder SetQuantity(long quantity) { Quantity = quantity; return this; }
+	public ItemHitBuilder SetPrice(double price) { return this; }
+	public ItemHitBuilder SetQuantity(long quantity) { return this; }
 }

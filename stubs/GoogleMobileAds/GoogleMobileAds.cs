@@ -30,7 +30,6 @@ namespace GoogleMobileAds.Api
 
 	public enum AdPosition
 	{
-		Top,
 		Bottom
 	}
 

@@ -20,8 +20,6 @@ public enum LeanTweenType
 
 public class LTEvent
 {
-	public int id;
-	public object data;
 }
 
 // One running tween; the setters configure it and return it for chaining.
@@ -341,7 +339,7 @@ public class LeanTween : MonoBehaviour
 		{
 			if (l.id == eventId)
 			{
-				l.callback(new LTEvent { id = eventId });
+				l.callback(new LTEvent());
 			}
 		}
 	}

@@ -8,7 +8,6 @@ namespace Prime31
 {
 	public class P31Error
 	{
-		public string message;
 	}
 
 	public static class FacebookManager
@@ -36,7 +35,7 @@ namespace Prime31
 			}
 			else if (user == null && loginFailedEvent != null)
 			{
-				loginFailedEvent(new P31Error { message = "no account" });
+				loginFailedEvent(new P31Error());
 			}
 		}
 	}
@@ -85,7 +84,7 @@ namespace Prime31
 		public void getMe(Action<P31Error, FacebookMeResult> completionHandler)
 		{
 			FacebookMeResult me = FacebookCombo.session;
-			completionHandler(me == null ? new P31Error { message = "not signed in" } : null, me);
+			completionHandler(me == null ? new P31Error() : null, me);
 		}
 
 		// The picture is fetched for real (from the server stand-in); null when it fails.

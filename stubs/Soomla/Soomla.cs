@@ -6,11 +6,7 @@ namespace Soomla.Store
 {
 	public interface IStoreAssets
 	{
-		int GetVersion();
-		VirtualCurrency[] GetCurrencies();
 		VirtualGood[] GetGoods();
-		VirtualCurrencyPack[] GetCurrencyPacks();
-		VirtualCategory[] GetCategories();
 	}
 
 	public class PurchaseType

@@ -17,10 +17,8 @@ namespace UnityEngine
 		public bool loop;
 		public float volume = 1f;
 
-		public bool isPlaying { get; private set; }
+		public void Play() { }
 
-		public void Play() { isPlaying = clip != null; }
-
-		public void Stop() { isPlaying = false; }
+		public void Stop() { }
 	}
 }

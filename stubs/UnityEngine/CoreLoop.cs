@@ -90,8 +90,6 @@ namespace UnityEngine
 		public static float unscaledDeltaTime { get; private set; }
 		public static float time { get; private set; }
 		public static float unscaledTime { get; private set; }
-		public static float realtimeSinceStartup { get { return unscaledTime; } }
-		public static float fixedDeltaTime = 0.02f;
 		public static float timeScale = 1f;
 		public static int frameCount { get; private set; }
 
@@ -126,7 +124,6 @@ namespace UnityEngine
 	// An engine job that is done by the time it is handed back; as a yield it waits one frame.
 	public class AsyncOperation : YieldInstruction
 	{
-		public bool isDone { get { return true; } }
 	}
 
 	public sealed class WaitForFixedUpdate : YieldInstruction { }
@@ -147,7 +144,6 @@ namespace UnityEngine
 		private readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
 		private readonly MonoBehaviour owner;
 		internal readonly IEnumerator Routine;
-		internal string invokeName;
 		private object waitingOn;
 		private float resumeAt;
 		internal bool done;
@@ -242,7 +238,6 @@ namespace UnityEngine
 		internal static readonly List<string> pendingLoads = new List<string>();
 		private static readonly List<Object> pendingDestroy = new List<Object>();
 		private static readonly Dictionary<string, MethodInfo> methods = new Dictionary<string, MethodInfo>();
-		internal static string loadingScene = "";
 		internal static bool inFrame;
 
 		internal static void Register(Object o) { objects.Add(o); }
@@ -435,34 +430,6 @@ namespace UnityEngine
 			objects.Remove(c);
 		}
 
-		internal static void DestroyLater(Object obj, float delay)
-		{
-			GameObject holder = new GameObject("~destroy");
-			holder.AddComponent<MonoBehaviour>().StartCoroutine(DestroyAfter(obj, holder, delay));
-		}
-
-		private static IEnumerator DestroyAfter(Object obj, GameObject holder, float delay)
-		{
-			yield return new WaitForSeconds(delay);
-			Destroy(obj, false);
-			Destroy(holder, false);
-		}
-
-		internal static IEnumerator InvokeLater(MonoBehaviour target, string name, float time, float repeat)
-		{
-			target.coroutines[target.coroutines.Count - 1].invokeName = name;
-			yield return new WaitForSeconds(time);
-			do
-			{
-				Send(target, name);
-				if (repeat >= 0)
-				{
-					yield return new WaitForSeconds(repeat);
-				}
-			}
-			while (repeat >= 0);
-		}
-
 		internal static void LoadScene(string name, bool additive)
 		{
 			if (inFrame)
@@ -483,10 +450,7 @@ namespace UnityEngine
 				Debug.LogError("Scene '" + name + "' couldn't be loaded because it has not been added to the build settings");
 				return;
 			}
-			loadingScene = name;
 			build();
-			loadingScene = "";
-			Application.loadedLevelName = name;
 			Broadcast("OnLevelWasLoaded", new object[] { Host.sceneOrder.IndexOf(name) });
 		}
 

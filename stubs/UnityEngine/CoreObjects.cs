@@ -16,8 +16,6 @@ namespace UnityEngine
 
 		public virtual string name { get { return objectName; } set { objectName = value; } }
 
-		public int GetInstanceID() { return instanceId; }
-
 		public override string ToString() { return name + " (" + GetType().Name + ")"; }
 
 		public override bool Equals(object other) { return ReferenceEquals(this, other) || (other == null && destroyed); }
@@ -67,8 +65,6 @@ namespace UnityEngine
 
 		public static void Destroy(Object obj) { Engine.Destroy(obj, false); }
 
-		public static void Destroy(Object obj, float delay) { Engine.DestroyLater(obj, delay); }
-
 		public static void DestroyImmediate(Object obj) { Engine.Destroy(obj, true); }
 
 		public static void DontDestroyOnLoad(Object obj)
@@ -93,17 +89,13 @@ namespace UnityEngine
 		internal readonly List<Component> components = new List<Component>();
 		internal bool persistent;
 		internal bool activeSelfOnClone;
-		internal string scene;
 		private bool active = true;
 		public string tag = "Untagged";
 		public int layer;
 
-		public GameObject() : this("New Game Object") { }
-
 		public GameObject(string name, params Type[] types)
 		{
 			this.name = name;
-			scene = Engine.loadingScene;
 			Engine.Register(this);
 			AddComponent(types.Contains(typeof(RectTransform)) ? typeof(RectTransform) : typeof(Transform));
 			foreach (Type t in types.Where(t => t != typeof(RectTransform)))
@@ -115,7 +107,6 @@ namespace UnityEngine
 		internal GameObject(string name, bool rect)
 		{
 			this.name = name;
-			scene = Engine.loadingScene;
 			Engine.Register(this);
 			AddComponent(rect ? typeof(RectTransform) : typeof(Transform));
 		}
@@ -145,8 +136,6 @@ namespace UnityEngine
 			active = value;
 			Engine.ActiveChanged(this, before);
 		}
-
-		public bool CompareTag(string t) { return tag == t; }
 
 		public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
 
@@ -207,19 +196,6 @@ namespace UnityEngine
 			}
 		}
 
-		public T GetComponentInParent<T>()
-		{
-			for (Transform t = transform; t != null; t = t.parent)
-			{
-				T c = t.gameObject.GetComponent<T>();
-				if (c != null)
-				{
-					return c;
-				}
-			}
-			return default(T);
-		}
-
 		public void SendMessage(string methodName, object value = null)
 		{
 			foreach (Component c in components.ToArray())
@@ -274,15 +250,9 @@ namespace UnityEngine
 
 		public T GetComponent<T>() { return go.GetComponent<T>(); }
 
-		public Component GetComponent(Type type) { return go.GetComponent(type); }
-
-		public T[] GetComponents<T>() { return go.GetComponents<T>(); }
-
 		public T GetComponentInChildren<T>(bool includeInactive = false) { return go.GetComponentInChildren<T>(includeInactive); }
 
 		public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return go.GetComponentsInChildren<T>(includeInactive); }
-
-		public T GetComponentInParent<T>() { return go.GetComponentInParent<T>(); }
 
 		public void SendMessage(string methodName, object value = null) { go.SendMessage(methodName, value); }
 	}
@@ -317,20 +287,12 @@ namespace UnityEngine
 	{
 		internal readonly List<Coroutine> coroutines = new List<Coroutine>();
 
-		public bool useGUILayout = true;
-
 		public Coroutine StartCoroutine(IEnumerator routine)
 		{
 			Coroutine c = new Coroutine(this, routine);
 			coroutines.Add(c);
 			c.MoveNext();
 			return c;
-		}
-
-		public Coroutine StartCoroutine(string methodName)
-		{
-			MethodInfo m = Engine.FindMethod(GetType(), methodName, 0);
-			return StartCoroutine((IEnumerator)m.Invoke(this, null));
 		}
 
 		public void StopCoroutine(IEnumerator routine) { coroutines.Where(c => c.Routine == routine).ToList().ForEach(c => c.Stop()); }
@@ -344,18 +306,6 @@ namespace UnityEngine
 		}
 
 		public void StopAllCoroutines() { coroutines.ToList().ForEach(c => c.Stop()); }
-
-		public void Invoke(string methodName, float time) { StartCoroutine(Engine.InvokeLater(this, methodName, time, -1)); }
-
-		public void InvokeRepeating(string methodName, float time, float repeatRate) { StartCoroutine(Engine.InvokeLater(this, methodName, time, repeatRate)); }
-
-		public void CancelInvoke() { coroutines.Where(c => c.invokeName != null).ToList().ForEach(c => c.Stop()); }
-
-		public void CancelInvoke(string methodName) { coroutines.Where(c => c.invokeName == methodName).ToList().ForEach(c => c.Stop()); }
-
-		public bool IsInvoking(string methodName) { return coroutines.Any(c => c.invokeName == methodName); }
-
-		public static void print(object message) { Debug.Log(message); }
 	}
 
 	public class ScriptableObject : Object
@@ -432,12 +382,6 @@ namespace UnityEngine
 
 		public void SetAsLastSibling() { MoveSibling(int.MaxValue); }
 
-		public void SetAsFirstSibling() { MoveSibling(0); }
-
-		public void SetSiblingIndex(int index) { MoveSibling(index); }
-
-		public int GetSiblingIndex() { return parentTransform == null ? 0 : parentTransform.children.IndexOf(this); }
-
 		private void MoveSibling(int index)
 		{
 			if (parentTransform != null)
@@ -463,16 +407,9 @@ namespace UnityEngine
 
 		public Vector3 localEulerAngles { get { return localRotation.eulerAngles; } set { localRotation = Quaternion.Euler(value); } }
 
-		public Vector3 lossyScale
-		{
-			get { return parentTransform == null ? localScale : Mul(parentTransform.lossyScale, localScale); }
-		}
-
 		public Vector3 forward { get { return rotation * Vector3.forward; } set { rotation = Quaternion.LookRotation(value); } }
 
 		public Vector3 right { get { return rotation * Vector3.right; } }
-
-		public Vector3 up { get { return rotation * Vector3.up; } }
 
 		private static Vector3 Mul(Vector3 a, Vector3 b) { return new Vector3(a.x * b.x, a.y * b.y, a.z * b.z); }
 
@@ -491,8 +428,6 @@ namespace UnityEngine
 		}
 
 		public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
-
-		public Vector3 InverseTransformDirection(Vector3 d) { return Quaternion.Inverse(rotation) * d; }
 
 		public void Translate(Vector3 translation) { Translate(translation, Space.Self); }
 
@@ -522,8 +457,6 @@ namespace UnityEngine
 
 		public void Rotate(Vector3 axis, float angle) { localRotation = localRotation * Quaternion.AngleAxis(angle, axis); }
 
-		public void LookAt(Transform target) { LookAt(target.position); }
-
 		public void LookAt(Vector3 worldPosition)
 		{
 			Vector3 dir = worldPosition - position;
@@ -538,8 +471,6 @@ namespace UnityEngine
 	{
 		public Vector2 anchoredPosition;
 		public Vector2 sizeDelta = new Vector2(100, 100);
-		public Vector2 anchorMin = new Vector2(0.5f, 0.5f);
-		public Vector2 anchorMax = new Vector2(0.5f, 0.5f);
 		public Vector2 pivot = new Vector2(0.5f, 0.5f);
 
 		public Rect rect { get { return new Rect(-pivot.x * sizeDelta.x, -pivot.y * sizeDelta.y, sizeDelta.x, sizeDelta.y); } }

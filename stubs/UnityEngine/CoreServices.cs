@@ -13,7 +13,7 @@ using System.Threading.Tasks;
 
 namespace UnityEngine
 {
-	public enum LogType { Error = 0, Assert = 1, Warning = 2, Log = 3, Exception = 4 }
+	public enum LogType { Error = 0, Warning = 2, Log = 3, Exception = 4 }
 
 	public static class Debug
 	{
@@ -24,33 +24,13 @@ namespace UnityEngine
 
 		public static void Log(object message) { Write(LogType.Log, message); }
 
-		public static void Log(object message, Object context) { Write(LogType.Log, message); }
-
 		public static void LogWarning(object message) { Write(LogType.Warning, message); }
-
-		public static void LogWarning(object message, Object context) { Write(LogType.Warning, message); }
 
 		public static void LogError(object message) { Write(LogType.Error, message); }
 
 		public static void LogError(object message, Object context) { Write(LogType.Error, message); }
 
 		public static void LogException(Exception e) { Application.RaiseLog(e.GetType().Name + ": " + e.Message, e.StackTrace, LogType.Exception); }
-
-		public static void Assert(bool condition)
-		{
-			if (!condition)
-			{
-				Write(LogType.Assert, "Assertion failed");
-			}
-		}
-
-		public static void Assert(bool condition, object message)
-		{
-			if (!condition)
-			{
-				Write(LogType.Assert, message);
-			}
-		}
 	}
 
 	public static class StackTraceUtility
@@ -58,9 +38,9 @@ namespace UnityEngine
 		public static string ExtractStackTrace() { return Environment.StackTrace; }
 	}
 
-	public enum SystemLanguage { Chinese = 6, Czech = 7, English = 10, French = 14, German = 15, Hungarian = 18, Italian = 21, Japanese = 22, Polish = 27, Portuguese = 28, Romanian = 29, Russian = 30, Slovak = 32, Spanish = 34, Vietnamese = 39, Unknown = 42 }
+	public enum SystemLanguage { Chinese = 6, Czech = 7, English = 10, French = 14, German = 15, Hungarian = 18, Italian = 21, Japanese = 22, Polish = 27, Portuguese = 28, Romanian = 29, Russian = 30, Slovak = 32, Spanish = 34, Vietnamese = 39 }
 
-	public enum NetworkReachability { NotReachable = 0, ReachableViaCarrierDataNetwork = 1, ReachableViaLocalAreaNetwork = 2 }
+	public enum NetworkReachability { NotReachable = 0, ReachableViaLocalAreaNetwork = 2 }
 
 	public static class Application
 	{
@@ -72,7 +52,6 @@ namespace UnityEngine
 		public static SystemLanguage systemLanguage = SystemLanguage.English;
 		public static NetworkReachability internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
 		public static string bundleIdentifier = "com.example.game";
-		public static string loadedLevelName { get; internal set; }
 
 		internal static void RaiseLog(string condition, string stackTrace, LogType type)
 		{
@@ -162,8 +141,6 @@ namespace UnityEngine
 		public string text { get; private set; }
 
 		public TextAsset(string text) { this.text = text; }
-
-		public byte[] bytes { get { return Encoding.UTF8.GetBytes(text); } }
 	}
 
 	public static class Resources
@@ -323,8 +300,6 @@ namespace UnityEngine
 	[AttributeUsage(AttributeTargets.Field, AllowMultiple = true)]
 	public sealed class SpaceAttribute : Attribute
 	{
-		public SpaceAttribute() { }
-
 		public SpaceAttribute(float height) { }
 	}
 
@@ -357,10 +332,8 @@ namespace UnityEngine
 
 	public enum KeyCode
 	{
-		None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32,
-		A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
-		UpArrow = 273, DownArrow = 274, RightArrow = 275, LeftArrow = 276,
-		LeftShift = 304, LeftControl = 306, Mouse0 = 323, Mouse1 = 324
+		None = 0, Space = 32, A = 97, D = 100, Q = 113,
+		LeftControl = 306, Mouse0 = 323
 	}
 
 	public enum TouchPhase { Began = 0, Moved = 1, Stationary = 2, Ended = 3, Canceled = 4 }
@@ -445,7 +418,7 @@ namespace UnityEngine
 		public static Touch GetTouch(int index) { return currentTouches[index]; }
 	}
 
-	public enum CursorLockMode { None = 0, Locked = 1, Confined = 2 }
+	public enum CursorLockMode { None = 0, Locked = 1 }
 
 	public static class Cursor
 	{
@@ -502,8 +475,6 @@ namespace UnityEngine
 		public static int GetQualityLevel() { return level; }
 
 		public static void SetQualityLevel(int index) { level = index; }
-
-		public static void SetQualityLevel(int index, bool applyExpensiveChanges) { level = index; }
 	}
 
 	public static class SystemInfo
@@ -517,13 +488,12 @@ namespace UnityEngine
 
 	public class AnimatorOverrideController : RuntimeAnimatorController { }
 
-	public enum AnimatorUpdateMode { Normal = 0, AnimatePhysics = 1, UnscaledTime = 2 }
+	public enum AnimatorUpdateMode { Normal = 0, UnscaledTime = 2 }
 
 	public struct AnimatorStateInfo
 	{
 		public int shortNameHash { get; internal set; }
 		public float normalizedTime { get; internal set; }
-		public float length { get; internal set; }
 	}
 
 	// Plays named states from a start time between 0 and 1; a state's normalizedTime goes on from there over its length (stateLength, 1 s by default) with the loop.
@@ -548,11 +518,9 @@ namespace UnityEngine
 			}
 		}
 
-		public void Play(string stateName) { Play(StringToHash(stateName), 0, 0); }
-
 		public void Play(int stateNameHash, int layer = -1, float normalizedTime = 0)
 		{
-			state = new AnimatorStateInfo { shortNameHash = stateNameHash, normalizedTime = Mathf.Clamp01(normalizedTime), length = stateLength };
+			state = new AnimatorStateInfo { shortNameHash = stateNameHash, normalizedTime = Mathf.Clamp01(normalizedTime) };
 		}
 
 		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) { return state; }
@@ -569,8 +537,6 @@ namespace UnityEngine
 		private readonly List<KeyValuePair<string, string>> fields = new List<KeyValuePair<string, string>>();
 
 		public void AddField(string fieldName, string value) { fields.Add(new KeyValuePair<string, string>(fieldName, value)); }
-
-		public void AddField(string fieldName, int i) { AddField(fieldName, i.ToString()); }
 
 		public byte[] data { get { return Encoding.UTF8.GetBytes(string.Join("&", fields.Select(f => Uri.EscapeDataString(f.Key) + "=" + Uri.EscapeDataString(f.Value)))); } }
 	}
@@ -678,8 +644,6 @@ namespace UnityEngine
 			}
 			return typeof(T) == typeof(AndroidJavaObject) ? (T)(object)new AndroidJavaObject(what) : default(T);
 		}
-
-		public void Call(string methodName, params object[] args) { Answer<object>(className + "." + methodName, args); }
 
 		public T Call<T>(string methodName, params object[] args) { return Answer<T>(className + "." + methodName, args); }
 

@@ -27,8 +27,6 @@ namespace UnityEngine
 	public struct RaycastHit
 	{
 		public Vector3 point;
-		public Vector3 normal;
-		public float distance;
 		public Collider collider;
 
 		public Transform transform { get { return collider != null ? collider.transform : null; } }
@@ -157,7 +155,7 @@ namespace UnityEngine
 				{
 					maxDistance = d;
 					found = true;
-					hitInfo = new RaycastHit { point = ray.origin + ray.direction * d, normal = n, distance = d, collider = c };
+					hitInfo = new RaycastHit { point = ray.origin + ray.direction * d, collider = c };
 				}
 			}
 			return found;

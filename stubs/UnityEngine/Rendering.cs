@@ -9,10 +9,7 @@ namespace UnityEngine
 {
 	public enum CameraClearFlags
 	{
-		Skybox = 1,
-		SolidColor = 2,
-		Depth = 3,
-		Nothing = 4
+		Skybox = 1
 	}
 
 	public class Camera : Behaviour
@@ -141,14 +138,11 @@ namespace UnityEngine
 
 	public class Shader : Object
 	{
-		public static Shader Find(string name) { return new Shader { name = name }; }
 	}
 
 	public class Material : Object
 	{
-		public Shader shader;
-
-		public Material(Shader shader) { this.shader = shader; }
+		public Material(Shader shader) { }
 	}
 
 	public enum TextureFormat
@@ -338,15 +332,11 @@ namespace UnityEngine
 	{
 		public static Color color = Color.white;
 		public static int depth;
-		// Stand-in only: the last DrawTexture call, with the colour it was tinted with.
-		public static Rect lastDrawRect;
-		public static Texture lastDrawTexture;
+		// Stand-in only: the colour that the last DrawTexture call was tinted with.
 		public static Color lastDrawColor;
 
 		public static void DrawTexture(Rect position, Texture image)
 		{
-			lastDrawRect = position;
-			lastDrawTexture = image;
 			lastDrawColor = color;
 		}
 

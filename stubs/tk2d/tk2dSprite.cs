@@ -62,7 +62,7 @@ public class tk2dSystem : ScriptableObject
 [RequireComponent(typeof(MeshRenderer), typeof(MeshFilter))]
 public class tk2dBaseSprite : MonoBehaviour
 {
-	public enum Anchor { LowerLeft, LowerCenter, LowerRight, MiddleLeft, MiddleCenter, MiddleRight, UpperLeft, UpperCenter, UpperRight }
+	public enum Anchor { MiddleCenter = 4 }
 
 	[SerializeField] private tk2dSpriteCollectionData collection;
 	[SerializeField] private int _spriteId;
@@ -76,8 +76,6 @@ public class tk2dBaseSprite : MonoBehaviour
 	{
 		get { return collection == null || _spriteId >= collection.spriteDefinitions.Length ? null : collection.spriteDefinitions[_spriteId]; }
 	}
-
-	public int spriteId { get { return _spriteId; } set { SetSprite(value); } }
 
 	public Color color { get { return _color; } set { _color = value; } }
 
