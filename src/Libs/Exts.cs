@@ -211,7 +211,6 @@ namespace Libs
 			textMesh.color = color;
 		}
 
-
 		// Sets the colour from 0-255 channels.
 		public static void SetColor(this tk2dTextMesh textMesh, byte r, byte g, byte b, float a = 1f)
 		{
@@ -246,7 +245,6 @@ namespace Libs
 
 		#endregion
 
-		// Empties the list; the callers destroy what needs destroying.
 		#region Map and bonus games
 
 		public static void SetParent(this Component c, GameObject parent)
@@ -259,12 +257,6 @@ namespace Libs
 			Color c = sprite.color;
 			c.a = a;
 			sprite.color = c;
-		}
-
-		// 0-255 RGB and an alpha of 0-1.
-		public static void SetColor(tk2dTextMesh text, int r, int g, int b, float a)
-		{
-			text.color = new Color(r / 255f, g / 255f, b / 255f, a);
 		}
 
 		public static void AnimateAlpha(this tk2dBaseSprite sprite, float from, float to, float time, System.Action onEnd = null)

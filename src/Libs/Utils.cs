@@ -160,12 +160,6 @@ namespace Libs
 			return (long)Math.Round((double)n / step) * step;
 		}
 
-		// Unix seconds to local time.
-		public static DateTime TimeStampToDateTime(long timeStamp)
-		{
-			return DateTimeOffset.FromUnixTimeSeconds(timeStamp).LocalDateTime;
-		}
-
 		public static void SetDateTimePref(string key, DateTime value)
 		{
 			Storage.SetString(key, value.ToBinary().ToString());
@@ -188,11 +182,6 @@ namespace Libs
 		public static void GoogleAnalyticCheckStartDateHit(string logic)
 		{
 			GoogleAnalyticsV3.instance.LogEvent("Logic", logic, RenteNix.GameManager.Instance.StartDate ?? string.Empty, 1);
-		}
-
-		public static void GoogleAnalyticsFCBShareHit()
-		{
-			GoogleAnalyticsV3.instance.LogEvent("Facebook", "Share", GoogleAnalyticsGetSceneLabel(), 1);
 		}
 
 		// The reminders set as the game goes to the background belong to the notifications.
