@@ -54,8 +54,12 @@ namespace RenteNix
 		public int LastOnlineInfo = -1;
 		public string SID;
 
+		// The server's cheater flag of its last reply.
+		public bool IsCheater { get; private set; }
+
 		public void SetCheater(bool cheater)
 		{
+			IsCheater = cheater;
 		}
 
 		// Name, value pairs as an encrypted query "n=v&n=v".
