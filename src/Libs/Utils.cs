@@ -69,7 +69,6 @@ namespace Libs
 			return (value > 0 ? "+" : "") + value.ToString("N0", CultureInfo.InvariantCulture);
 		}
 
-		// The scene that analytics events are labelled with.
 		// The game's clock, which the device's time setting cannot move.
 		public static System.DateTime Now()
 		{
@@ -124,6 +123,7 @@ namespace Libs
 				GoogleAnalyticsV3.instance.LogEvent("FirstPass", name, GoogleAnalyticsGetSceneLabel(), 0);
 		}
 
+		// The scene that analytics events are labelled with.
 		public static string GoogleAnalyticsGetSceneLabel()
 		{
 			return RenteNix.GameManagerStatics.sceneMode.ToString();

@@ -30,7 +30,6 @@ namespace RenteNix
 		public int lastSpinBet;
 		public PayLines payLines;
 		public Dictionary<string, BonusGameInfo> bonusGames = new Dictionary<string, BonusGameInfo>();
-		private XElement machinesConfig;
 
 		// The world that the home map shows.
 		public int WorldIndex { get; set; }
@@ -154,7 +153,6 @@ namespace RenteNix
 			{
 				bets[xel.IntAttribute("value", 0)] = xel.IntAttribute("level", 1);
 			}
-			machinesConfig = config.Element("machines");
 			foreach (XElement xel in config.Element("bonusGames").Elements("bonusGame"))
 			{
 				bonusGames[xel.StringAttribute("name", "")] = new BonusGameInfo(xel);
@@ -261,7 +259,7 @@ namespace RenteNix
 
 		public MachineConfig LoadConfig(int asset)
 		{
-			foreach (XElement xel in machinesConfig.Elements("machine"))
+			foreach (XElement xel in config.Element("machines").Elements("machine"))
 				if (xel.IntAttribute("assetNum", xel.IntAttribute("num", 0)) == asset)
 					return new MachineConfig(xel);
 			return null;
@@ -302,14 +300,12 @@ namespace RenteNix
 		public void LoadMachineConfig(int num)
 		{
 			machineInfo = GetMachineInfo(num);
-			foreach (XElement xel in machinesConfig.Elements("machine"))
+			XElement xel = MachineElement(num);
+			if (xel != null)
 			{
-				if (xel.IntAttribute("num", 0) == num)
-				{
-					machine = new MachineConfig(xel);
-					probabilities.LoadMachine(xel);
-					payLines = new PayLines(xel);
-				}
+				machine = new MachineConfig(xel);
+				probabilities.LoadMachine(xel);
+				payLines = new PayLines(xel);
 			}
 		}
 
