@@ -44,6 +44,9 @@ namespace Example
 			home.windows = windows;
 			home.levelText = new GameObject("LevelText").AddComponent<tk2dTextMesh>();
 			home.creditsText = new GameObject("CreditsText").AddComponent<tk2dTextMesh>();
+			// The home post to the game's server.
+			home.http = new GameObject("HTTP").AddComponent<HTTP>();
+			home.http.mode = HTTP.HTTPMode.home;
 			Map(home);
 		}
 
@@ -123,6 +126,38 @@ namespace Example
 		{
 			new GameObject("GameController").AddComponent<GameController>();
 			new GameObject("Machine") { tag = "machine" }.AddComponent<Machine>();
+			SidePanel();
+		}
+
+		// The side panel with the league and quest info, and the game's timed post to the server.
+		private static void SidePanel()
+		{
+			SideInfoWindow side = Hidden("SideInfoWindow").AddComponent<SideInfoWindow>();
+			side.http = new GameObject("HTTP").AddComponent<HTTP>();
+			side.http.mode = HTTP.HTTPMode.game;
+			side.anchor = Part<tk2dCameraAnchor>(side, "anchor");
+			side.dummyRight = Part<Transform>(side, "dummyRight");
+			side.depthMaskRight = Part<Transform>(side, "depthMaskRight");
+			side.button = Part<tk2dUIItem>(side, "button");
+			side.claimButton = Part<tk2dUIItem>(side, "claim");
+			side.backButton = Part<Transform>(side, "back").gameObject;
+			side.leagueText = Part<tk2dTextMesh>(side, "league");
+			side.pointsText = Part<tk2dTextMesh>(side, "points");
+			side.positionText = Part<tk2dTextMesh>(side, "position");
+			side.positionTrend = Part<tk2dSprite>(side, "trend");
+			side.collIcon = Part<tk2dSprite>(side, "collIcon");
+			side.questDescText = Part<tk2dTextMesh>(side, "questDesc");
+			side.questInfoText = Part<tk2dTextMesh>(side, "questInfo");
+			side.inGameQuestAlpha = Part<AlphaHelper>(side, "inGameQuest");
+			side.questSprite = Part<tk2dSprite>(side.inGameQuestAlpha, "symbol");
+			side.progressGroup = Part<Transform>(side.inGameQuestAlpha, "progress").gameObject;
+			side.inGameQuestProgressBar = Part<tk2dClippedSprite>(side.progressGroup.transform, "bar");
+			side.ingameQuestProgressText = Part<tk2dTextMesh>(side.progressGroup.transform, "value");
+			side.ingameQuestTimer = Part<tk2dTextMesh>(side.inGameQuestAlpha, "timer");
+			side.ingameQuestTitle = Part<tk2dTextMesh>(side.inGameQuestAlpha, "title");
+			side.coins = Part<tk2dTextMesh>(side.inGameQuestAlpha, "coins");
+			side.coin = Part<tk2dSprite>(side.inGameQuestAlpha, "coin");
+			side.gameObject.SetActive(true);
 		}
 	}
 }

@@ -31,6 +31,7 @@ namespace RenteNix
 		public GameObject levelProgressArrow;
 		public GoToWorldWindow goToWorldWindow;
 		public DailyBonus dailyBonus;
+		public HTTP http;
 
 
 		private const string DailyBonusKey = "dailyBonusTime";
@@ -117,9 +118,11 @@ namespace RenteNix
 				playerNameText.text = gm.DisplayPlayerName;
 		}
 
-		// The home hit to the game's server (its HTTP part).
+		// The home hit to the game's server; the player's line shows the reply.
 		public void CheckHit(bool force)
 		{
+			if (http)
+				http.CheckToHitOnlineInfo(SetPlayerInfo, force);
 		}
 
 		// Loads a machine by its asset number; a machine not entered as a tournament ends any tournament.
@@ -172,6 +175,8 @@ namespace RenteNix
 		private void SetWorld(int index)
 		{
 			gm.WorldIndex = index;
+			if (windows.machineInfo)
+				windows.machineInfo.InitToWorld();
 			slidingMachines = true;
 			LeanTween.moveLocalX(machines, -index * worlds[index].backgroundWidth, 0.5f).setOnComplete(() => slidingMachines = false);
 			if (goToWorldWindow)

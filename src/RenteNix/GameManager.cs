@@ -182,6 +182,8 @@ namespace RenteNix
 			ActualBet = ActualMaxBet;
 			CreateGameLogic();
 			CSingleton<AdManager>.Instance.InitAdManager();
+			CSingleton<CPromoManager>.Instance.SetResponseParser(new LinqPromoResponseParser());
+			CSingleton<CPromoManager>.Instance.RefreshInfo();
 		}
 
 		private static long LongPref(string key)

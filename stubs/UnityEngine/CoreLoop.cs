@@ -463,17 +463,11 @@ namespace UnityEngine
 			}
 			Time.Advance(dt);
 			inFrame = true;
+			StartNew();
 			List<Component> all = AllObjects<Component>().ToList();
-			foreach (Component c in all)
-			{
-				if (!c.started && Live(c))
-				{
-					c.started = true;
-					Send(c, "Start");
-				}
-			}
 			Phase(all, "FixedUpdate", "Fixed");
 			Phase(all, "Update", "Update");
+			StartNew();
 			Phase(all, "LateUpdate", null);
 			// The cameras render: the scripts on their objects hear OnPreCull, then OnPreRender.
 			List<Component> onCameras = all.Where(c => c.started && Live(c) && c.GetComponent<Camera>() != null).ToList();
@@ -493,6 +487,20 @@ namespace UnityEngine
 				Destroy(o, true);
 			}
 			pendingDestroy.Clear();
+		}
+
+		// Start for every live component not started yet, those that the starts add too, in this frame.
+		private static void StartNew()
+		{
+			List<Component> fresh;
+			while ((fresh = AllObjects<Component>().Where(c => !c.started && Live(c)).ToList()).Count > 0)
+			{
+				foreach (Component c in fresh.Where(c => !c.started && Live(c)))
+				{
+					c.started = true;
+					Send(c, "Start");
+				}
+			}
 		}
 
 		private static void Phase(List<Component> all, string message, string coroutinePhase)

@@ -11,10 +11,12 @@ namespace Game.Tests
 	public class GameStartTests : GameTest
 	{
 
-		// Unity's start on the given first scene, then the loop until its loader has gone.
-		internal static void StartAt(string scene)
+		// Unity's start on the given first scene, then the loop until its loader has gone; the home scene may hold more.
+		internal static void StartAt(string scene, System.Action home = null)
 		{
 			Example.Scenes.Register();
+			if (home != null)
+				Host.RegisterScene("home", () => { Example.Scenes.Home(); home(); });
 			Host.LoadScene(scene);
 			Assert.True(Host.RunUntil(() => GameObject.Find("Loader") == null, 600));
 		}
@@ -35,6 +37,7 @@ namespace Game.Tests
 			Assert.Equal(SceneMode.home, GameManagerStatics.sceneMode);
 			Assert.Equal(1, (int)GameManager.Instance.ActualLevel);
 			Assert.Equal("5000", Home().creditsText.text);
+			Host.Run(60);
 			Assert.DoesNotContain(Logs, l => l.StartsWith("Error") || l.StartsWith("Exception"));
 		}
 
@@ -221,7 +224,6 @@ namespace Game.Tests
 			Set(move, "moveDirection", new Vector2(10, 20));
 			Set(move, "time", 1f);
 			go.SetActive(true);
-			Host.Step(0.05f);
 			List<float> ys = new List<float>();
 			for (int i = 0; i < 8; i++)
 			{

@@ -11,11 +11,11 @@ namespace Game.Tests
 	// machine info window; bundles come from the server stand-in.
 	public class MapTests : ServerTest
 	{
-		private static HomeController StartHome(int level)
+		private static HomeController StartHome(int level, System.Action scene = null)
 		{
 			GameManager.Instance.InitGameManager();
 			GameManager.Instance.ActualLevel = level;
-			GameStartTests.StartAt("loaderhome");
+			GameStartTests.StartAt("loaderhome", scene);
 			Host.Run(60);
 			return GameObject.FindWithTag("homeController").GetComponent<HomeController>();
 		}
@@ -145,11 +145,9 @@ namespace Game.Tests
 			return new tk2dSpriteCollectionData { spriteDefinitions = names.Select(n => new tk2dSpriteDefinition { name = n }).ToArray() };
 		}
 
-		[Fact]
-		public void MachineInfoShowsTheMachinesFeatures()
+		// The machine info window as the home scene holds it.
+		private static MachineInfoWindow InfoWindow()
 		{
-			HomeController home = StartHome(3);
-			GameManager.Instance.league.LeaguePoints = 1000;
 			MachineInfoWindow w = Part.Part<MachineInfoWindow>(Part.Hidden("info").transform, "machineInfo");
 			w.infoText = Part.Part<tk2dTextMesh>(w, "title");
 			w.infoIcon = Part.Part<Transform>(w, "i").gameObject;
@@ -172,16 +170,34 @@ namespace Game.Tests
 			w.gameObject.SetActive(false);
 			w.transform.parent = GameObject.FindWithTag("windows").transform;
 			GameObject.FindWithTag("windows").GetComponent<Windows>().machineInfo = w;
+			return w;
+		}
 
+		[Fact]
+		public void MachineInfoShowsTheMachinesFeaturesAndTheBannerOfItsWorld()
+		{
+			Art("banner1", "banner2", "banner4").name = "banners0";
+			Art("banner3", "banner5").name = "banners1";
+			MachineInfoWindow w = null;
+			HomeController home = StartHome(3, () => w = InfoWindow());
+			GameManager.Instance.league.LeaguePoints = 1000;
 			Tile(home, 2).infoButton.SimulateClick();
 			Host.Run(60);
 			Assert.Equal("Machine 2", w.infoText.text);
+			Assert.Equal("banner2", w.banner.CurrentSprite.name);
 			MachineInfoItem[] rows = w.infoItems.Where(i => i.gameObject.activeSelf).ToArray();
 			Assert.Equal(new[] { "Normal bonus chance", "1.5% diamonds", "5 paylines", "Super wild", "Mystery", "Mega win" }, rows.Select(r => r.text.text));
 			Assert.Equal(new[] { "Hunter", "diamant_big", "PayLine", "Wolf", "Eagle", "Bear" }, rows.Select(r => r.icon.CurrentSprite.name));
 			Assert.Equal(new[] { 150f, 150f, 50f, 50f, -50f, -50f }, rows.Select(r => r.transform.localPosition.y));
 			Assert.Equal("+5%", w.leagueText.text);
 			Assert.True(w.diamondPercents.activeSelf);
+
+			w.ShowWindow(false, null);
+			home.GoToNextWorld();
+			Host.Run(60);
+			Tile(home, 5).infoButton.SimulateClick();
+			Host.Run(60);
+			Assert.Equal("banner5", w.banner.CurrentSprite.name);
 		}
 
 		[Fact]

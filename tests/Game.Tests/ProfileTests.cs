@@ -123,6 +123,17 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void LoginAtHomePostsTheNewNameToTheServer()
+		{
+			GameStartTests.StartAt("loaderhome");
+			EnterNameWindow w = Login();
+			w.hc = GameObject.FindWithTag("homeController").GetComponent<HomeController>();
+			PlayGamesPlatform.OfferAccount("Ann", "42", null);
+			w.googleButton.SimulateClick();
+			RunUntilAnswered(() => Server.Players.Values.Any(p => p.Name == "Ann"));
+		}
+
+		[Fact]
 		public void FailedGoogleLoginSaysSoAndLetsTryAgain()
 		{
 			EnterNameWindow w = Login();

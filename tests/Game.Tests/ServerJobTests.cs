@@ -221,14 +221,12 @@ namespace Game.Tests
 			PromoApps(Server, "com.example.installed", "com.example.other");
 			Server.Images["com.example.other"] = Png(7, 3);
 			AndroidJavaObject.InstalledPackages.Add("com.example.installed");
-			bool refreshed = false;
 			try
 			{
+				// The game's start asks for the promo list.
 				GameManager.Instance.InitGameManager();
 				CTranslation.Instance.SetLanguage(null);
-				CPromoManager.Instance.SetResponseParser(new LinqPromoResponseParser());
-				CPromoManager.Instance.RefreshInfo(() => refreshed = true);
-				RunUntilAnswered(() => refreshed);
+				RunUntilAnswered(() => CPromoManager.Instance.PromoAppInfo != null);
 			}
 			finally
 			{
