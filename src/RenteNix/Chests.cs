@@ -16,7 +16,7 @@ namespace RenteNix
 			{
 				TreasureChest chest = treasureChests[i];
 				chest.SetReward(Mathf.RoundToInt(gm.freeCoins.RewardVideoCoins * ConfigGame.rewardVideoCoefs[i]));
-				chest.SetFirstChest(i == 0);
+				chest.SetFirstChest(i == opened);
 				if (i < opened)
 					chest.SetAlreadyOpened();
 				else if (i == opened)

@@ -724,9 +724,8 @@ namespace RenteNix
             gm.quests.inGameQuestManager.DifficultyManager.ClaimDifficulty(gm);
             questWindow.InGameQuestsToRemove.Add(this);
             inGameQuest = null;
-            questWindow.RafreshTabsInfo();
-
             questWindow.OnRewardClaimed();
+            questWindow.RafreshTabsInfo();
             Refresh();
         }
 

@@ -293,11 +293,13 @@ namespace RenteNix
                 //postavljanje na novu lokaciju s obzirom na prethodnu
                 float yOffset = 230;
 
-                for (int i = 0; i < inGameQuests.Count; i++)
+                for (int i = 0; i < size; i++)
                 {
+                    if (i == inGameQuests.Count)
+                        inGameQuests.Add(Instantiate(inGameQuestPrefab) as InGameQuestItem);
                     inGameQuests[i].transform.parent = inGameItems.transform;
                     inGameQuests[i].transform.localPosition = new Vector3(-30, yStartPosition - i * yOffset, -0.2f);
-                    inGameQuests[i].Init(this, i);
+                    inGameQuests[i].name = inGameQuests[i].Init(this, i);
                 }
                 
                 // The drag container is reset to the top because the list has shrunk and the old

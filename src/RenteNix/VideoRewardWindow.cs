@@ -25,17 +25,14 @@ namespace RenteNix {
                 chestsOpened = 0;
             }            
 
-            // These handlers are removed in OnDestroy, not on disable. Enabling the window more
-            // than once adds them again.
             AdManager.Instance.OnRewardVideoSucces += OnRewardVideoSuccess;
             AdManager.Instance.OnRewardVideoFailed += OnRewardVideoFailed;
 
             chests.FillChests(chestsOpened);          
         }
 
-        public override void OnDestroy() {
-            base.OnDestroy();
-            // Saves progress on destroy as well as on each increment, so the index survives
+        public override void OnDisable() {
+            // Saves progress on disable as well as on each increment, so the index survives
             // sessions.
             Storage.SetInt("videoRewardChestShowNumber", chestsOpened);
 

@@ -244,7 +244,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void InGameClaimPaysRewardTimesOldMaxBetAndTheTabShowsAgainWhenEmpty()
+		public void InGameClaimPaysRewardTimesOldMaxBetAndTheTabShowsTheNewQuestAtOnce()
 		{
 			GameManager gm = Gm(30);
 			DateTime now = Utils.Now();
@@ -274,17 +274,13 @@ namespace Game.Tests
 			Assert.True(bubble.gameObject.activeSelf);
 			Assert.Equal("1", bubble.numText.text);
 
-			// Every card gone, the tab is built again for the new quest.
-			gm.quests.inGameQuestManager.InGameQuests.Clear();
-			typeof(QuestsMenuWindow).GetMethod("ShowInGame", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(w, null);
-			StoreQuest(2, "SPINS", 5, 500, 45, now);
-			gm.quests.inGameQuestManager = Reload(gm);
+			// The claimed card is gone and the tab at once shows the new quest's card and counts it.
+			Assert.Equal("1", w.inGameTabText.text);
 			typeof(QuestsMenuWindow).GetMethod("ShowInGame", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(w, null);
 			Host.Run(3);
-			InGameQuestItem[] cards = w.inGameItems.GetComponentsInChildren<InGameQuestItem>();
-			Assert.Equal(gm.quests.inGameQuestManager.InGameQuests.Count, cards.Length);
-			card = cards.Single(c => c.description.text == "Spin 5 times");
-			Assert.Matches(@"^00:4[45]:\d\d$", card.timer.text);
+			card = w.inGameItems.GetComponentsInChildren<InGameQuestItem>().Single();
+			Assert.Equal(gm.quests.inGameQuestManager.InGameQuests[0].Description, card.description.text);
+			Assert.Matches(@"^\d+:\d\d:\d\d$", card.timer.text);
 		}
 
 

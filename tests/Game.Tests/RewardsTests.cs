@@ -234,14 +234,13 @@ namespace Game.Tests
 			return c;
 		}
 
-		[Fact]
-		public void ClaimedChestPlaysAVideoPaysItAndOpensTheNextElseTheWindowCloses()
+		// The video-reward window with its row of six chests, on the home screen.
+		private Windows ChestWindow(List<TreasureChest> row)
 		{
 			AdNetwork.Fill = true;
 			_ = gm;
 			VideoRewardWindow window = Inactive<VideoRewardWindow>();
 			Chests chests = Create<Chests>();
-			List<TreasureChest> row = new List<TreasureChest>();
 			for (int i = 0; i < 6; i++)
 				row.Add(Chest(chests, window, i == 5));
 			Set(chests, "videoRewardWindow", window);
@@ -252,7 +251,15 @@ namespace Game.Tests
 			windows.videoRewardBooster = window;
 			HomeController home = new GameObject("Home") { tag = "homeController" }.AddComponent<HomeController>();
 			home.windows = windows;
+			return windows;
+		}
 
+		[Fact]
+		public void ClaimedChestPlaysAVideoPaysItAndOpensTheNextElseTheWindowCloses()
+		{
+			List<TreasureChest> row = new List<TreasureChest>();
+			Windows windows = ChestWindow(row);
+			VideoRewardWindow window = windows.videoRewardBooster;
 			windows.ShowWindow(WindowType.videoRewardBooster);
 			// The first chest is the free one; after it the second lights up and waits for a video.
 			Host.Run(300);
@@ -269,6 +276,42 @@ namespace Game.Tests
 			// The third chest finds no video within its wait: the window closes.
 			Host.Run(400);
 			Assert.False(window.gameObject.activeSelf);
+		}
+
+		[Fact]
+		public void AfterTheChestJustWonTheNextLightsAndPaysItsOwnReward()
+		{
+			PlayerPrefs.SetInt("videoRewardChestShowNumber", 2);
+			List<TreasureChest> row = new List<TreasureChest>();
+			ChestWindow(row).ShowWindow(WindowType.videoRewardBooster);
+			Host.Run(300);
+			// Chest 2 was won by the video that opened the window; chest 3 waits for its own.
+			Assert.False(row[2].transform.Find("claimButton").gameObject.activeSelf);
+			Assert.True(row[3].transform.Find("claimButton").gameObject.activeSelf);
+			long credits = gm.ActualCredits;
+			row[3].GetBonus();
+			Host.Run(2);
+			// 200 coins at the fourth step's 1.6.
+			Assert.Equal(credits + 320, (long)gm.ActualCredits);
+		}
+
+		[Fact]
+		public void WindowShownAgainPaysOneRewardPerVideo()
+		{
+			List<TreasureChest> row = new List<TreasureChest>();
+			Windows windows = ChestWindow(row);
+			windows.ShowWindow(WindowType.videoRewardBooster);
+			Host.Run(60);
+			windows.videoRewardBooster.HideWindow();
+			Host.Run(60);
+			// Shown a second time, chest 2 lights after chest 1, the one just won.
+			windows.ShowWindow(WindowType.videoRewardBooster);
+			Host.Run(300);
+			long credits = gm.ActualCredits;
+			row[2].GetBonus();
+			Host.Run(2);
+			// Chest 2 alone: 200 coins at 1.4.
+			Assert.Equal(credits + 280, (long)gm.ActualCredits);
 		}
 	}
 
