@@ -158,15 +158,9 @@ namespace Libs
 			return c.GetComponent<tk2dSprite>();
 		}
 
-		// Empties the list; the objects of listed components are destroyed.
+		// Empties the list; the listed objects are left alone (callers destroy their clones themselves).
 		public static void ClearItems<T>(this List<T> list)
 		{
-			foreach (T item in list)
-			{
-				Component c = item as Component;
-				if (c != null)
-					Object.Destroy(c.gameObject);
-			}
 			list.Clear();
 		}
 

@@ -11,6 +11,8 @@ namespace RenteNix
 		public float bonusGame;
 		// The bonus game's chance after the logic's override (-1 keeps the base).
 		public float bonusGameWanted;
+		// The config's bonus-game chance, the default for a machine without its own.
+		private float configBonusGame;
 
 		public void Load(XElement xel)
 		{
@@ -18,7 +20,7 @@ namespace RenteNix
 			if (prob == null)
 				return;
 			specialScatter = LoadValue(prob, "specialScatter", 1, 0.01f);
-			bonusGame = LoadValue(prob, "bonusGame", 0.3f, 0.01f);
+			bonusGame = configBonusGame = LoadValue(prob, "bonusGame", 0.3f, 0.01f);
 			collectionItem = prob.FloatAttribute("collectionItem", 0f);
 			RefreshBonusGameSpins();
 		}
@@ -26,7 +28,7 @@ namespace RenteNix
 		// A machine's own bonus-game and diamond chances (fractions).
 		public void LoadMachine(XElement machine)
 		{
-			bonusGame = machine.FloatAttribute("bonusGameWanted", bonusGame);
+			bonusGame = machine.FloatAttribute("bonusGameWanted", configBonusGame);
 			diamonds = machine.FloatAttribute("diamonds", 0f);
 			RefreshBonusGameSpins();
 		}

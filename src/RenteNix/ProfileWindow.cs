@@ -260,6 +260,13 @@ public class ProfileWindow: Window
 			UnityEngine.Object.Destroy(statItems[statInd].gameObject);
 		}
 		statItems.Clear();
+		// The league rows are cleared the same way, all but the template leaguePosItem.
+		foreach (ProfileLeaguePositionItem item in addedItems)
+		{
+			if (item != leaguePosItem)
+				UnityEngine.Object.Destroy(item.gameObject);
+		}
+		addedItems.Clear();
 
 		arrowLeft.OnClick -= this.ShowPageFromLeft;
 		arrowRight.OnClick -= this.ShowPageFromRight;
@@ -428,11 +435,6 @@ public class ProfileWindow: Window
 		// scaling above.
 		pos.x = bounds.max.x + 12;
 		playerPositionTrend.transform.position = pos;
-
-		if (playerPosition.text.IndexOf("offline") == -1)
-		{
-			playerPositionTrend.gameObject.Activate();
-		}
 
 
 

@@ -182,6 +182,11 @@ namespace Game.Tests
 			Assert.Equal(new[] { 150f, 150f, 50f, 50f, -50f, -50f }, rows.Select(r => r.transform.localPosition.y));
 			Assert.Equal("+5%", w.leagueText.text);
 			Assert.True(w.diamondPercents.activeSelf);
+			w.HideWindow();
+			Host.Run(60);
+			Tile(home, 1).infoButton.SimulateClick();
+			Host.Run(60);
+			Assert.Contains("Multiplier wild 2x / 3x", w.infoItems.Select(i => i.text.text));
 		}
 
 		[Fact]

@@ -104,6 +104,16 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void AMachineWithoutItsOwnBonusChanceHasTheConfigs()
+		{
+			GameManager gm = Player(1, 5000);
+			gm.LoadMachineConfig(4);
+			Assert.Equal(0.005f, gm.probabilities.bonusGameWanted, 4);
+			gm.LoadMachineConfig(1);
+			Assert.Equal(0.003f, gm.probabilities.bonusGameWanted, 4);
+		}
+
+		[Fact]
 		public void ScatterAndCollectionChancesFollowTheBetShare()
 		{
 			GameManager gm = Player(20, 100000);

@@ -299,12 +299,23 @@ namespace Game.Tests
 				Server.Players[p.Uid] = p;
 			ProfileWindow w = Shown(Profile());
 			RunUntilAnswered(() => w.leaguPosFocus.transform.parent == w.leaguePosItem.transform);
-			ProfileLeaguePositionItem[] rows = w.leaguePosItem.transform.parent.GetComponentsInChildren<ProfileLeaguePositionItem>(true).OrderByDescending(r => r.transform.localPosition.y).ToArray();
+			Func<ProfileLeaguePositionItem[]> board = () => w.leaguePosItem.transform.parent.GetComponentsInChildren<ProfileLeaguePositionItem>(true).OrderByDescending(r => r.transform.localPosition.y).ToArray();
+			ProfileLeaguePositionItem[] rows = board();
 			Assert.Equal(new[] { "Ann", "Cid", "Guest", "Bob" }, rows.Select(r => r.nameText.text));
 			Assert.Equal(new[] { "1.", "2.", "3.", "4." }, rows.Select(r => r.positionText.text));
 			Assert.Same(w.leaguePosItem, rows[2]);
 			Assert.True(w.leaguPosFocus.activeSelf);
 			Assert.False(w.leaguePostionInfoText.gameObject.activeSelf);
+			// The arrow is off: the place has not changed.
+			Assert.False(w.playerPositionTrend.gameObject.activeSelf);
+
+			// Hidden and shown again, the board is built anew, not added to.
+			Server.Players["b"].Name = "Ben";
+			w.HideWindow();
+			Host.Run(60);
+			Shown(w);
+			RunUntilAnswered(() => board().Any(r => r.nameText.text == "Ben"));
+			Assert.Equal(new[] { "Ann", "Cid", "Guest", "Ben" }, board().Select(r => r.nameText.text));
 		}
 	}
 }

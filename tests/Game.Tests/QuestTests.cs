@@ -461,6 +461,7 @@ namespace Game.Tests
 			Assert.True(tut.CheckShowTutorial());
 			Assert.Equal("home_quest_tab", tut.TutObject.tag);
 			Host.Run(60);
+			Assert.Equal("Tap here to see more quests.", tut.tutText.text);
 			tut.TutObject.GetComponent<tk2dUIItem>().SimulateClick();
 			Assert.True(Storage.GetBool("tut_home_quest_tab"));
 

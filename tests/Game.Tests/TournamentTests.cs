@@ -93,6 +93,23 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void SwitchingTabsKeepsTheRowTemplate()
+		{
+			TournamentsMenuWindow m = Menu();
+			Add("a", 1, 100, 600);
+			Add("b", 1, 200, 600);
+			Add("high", 1, 10000, 600);
+			Func<tk2dUIItem, int> show = tab =>
+			{
+				tab.SimulateClick();
+				RunUntilAnswered(() => !m.infoText.gameObject.activeSelf);
+				Host.Run(3);
+				return m.tournamentItem.transform.parent.GetComponentsInChildren<TournamentItem>().Length;
+			};
+			Assert.Equal(new[] { 2, 1, 2 }, new[] { show(m.tournametsLowTab), show(m.tournametsTab), show(m.tournametsLowTab) });
+		}
+
+		[Fact]
 		public void HistoryClaimPaysAWinOnceAndAFailedClaimCanBeRetried()
 		{
 			GameServer.Tournament a = Add("a", 1, 100, -7200, 800, 500);
