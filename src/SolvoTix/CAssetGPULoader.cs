@@ -33,6 +33,11 @@ namespace SolvoTix
 			activeCamera.targetTexture = renderTexture;
 		}
 
+		private void OnDestroy()
+		{
+			Destroy( renderTexture );
+		}
+
 		/// <summary>
 		/// Pre-loads object
 		/// </summary>

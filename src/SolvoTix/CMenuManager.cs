@@ -248,6 +248,10 @@ namespace SolvoTix
 		public CMenuBase OpenMenu(int pId, bool pCloseCurrent = true, bool pPlayAnim = true)
 		{
 			CMenuBase openingMenu = this.GetMenu(pId);
+			if (openingMenu == null)
+			{
+				return null;
+			}
 
 			if (pCloseCurrent)
 			{
@@ -269,7 +273,7 @@ namespace SolvoTix
 		public bool IsMenuActive(int pId)
 		{
 			CMenuBase menu = GetMenu(pId);
-			return menu.IsActive;
+			return menu != null && menu.IsActive;
 		}
 
 		public CMenuBase CloseMenu(int pId, bool pPlayAnim = true)

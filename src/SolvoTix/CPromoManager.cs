@@ -238,12 +238,14 @@ namespace SolvoTix
 			{
 				nextHitTime = DateTime.Now + TimeSpan.FromHours(1);
 				SetDateTimePref(prefsNextHitTime, nextHitTime);
+				www.Dispose();
 				yield break;
 			}
 
 			nextHitTime = DateTime.Now + TimeSpan.FromHours(hitPeriodHours);
 			SetDateTimePref(prefsNextHitTime, nextHitTime);
 			Response response = responseParser.ParseResponse( www.text);
+			www.Dispose();
 			// A reply that does not parse is rejected.
 			if (response == null)
 				yield break;
@@ -377,10 +379,12 @@ namespace SolvoTix
 				{
 					StartCoroutine(FetchImageAtUrl(app.ImageUrl, delegate(Texture2D texture)
 					{
-						if (!texture)
+						if (!texture || !SaveImage(texture))
+						{
+							if (OnInfoRefreshed != null)
+								OnInfoRefreshed();
 							return;
-						if (!SaveImage(texture))
-							return;
+						}
 						PlayerPrefs.SetString(prefsAppName, app.Name);
 						PlayerPrefs.SetString(prefsAppBundleId, app.BundleId);
 						PlayerPrefs.SetString(prefsAppUrl, app.ShopUrl);
@@ -452,11 +456,9 @@ namespace SolvoTix
 		{
 			WWW www = new WWW(url);
 			yield return www;
-			if (string.IsNullOrEmpty(www.error))
-			{
-				if (OnGetTexture != null)
-					OnGetTexture(www.texture);
-			}
+			// A failed download gives null, so the caller still hears of it.
+			if (OnGetTexture != null)
+				OnGetTexture(string.IsNullOrEmpty(www.error) ? www.texture : null);
 			www.Dispose();
 			www = null;
 		}

@@ -138,19 +138,19 @@ namespace SolvoTix {
 				}
 				case EShadowsQuality.Medium: {
 					QualitySettings.shadowDistance = 20.00f;
-					QualitySettings.shadowCascades = 5;
+					QualitySettings.shadowCascades = 4;
 					QualitySettings.shadowResolution = ShadowResolution.Medium;
 					break;
 				}
 				case EShadowsQuality.Height: {
 					QualitySettings.shadowDistance = 50.00f;
-					QualitySettings.shadowCascades = 10;
+					QualitySettings.shadowCascades = 4;
 					QualitySettings.shadowResolution = ShadowResolution.High;
 					break;
 				}
 				case EShadowsQuality.Ultra: {
 					QualitySettings.shadowDistance = 100.00f;
-					QualitySettings.shadowCascades = 15;
+					QualitySettings.shadowCascades = 4;
 					QualitySettings.shadowResolution = ShadowResolution.VeryHigh;
 					break;
 				}
