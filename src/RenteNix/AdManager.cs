@@ -713,7 +713,7 @@ namespace RenteNix
 			if(ConfigDebug.Instance.debugMode)
 			{
 				Debug.Log("#### intersitial: " + interstitial);
-				Debug.Log("#### intersitial loaded: " + interstitial.IsLoaded());
+				Debug.Log("#### intersitial loaded: " + (interstitial != null && interstitial.IsLoaded()));
 			}
 			if(interstitial != null && interstitial.IsLoaded())
 			{

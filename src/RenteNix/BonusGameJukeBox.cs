@@ -402,8 +402,10 @@ public class BonusGameJukeBox : WindowGame
 			
 			if(wannaFindObject.winAmount != -1)
 			{
-				// A stop is worth its item value times the current bet, counted up over 0.6 s.
-				LeanTween.value (gameObject, SetWinValue, (float)actualWin, (float)(actualWin + wannaFindObject.winAmount * (int)gm.ActualBet), 0.6f);
+				// A stop is worth its item value times the current bet, counted up over 0.6 s; the
+				// tween runs over 0..1 so the total stays in double precision.
+				double winFrom = actualWin, winTo = actualWin + wannaFindObject.winAmount * (int)gm.ActualBet;
+				LeanTween.value (gameObject, t => SetWinValue(winFrom + (winTo - winFrom) * t), 0f, 1f, 0.6f);
 			}
 			
         	startButton.enabled = true;
@@ -429,7 +431,8 @@ public class BonusGameJukeBox : WindowGame
 
         // Last spin: the final value is added first, and panels are shown only after the count-up
         // finishes, so the paid total includes it.
-        LeanTween.value (gameObject, SetWinValue, (float)actualWin, (float)(actualWin + wannaFindObject.winAmount * (int)gm.ActualBet), 0.6f).setOnComplete (CallShowPanels);
+        double lastFrom = actualWin, lastTo = actualWin + wannaFindObject.winAmount * (int)gm.ActualBet;
+        LeanTween.value (gameObject, t => SetWinValue(lastFrom + (lastTo - lastFrom) * t), 0f, 1f, 0.6f).setOnComplete (CallShowPanels);
 
     }
 
@@ -438,7 +441,7 @@ public class BonusGameJukeBox : WindowGame
         ShowPanels (ShowWinAndEnd);   
     }
 
-    private void SetWinValue(float winValue)
+    private void SetWinValue(double winValue)
     {
         // Floor keeps the shown and paid total whole while tween steps pass through fractional
         // values.

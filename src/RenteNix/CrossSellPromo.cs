@@ -82,6 +82,7 @@ namespace RenteNix
 				installButton.gameObject.SetActive(false);
 				return;
 			}
+			installButton.gameObject.SetActive(true);
 	
 			title.text = CTranslation.Instance.GetText("CrossSellPromo.InstallNewGame") + " " + appInfo.Name;
 			// Caps the title's width at 650 units so long app names still fit.

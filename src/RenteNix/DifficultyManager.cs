@@ -112,6 +112,7 @@ namespace RenteNix
 			Storage.DeleteKey("ingamequest_difficulty_easy");
 			Storage.DeleteKey("ingamequest_difficulty_medium");
 			Storage.DeleteKey("ingamequest_difficulty_hard");
+			easyCoeff = mediumCoeff = hardCoeff = 0;
 		}
 
 		float GetWeight(int coeff)

@@ -49,8 +49,9 @@ namespace RenteNix
 						Texture2D profile = new Texture2D(60, 60, TextureFormat.RGB24, false);
 						byte[] data = File.ReadAllBytes(this.profileImageFile);
 						// LoadImage resizes the texture to the stored image, so the 60x60 size
-						// only matters until the data is loaded.
-						profile.LoadImage(data);
+						// only matters until the data is loaded. A file it cannot read goes to the catch.
+						if (!profile.LoadImage(data))
+							throw new InvalidDataException();
 
 						picture = profile;
 
@@ -113,29 +114,29 @@ namespace RenteNix
 				if ( error == null && result != null)
 				{
 					userId = result.id;
-					// Only a guest is renamed and saved, so an already named player keeps its name
-					// and no picture fetch is started here.
+					// Only a guest is renamed and saved, so an already named player keeps its name;
+					// the picture is fetched for either.
 					if(gm.PlayerIsGuest)
 					{
 						gm.PlayerName = result.name;
 						gm.FcbId = result.id;						
 						gm.PlayerIsGuest = false;
 						Storage.Save();
+					}
 
-						string location = null == result.location ? string.Empty : result.location.name;
-						if (null != OnGetMe)
-							OnGetMe();
-						// A picture already in memory is handed back through OnPicture so
-						// OnGetPicture listeners still fire without a download.
-						if(picture)
-						{
-							this.OnPicture(picture);
-						}
-						else
-						{
-							string path = "http://graph.facebook.com/" + userId + "/picture?type=normal&height=60&width=60";
-							StartCoroutine(Facebook.instance.fetchImageAtUrl(path, this.OnPicture));
-						}
+					string location = null == result.location ? string.Empty : result.location.name;
+					if (null != OnGetMe)
+						OnGetMe();
+					// A picture already in memory is handed back through OnPicture so
+					// OnGetPicture listeners still fire without a download.
+					if(picture)
+					{
+						this.OnPicture(picture);
+					}
+					else
+					{
+						string path = "http://graph.facebook.com/" + userId + "/picture?type=normal&height=60&width=60";
+						StartCoroutine(Facebook.instance.fetchImageAtUrl(path, this.OnPicture));
 					}
 				}
 			});			

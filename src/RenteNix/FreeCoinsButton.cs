@@ -33,6 +33,7 @@ namespace RenteNix
     public bool Enabled { get { return uiItem.enabled; } }
 
     float startAlpha = 0.2f;
+    bool fadingIn = false;
 
     #region -=== UNITY CALLBACKS ===-
 
@@ -139,8 +140,9 @@ namespace RenteNix
 
     public void WannaShow()
     {
-      // Already active, so a repeated request does not restart the fade.
-      if (uiItem.enabled) return;
+      // Already active or fading in, so a repeated request does not restart the fade.
+      if (uiItem.enabled || fadingIn) return;
+      fadingIn = true;
 
       // Fades from startAlpha to full over 0.6 s; clicks stay disabled until AnimateValue runs on
       // completion.
@@ -159,6 +161,7 @@ namespace RenteNix
     // Анимация активации кнопки
     void AnimateValue()
     {
+      fadingIn = false;
       highlight.StartEffect(HighlightMode.highlight3);
       uiItem.enabled = true;
     }

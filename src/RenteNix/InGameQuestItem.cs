@@ -238,7 +238,7 @@ namespace RenteNix
             if (!okToLoad)
             {
                 loadAfterDownload = false;
-                if (gm.TournamentMode && inGameQuest.AssetNumber == GameManagerStatics.tournamentMachineId)
+                if (gm.TournamentMode && inGameAssetNum == GameManagerStatics.tournamentMachineId)
                 {
                     loadAfterDownload = true;
                 }
@@ -440,7 +440,7 @@ namespace RenteNix
         void DownloadError(MachineInfo mi)
         {
             RefreshInfo();
-            if (gm.TournamentMode && (GameManagerStatics.tournamentMachineId == inGameQuest.AssetNumber))
+            if (gm.TournamentMode && (GameManagerStatics.tournamentMachineId == inGameAssetNum))
             {
                 gm.ClearTournament();
             }

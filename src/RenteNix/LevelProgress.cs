@@ -311,7 +311,7 @@ namespace RenteNix
 
 				// The arrow is shown again only if a save step hid it; it drops in with a bounce
 				// and then gets a fresh Highlight.
-				if (levelProgressArrow != null)
+				if (levelProgressArrow != null && arrowSaved)
 				{
 					while (CheckTutorialActive(tut) || CheckWindowsOpened(win))
 					{

@@ -216,7 +216,6 @@ namespace RenteNix
 
 			button.OnClick += ToggleWindow;
 			gestureDetector.OnSwipe += OnSwipe;
-			// The claim handler is never removed in OnDisable, so each enable adds it once more.
 			claimButton.OnClick += GoToQuestMenu;
 		}
 
@@ -238,6 +237,7 @@ namespace RenteNix
 
 			button.OnClick -= ToggleWindow;
 			gestureDetector.OnSwipe -= OnSwipe;
+			claimButton.OnClick -= GoToQuestMenu;
 		}
 
 		private void OnSwipe(GestureDetector.SwipeDirection dir, Vector2 startPos, float length)

@@ -146,13 +146,13 @@ namespace RenteNix {
         }
 
         /// <summary>
-        /// Pulse is started after chestEnabled is set to false here, so its loop does not run.
+        /// Pulse is started after chestEnabled is set here, so the chest pulses until GetBonus.
         /// </summary>
         public IEnumerator Enable() {            
             yield return new WaitForSeconds(1.5f);
 
             LightUp();
-            chestEnabled = false;
+            chestEnabled = true;
             gold.SetActive(true);
             chestLock.SetActive(false);
             coverUp.SetActive(true);

@@ -291,12 +291,15 @@ namespace RenteNix
                     if(hl != null) {
                         hl.StartEffect(HighlightMode.lightUp);
                         
-                        btn.OnClick += delegate() {
+                        System.Action stopHighlight = null;
+                        stopHighlight = delegate() {
+                            btn.OnClick -= stopHighlight;
                             if(hl != null) {
                                 hl.StopEffect();
                                 GameObject.Destroy(hl);
                             }
                         };
+                        btn.OnClick += stopHighlight;
                     }
             }
 
