@@ -51,8 +51,8 @@ namespace RenteNix {
 				worlds[0].CheckWorld();
 
 			}
-			// gm.worlds is indexed with slot numbers, so it needs at least as many entries as
-			// there are slots.
+			// gm.worlds is indexed with slot numbers; past its end it returns null, so slots
+			// without a loaded world show "coming soon".
 			for (int i = 1; i < worlds.Length; i++) {
 				if (gm.worlds[i] == null) {
 					worlds[i].worldIcon.SetSprite(worldInfoCollectionData, "Map_comingSoon");

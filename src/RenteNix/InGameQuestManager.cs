@@ -132,8 +132,11 @@ namespace RenteNix
                 if (Storage.HasKey("ingamequest_" + mi.assetNum))
                 {
                     InGameQuest q = questBuilder.CreateQuest(mi.assetNum, this, gm);
-                    // CreateQuest returns null for an unknown stored type, and this line would
-                    // then throw on q.
+                    // CreateQuest returns null for an unknown stored type; no quest is restored then.
+                    if (q == null)
+                    {
+                        continue;
+                    }
                     if (q.GetTime().TotalSeconds <= 0 && !q.IsDone())
                     {
                         q.ClearStats();

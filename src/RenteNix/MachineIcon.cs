@@ -222,9 +222,9 @@ namespace RenteNix
 
             GameObject iconEffectInst;
 
-            // An effect instance is created on every call, including the calls after a download,
-            // and parented to the tile.
-            if (iconEffectName != string.Empty)
+            // The effect instance is created on the first call only and parented to the tile; the
+            // calls after a download keep it.
+            if (iconEffectName != string.Empty && iconEffectPrefab == null)
             {
                 iconEffectPrefab = (GameObject)Resources.Load(iconEffectName);
                 iconEffectInst = (GameObject)Instantiate(iconEffectPrefab);

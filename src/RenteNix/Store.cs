@@ -36,6 +36,10 @@ namespace RenteNix
 				return;
 			}
 
+			// Emptied on every Load, as the coefficient table below is, so a reload replaces the items.
+			items.Clear();
+			specials.Clear();
+
 			// Packs are added in this fixed order, not in document order; absent ones are skipped.
 			string[] defPackIds={"mega","huge","big","mostpopular","small2"};
 			foreach( string defPackId in defPackIds ) {

@@ -162,6 +162,13 @@ namespace Game.Tests
 			Store other = new Store();
 			other.Load(XElement.Parse("<cfg><store><mega id='m' coins='1'/><small2 id='s' coins='2'/></store></cfg>"));
 			Assert.Equal(new[] { "m", "s" }, other.items.Select(i => i.itemId));
+
+			// A reload with updated XML replaces the packs and specials.
+			other.Load(XElement.Parse("<cfg><store><mega id='m' coins='3'/><special num='1' random='1'/></store></cfg>"));
+			other.Load(XElement.Parse("<cfg><store><mega id='m' coins='4'/><special num='1' random='1'/></store></cfg>"));
+			Assert.Equal(new[] { "m", "coins_pack_special1" }, other.items.Select(i => i.itemId));
+			Assert.Equal(4, other.GetItemByID("m").coins);
+			Assert.Single(other.specials);
 		}
 	}
 }

@@ -159,9 +159,11 @@ namespace Game.Tests
 			StoreQuest(1, "SPINS", 2, 500, 60, now);
 			StoreQuest(2, "BONUS_GAMES", 1, 200, 60, now.AddHours(-2));
 			StoreQuest(3, "BONUS_GAMES", 1, 200, 60, now.AddHours(-2), 1);
+			StoreQuest(4, "OLD_TYPE", 1, 200, 60, now);
 			InGameQuestManager m = Reload(gm);
 
-			// Machine 2's time ran out unfinished; machine 3's finished quest stays to be claimed.
+			// Machine 2's time ran out unfinished; machine 3's finished quest stays to be claimed;
+			// machine 4's stored type is unknown, so nothing is restored for it.
 			Assert.Equal(new[] { 1, 3 }, m.InGameQuests.Select(q => q.AssetNumber));
 			Assert.False(Storage.HasKey("ingamequest_2"));
 			InGameQuest spins = m.GetQuest(1);
