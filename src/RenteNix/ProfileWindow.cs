@@ -600,6 +600,10 @@ public class ProfileWindow: Window
 		int userPos = gm.onlineInfo.LastLeaguePosition;
 		long userPoints = gm.league.LeaguePoints;
 
+		// The focus marker leaves the player's row before rows are copied from it, so no copy
+		// carries one; it goes back to that row below.
+		leaguPosFocus.transform.parent = leaguePosItem.transform.parent;
+
 		XElement xUsersUp = root.Element("usersUp");
 		if (xUsersUp != null)
 		{
@@ -684,7 +688,7 @@ public class ProfileWindow: Window
 			}
 		}
 
-		leaguePositionItems.OnUpdatePosition += UpdateLeaguePositionItems;
+		leaguePositionItems.OnUpdatePosition = UpdateLeaguePositionItems;
 		float itemSize = 8;
 		// The visible window is eight rows tall (8 * 50 = 400).
 		float size = leaguePositionItems.InitDrag(itemSize * yDf, -28);

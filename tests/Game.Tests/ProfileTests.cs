@@ -327,6 +327,9 @@ namespace Game.Tests
 			Shown(w);
 			RunUntilAnswered(() => board().Any(r => r.nameText.text == "Ben"));
 			Assert.Equal(new[] { "Ann", "Cid", "Guest", "Ben" }, board().Select(r => r.nameText.text));
+			// The player's row alone holds the focus marker; no copied row carries one.
+			RunUntilAnswered(() => w.leaguPosFocus.transform.parent == w.leaguePosItem.transform);
+			Assert.Equal(new[] { false, false, true, false }, board().Select(r => r.GetComponentsInChildren<Transform>(true).Any(t => t.name == w.leaguPosFocus.name)));
 		}
 	}
 }
