@@ -234,9 +234,9 @@ namespace SolvoTix {
             // chance to clip it. The bounds for the UVs come from these vertices.
             if (pLastPlane) {
                 AddTriangle(borderVerts[pVert1], borderVerts[pVert2], borderVerts[pVert3]);
-                CheckMinMax(vert1);
-                CheckMinMax(vert2);
-                CheckMinMax(vert3);
+                CheckMinMax(borderVerts[pVert1]);
+                CheckMinMax(borderVerts[pVert2]);
+                CheckMinMax(borderVerts[pVert3]);
             }
 
             return true;

@@ -321,10 +321,9 @@ namespace SolvoTix
             var actualData = pData as PointerEventData;
             if (actualData != null)
             {
-                var touch = Input.GetTouch(0);
-                // Both positions start at the touch point, so the first delta is zero.
-                lastPosNew = touch.position;
-                actualPosNew = touch.position;
+                // Both positions start at the pointer (touch or mouse), so the first delta is zero.
+                lastPosNew = actualData.position;
+                actualPosNew = actualData.position;
                 isDragging = true;
             }
             else
@@ -338,8 +337,7 @@ namespace SolvoTix
             UnityEngine.EventSystems.PointerEventData d = pData as UnityEngine.EventSystems.PointerEventData;
             if (d != null)
             {
-                var touch = Input.GetTouch(0);
-                actualPosNew = touch.position;
+                actualPosNew = d.position;
             }
             else
             {
@@ -352,9 +350,8 @@ namespace SolvoTix
             var actualData = pData as PointerEventData;
             if (actualData != null)
             {
-                var touch = Input.GetTouch(0);
-                lastPosNew = touch.position;
-                actualPosNew = touch.position;
+                lastPosNew = actualData.position;
+                actualPosNew = actualData.position;
                 isDragging = false;
 
                 // Without coasting an autorotating axis goes back to its own speed at once.
@@ -503,11 +500,11 @@ namespace SolvoTix
             {
                 // For a negative direction the floor is mirrored. With axis1Autorotate 1 the value
                 // rises toward -1 and stays there, so coasting ends in autorotation the opposite
-                // way.
+                // way; a negative autorotate speed keeps its own sign.
                 axis1.Value += smoothness;
-                if (axis1.Value > -axis1Autorotate)
+                if (axis1.Value > -Mathf.Abs(axis1Autorotate))
                 {
-                    axis1.Value = -axis1Autorotate;
+                    axis1.Value = -Mathf.Abs(axis1Autorotate);
                 }
             }
 
@@ -522,9 +519,9 @@ namespace SolvoTix
             else
             {
                 axis2.Value += smoothness;
-                if (axis2.Value > -axis2Autorotate)
+                if (axis2.Value > -Mathf.Abs(axis2Autorotate))
                 {
-                    axis2.Value = -axis2Autorotate;
+                    axis2.Value = -Mathf.Abs(axis2Autorotate);
                 }
             }
 

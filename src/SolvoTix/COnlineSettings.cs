@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 
 namespace SolvoTix
@@ -27,7 +28,7 @@ namespace SolvoTix
             if (string.IsNullOrEmpty(settingsJson))
             {
                 this.settingsJson = string.Empty;
-                settings.Clear();
+                settings?.Clear();
                 PlayerPrefs.SetString(prefsSettingsJson, this.settingsJson);
                 return;
             }
@@ -63,9 +64,9 @@ namespace SolvoTix
 
 			if (hasKey)
 			{
-				// The cast throws for any non-string value, so the typed getters read only
-				// string-valued entries.
-				value = (string) valueObject;
+				// Numbers and booleans come back as their invariant text, so the typed getters
+				// read them as well as string-valued entries.
+				value = System.Convert.ToString(valueObject, CultureInfo.InvariantCulture);
 				return true;
 			}
 			value = string.Empty;
@@ -91,8 +92,8 @@ namespace SolvoTix
 
 			if (hasKey)
 			{
-				// Parsing uses the device's current culture for the decimal separator.
-				return float.TryParse(number, out value);
+				// The server writes a point as the decimal separator, whatever the device's culture.
+				return float.TryParse(number, NumberStyles.Float, CultureInfo.InvariantCulture, out value);
 			}
 
 			value = 0f;

@@ -78,9 +78,9 @@ namespace SolvoTix
 			// Setting active false stops the loop without firing the completion callback.
 			while(active)
 			{
-				// With the timer path the step is delta divided by fade speed, e.g. 0.02 s / 0.4 =
-				// 0.05 per frame; the Time.deltaTime path ignores fade speed.
-				float time = pUseTimesSale ? Time.deltaTime : timer.deltaTime / pFadeSpeed;
+				// The step is delta divided by fade speed, e.g. 0.02 s / 0.4 = 0.05 per frame, on
+				// either clock.
+				float time = (pUseTimesSale ? Time.deltaTime : timer.deltaTime) / pFadeSpeed;
 
 				switch(fadeType)
 				{
@@ -166,6 +166,8 @@ namespace SolvoTix
 
 		private void Prepare()
 		{
+			// A new fade replaces a running one, so only one loop steps alpha and calls back.
+			StopAllCoroutines();
 			finalSceneCompleted = false;
 			active = true;
 		}

@@ -14,6 +14,8 @@ namespace UnityEngine.EventSystems
 	public class PointerEventData : BaseEventData
 	{
 		public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
+
+		public Vector2 position { get; set; }
 	}
 
 	public enum EventTriggerType

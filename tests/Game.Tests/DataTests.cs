@@ -96,6 +96,29 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void Online_settings_read_json_numbers_and_booleans_and_a_point_on_a_comma_culture()
+		{
+			System.Globalization.CultureInfo culture = System.Globalization.CultureInfo.CurrentCulture;
+			System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("cs-CZ");
+			try
+			{
+				COnlineSettings settings = COnlineSettings.Instance;
+				settings.SaveSettings("{\"adsEvery\":3,\"ratio\":0.5,\"vip\":true,\"bonus\":\"1.25\"}");
+				Assert.True(settings.IntSetting("adsEvery", out int every));
+				Assert.Equal(3, every);
+				Assert.True(settings.FloatSetting("ratio", out float ratio));
+				Assert.Equal(0.5f, ratio);
+				Assert.True(settings.BoolSetting("vip", out bool vip) && vip);
+				Assert.True(settings.FloatSetting("bonus", out float bonus));
+				Assert.Equal(1.25f, bonus);
+			}
+			finally
+			{
+				System.Globalization.CultureInfo.CurrentCulture = culture;
+			}
+		}
+
+		[Fact]
 		public void Online_settings_that_are_no_object_or_null_answer_nothing()
 		{
 			COnlineSettings settings = COnlineSettings.Instance;

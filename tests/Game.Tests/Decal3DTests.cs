@@ -153,6 +153,18 @@ namespace Game.Tests
 			SpanOneByOne(mesh.uv);
 		}
 
+		// At 60 degrees off the wall's normal the wall leaves the box through its back and front faces,
+		// so the last plane clips border pieces; the UVs still span the cut piece.
+		[Fact]
+		public void SlantClickCutThroughTheBoxsBackHasUvsOverTheDecal()
+		{
+			Vector3 hit = WallPos + new Vector3(0.4f, 0.3f, 0f), dir = Quaternion.Euler(0f, 60f, 0f) * Vector3.forward;
+			Camera.main.transform.position = hit - dir * 6f;
+			Camera.main.transform.rotation = Quaternion.LookRotation(dir);
+			Click(hit);
+			SpanOneByOne(Assert.Single(Decals()).GetComponent<MeshFilter>().sharedMesh.uv);
+		}
+
 		[Fact]
 		public void ClickThatHitsNothingLeavesEverything()
 		{

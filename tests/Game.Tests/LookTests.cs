@@ -308,12 +308,15 @@ namespace Game.Tests
 			return LookScene.Add<CModelRotator>(go, all);
 		}
 
-		// The event system's part: the finger is at (x, y) and the trigger gets the event.
-		private static void Pointer(CModelRotator r, float x, float y, TouchPhase phase)
+		// The event system's part: the finger (or, with no touch, the mouse) is at (x, y) and the trigger gets the event.
+		private static void Pointer(CModelRotator r, float x, float y, TouchPhase phase, bool mouse = false)
 		{
-			Finger(x, y, phase);
+			if (!mouse)
+			{
+				Finger(x, y, phase);
+			}
 			EventTrigger t = r.GetComponent<EventTrigger>();
-			PointerEventData data = new PointerEventData(null);
+			PointerEventData data = new PointerEventData(null) { position = new Vector2(x, y) };
 			if (phase == TouchPhase.Began)
 			{
 				t.OnPointerDown(data);
@@ -369,10 +372,13 @@ namespace Game.Tests
 		{
 			GameObject plain = new GameObject("Plain");
 			Rotator(plain, true, "axis1Autorotate", 0.5f);
+			GameObject back = new GameObject("Back");
+			Rotator(back, true, "axis1Autorotate", -0.5f, "smoothMoving", true);
 			GameObject model = new GameObject("Model");
 			CModelRotator r = Rotator(model, true, "axis1Autorotate", 0.5f, "smoothMoving", true, "axis1MaxRotationSpeed", 2f);
 			Host.Run(10, Dt);
 			Assert.Equal(5f, Yaw(plain.transform), 2);
+			Assert.Equal(-5f, Yaw(back.transform), 2);
 			Assert.Equal(5f, Yaw(model.transform), 2);
 
 			Flick(r, 100, 130);
@@ -392,6 +398,20 @@ namespace Game.Tests
 			Flick(r, 160, 100);
 			Assert.Equal(1.5f, Turn(model), 2);
 			Assert.Equal(1.5f, Turn(model), 2);
+		}
+
+		[Fact]
+		public void AMouseDragWithNoTouchTurnsTheModelByThePointersMotion()
+		{
+			GameObject model = new GameObject("Model");
+			CModelRotator r = Rotator(model, true);
+			Host.Step(Dt);
+			Pointer(r, 100, 100, TouchPhase.Began, mouse: true);
+			Host.Step(Dt);
+			Pointer(r, 130, 100, TouchPhase.Moved, mouse: true);
+			Host.Run(2, Dt);
+			Pointer(r, 130, 100, TouchPhase.Ended, mouse: true);
+			Assert.Equal(3f, Yaw(model.transform), 2);
 		}
 
 		[Fact]

@@ -275,5 +275,19 @@ namespace Game.Tests
 			Assert.True(called && built);
 			Assert.Equal(1f, GUI.lastDrawColor.a);
 		}
+
+		[Fact]
+		public void AFadeStartedDuringAnotherReplacesIt()
+		{
+			int first = 0, second = 0;
+			CSceneFadeOutSingleton fade = CSingleton<CSceneFadeOutSingleton>.Instance;
+			fade.StartSceneEnd(() => first++);
+			Host.Run(6);
+			fade.StartSceneEnd(() => second++);
+			Host.Run(6);
+			Assert.InRange(GUI.lastDrawColor.a, 0.4f, 0.6f);
+			Host.Run(24);
+			Assert.Equal((0, 1), (first, second));
+		}
 	}
 }
