@@ -82,10 +82,9 @@ public class ParticleSimulator : MonoBehaviour {
         if(!vertical && onlyTopScreen)
         {
             currentY += 350;
-            // This changes a static field, so every ParticleType in every simulator gets the
-            // halved spacing from then on.
-            ParticleType.ChangeToTopScreen();
         }
+        // The spacing is a static field, so each simulator sets it again before placing its rows.
+        ParticleType.ChangeToTopScreen(!vertical && onlyTopScreen);
 
         listParticles = new List<Particle>();
         FillParticlesList();
@@ -99,10 +98,6 @@ public class ParticleSimulator : MonoBehaviour {
             for (int j = 0; j < particle.count; j++)
             {
 
-                // This writes to the prefab's sprite, not the clone, so the tint reaches every
-                // instance created from it afterwards.
-                particle.ChangeAlpha();
-
                 if (vertical)
                 {
                     // Columns are evenly spread over 1250 units and centred in their slots; with
@@ -115,6 +110,9 @@ public class ParticleSimulator : MonoBehaviour {
                     // spacing is 200 and y runs 85, 285, 485 and 685.
                     tempParticle = Instantiate(particle.prefab, new Vector3(currentX, currentY + particle.ReturnHorizontalSpace() / 2 + j * particle.ReturnHorizontalSpace(), defaultZ), particle.prefab.transform.rotation);
                 }
+
+                // The clone gets the alpha, not the shared prefab.
+                particle.ChangeAlpha(tempParticle);
 
                 tempParticle.SetParent(gameObject);
 
@@ -179,9 +177,9 @@ public class ParticleSimulator : MonoBehaviour {
         /// <summary>
         /// The sprite keeps its color and only alpha is replaced.
         /// </summary>
-        public void ChangeAlpha()
+        public void ChangeAlpha(GameObject particle)
         {
-            var speedTextMesh = prefab.GetComponent<tk2dSprite>();
+            var speedTextMesh = particle.GetComponent<tk2dSprite>();
             particleColor = speedTextMesh.color;
             particleColor.a = alpha;
             speedTextMesh.color = particleColor;
@@ -198,9 +196,9 @@ public class ParticleSimulator : MonoBehaviour {
         {
             return horizontalSpacing / count;
         }
-        public static void ChangeToTopScreen()
+        public static void ChangeToTopScreen(bool topScreen)
         {
-            horizontalSpacing = 400;
+            horizontalSpacing = topScreen ? 400 : 800;
         }
     }
 

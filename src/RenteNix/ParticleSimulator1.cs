@@ -145,10 +145,6 @@ public class ParticleSimulator1 : MonoBehaviour {
             for (int j = 0; j < particle.count; j++)
             {
 
-                // This tints the shared prefab, so a later type that uses the same prefab
-                // overrides the color.
-                particle.ChangeAlpha();
-
                 if (vertical)
                 {
                     // Vertical particles start at a random x between the side bounds. currentX is
@@ -160,6 +156,9 @@ public class ParticleSimulator1 : MonoBehaviour {
                     // Horizontal particles start on the side edge at a random height.
                     tempParticle = Instantiate(particle.prefab, new Vector3(currentX, UnityEngine.Random.Range(botDefaultY, topDefaultY), defaultZ), particle.prefab.transform.rotation);
                 }
+
+                // The clone is tinted, not the shared prefab.
+                particle.ChangeAlpha(tempParticle);
 
                 tempParticle.SetParent(gameObject);
 
@@ -275,9 +274,9 @@ public class ParticleSimulator1 : MonoBehaviour {
         /// The whole color is replaced, alpha included, so a transparent tint can hide the sprite
         /// completely.
         /// </summary>
-        public void ChangeAlpha()
+        public void ChangeAlpha(GameObject particle)
         {
-            var speedTextMesh = prefab.GetComponent<tk2dSprite>();
+            var speedTextMesh = particle.GetComponent<tk2dSprite>();
             speedTextMesh.color = particleColor;
 
         }
@@ -398,20 +397,20 @@ public class ParticleSimulator1 : MonoBehaviour {
                 if (bumping)
                 {
 
-                    // Translate runs in local space, so a rotating sprite drifts along its own
-                    // turning axes, not straight across the screen.
+                    // Translate runs in world space, so a rotating sprite still travels straight
+                    // across the screen.
                     Vector2 translation = new Vector2(directionY, Mathf.Sin(radBumping)) * speed * Time.deltaTime;
                     if (vertical)
                     {
                         if (bumpBoolConcreteListOfObjects)
                         {
-                            go.transform.Translate(new Vector3(translation.y, translation.x));
+                            go.transform.Translate(new Vector3(translation.y, translation.x), Space.World);
                         }
                         else
                         {
                             // A type with bump turned off moves in a straight slanted line. A
                             // sideFly of 0.5 adds half the forward speed sideways.
-                            go.transform.Translate(new Vector3(sideFly, directionY, 0) * speed * Time.deltaTime);
+                            go.transform.Translate(new Vector3(sideFly, directionY, 0) * speed * Time.deltaTime, Space.World);
                         }
                         
                     }
@@ -419,11 +418,11 @@ public class ParticleSimulator1 : MonoBehaviour {
                     {
                         if (bumpBoolConcreteListOfObjects)
                         {
-                            go.transform.Translate(new Vector3(translation.x, translation.y));
+                            go.transform.Translate(new Vector3(translation.x, translation.y), Space.World);
                         }
                         else
                         {
-                            go.transform.Translate(new Vector3(directionY, sideFly, 0) * speed * Time.deltaTime);
+                            go.transform.Translate(new Vector3(directionY, sideFly, 0) * speed * Time.deltaTime, Space.World);
                         }
                         
 
@@ -435,11 +434,11 @@ public class ParticleSimulator1 : MonoBehaviour {
                 {
                     if (vertical)
                     {
-                        go.transform.Translate(new Vector3(sideFly, directionY, 0) * speed * Time.deltaTime);
+                        go.transform.Translate(new Vector3(sideFly, directionY, 0) * speed * Time.deltaTime, Space.World);
                     }
                     else
                     {
-                        go.transform.Translate(new Vector3(directionY, sideFly, 0) * speed * Time.deltaTime);
+                        go.transform.Translate(new Vector3(directionY, sideFly, 0) * speed * Time.deltaTime, Space.World);
                     }
                 }
             }

@@ -194,8 +194,8 @@ namespace RenteNix
 			gm.FontObserver.RegisterText(prizeText);
 			
 			moreButton.OnClick += ShowMoreOrLess;
-			// alphaMode is still false when OnEnable first runs before Start calls Init, so this
-			// subscription only happens on later enables.
+			// alphaMode is still false when OnEnable first runs before Start calls Init, so Init
+			// subscribes then.
 			if (alphaMode) playersInfo.OnClick += ShowPlayersAlpha;
 			
 			StartCoroutine(RefreshTime());
@@ -237,15 +237,17 @@ namespace RenteNix
 			gameObject.SetLocalPositionX(xStart);
 
 			float xp = xStart - xOffset;            
-            // When the un-offset start is at or left of dummyLeft, the player list is drawn
+            // When the un-offset start is left of dummyLeft, the player list is drawn
             // semi-transparent and opened by a click.
-            alphaMode = xp <= dummyLeft.position.x ? true : false;
+            alphaMode = xp < dummyLeft.position.x ? true : false;
 
 			WantedAlpha = !alphaMode ? 1f : 0.5f;
 
 			if (alphaMode)
             {
                 alphaHelper.SetAlpha(playersAlpha);
+                // OnEnable ran before this first Init when the panel started active.
+                if (isActiveAndEnabled) playersInfo.OnClick += ShowPlayersAlpha;
             }
             else
             {
@@ -711,8 +713,8 @@ namespace RenteNix
 			prizeItems.gameObject.SetLocalPositionY(0);
 			
 			prizeItems.InitPositionToMax();
-			// The drag range equals 10 rows of yDf height, 400 units.
-			prizeItems.InitDrag(10 * yDf);
+			// Eleven rows fit, so the drag range is the rows past them, yDf each.
+			prizeItems.InitDrag((prizeAddedItems.Count - 11) * yDf);
 			
 			UpdatePrizesItems(0);
 		}

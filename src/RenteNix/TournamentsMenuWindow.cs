@@ -387,8 +387,8 @@ namespace RenteNix
                     tournamentItems.OnUpdatePosition = UpdateTournamentItemsPositions;
                     tournamentItems.gameObject.SetLocalPositionY(0);
                     tournamentItems.InitPositionToMax();
-                    // Drag range set to two rows' height.
-                    tournamentItems.InitDrag(2 * yDf, 0);
+                    // Drag range set to the rows past the two that fit.
+                    tournamentItems.InitDrag((tournaments.Count - 2) * yDf, 0);
                     // Runs the visibility check once so rows outside the view are hidden before
                     // the first drag.
                     UpdateTournamentItemsPositions(0);
@@ -486,8 +486,8 @@ namespace RenteNix
                     tournamentHistoryItems.OnUpdatePosition = UpdateTournamentHistoryPositions;
                     tournamentHistoryItems.gameObject.SetLocalPositionY(0);
                     tournamentHistoryItems.InitPositionToMax();
-                    // Drag range equals eight rows, which is 400 units.
-                    tournamentHistoryItems.InitDrag(8 * yDf, 0);
+                    // Drag range set to the rows past the eight that fit, 50 units each.
+                    tournamentHistoryItems.InitDrag((tournaments.Count - 8) * yDf, 0);
                     UpdateTournamentHistoryPositions(0);
                 }
             }

@@ -327,7 +327,7 @@ namespace Game.Tests
 		}
 
 		// Three resting sprites of one kind, rising; a host-set simulator wakes with them.
-		private static Transform[] Rising<T>(object types, float speed) where T : MonoBehaviour
+		private static Transform[] Rising<T>(object types, float speed, bool spin = false) where T : MonoBehaviour
 		{
 			T sim = Part.Part<T>(Part.Hidden("holder").transform, typeof(T).Name);
 			Set(sim, "particlesList", types);
@@ -335,7 +335,11 @@ namespace Game.Tests
 			if (sim is ParticleSimulator1)
 			{
 				Set(sim, "particleSpeed", speed);
-				Set(sim, "rotate", false);
+				Set(sim, "rotate", spin);
+				// A spin of 60 degrees a second about z alone.
+				Set(sim, "randomRotateZeroToSetValues", false);
+				Set(sim, "xAxisRotateSpeed", 0f);
+				Set(sim, "yAxisRotateSpeed", 0f);
 			}
 			else
 				Set(sim, "averageSpeed", speed);
@@ -364,6 +368,10 @@ namespace Game.Tests
 			Host.Reset();
 			prefab = Part.Part<tk2dSprite>(Part.Hidden("prefabs").transform, "bubble");
 			StartsOneAtATimeAndWraps(Rising<ParticleSimulator1>(new[] { new ParticleSimulator1.ParticleType { count = 3, prefab = prefab.gameObject } }, 200f), -400f);
+			// Spinning sprites still rise straight and wrap.
+			Host.Reset();
+			prefab = Part.Part<tk2dSprite>(Part.Hidden("prefabs").transform, "bubble");
+			StartsOneAtATimeAndWraps(Rising<ParticleSimulator1>(new[] { new ParticleSimulator1.ParticleType { count = 3, prefab = prefab.gameObject } }, 200f, true), -400f);
 		}
 	}
 }

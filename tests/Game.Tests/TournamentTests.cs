@@ -41,6 +41,8 @@ namespace Game.Tests
 				w.tournamentHistoryItem.errorMessage.gameObject.SetActive(false);
 				w.tournamentHistoryItem.gameObject.AddComponent<tk2dSprite>();
 				w.tournamentHistoryItem.CFX_EffectPrefab = ProfileTests.Effect();
+				w.tournamentItem.transform.parent = w.tournamentItems.transform;
+				w.tournamentHistoryItem.transform.parent = w.tournamentHistoryItems.transform;
 				w.gameObject.SetActive(false);
 			});
 			m.ShowWindow(true);
@@ -110,6 +112,29 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void ListsDragJustFarEnoughToShowTheirLastRow()
+		{
+			for (int i = 0; i < 10; i++)
+				Add("h" + i, 1, 100, -600).Points[Me] = 10;
+			TournamentsMenuWindow m = Menu();
+			for (int i = 0; i < 5; i++)
+				Add("t" + i, 1, 100, 600);
+			m.tournametsLowTab.SimulateClick();
+			RunUntilAnswered(() => !m.infoText.gameObject.activeSelf);
+			Host.Run(3);
+			// Dragged to the end, the last of five rows sits where the second of the two that fit did.
+			m.tournamentItems.SetSliderToPosition(1);
+			Assert.Equal(-110f, m.tournamentItems.GetComponentsInChildren<TournamentItem>(true)[4].transform.position.y);
+
+			m.historyTab.SimulateClick();
+			RunUntilAnswered(() => !m.infoText.gameObject.activeSelf);
+			Host.Run(3);
+			// The last of ten history rows, where the eighth of the eight that fit did.
+			m.tournamentHistoryItems.SetSliderToPosition(1);
+			Assert.Equal(-160f, m.tournamentHistoryItems.GetComponentsInChildren<TournamentHistoryItem>(true)[9].transform.position.y);
+		}
+
+		[Fact]
 		public void HistoryClaimPaysAWinOnceAndAFailedClaimCanBeRetried()
 		{
 			GameServer.Tournament a = Add("a", 1, 100, -7200, 800, 500);
@@ -154,13 +179,12 @@ namespace Game.Tests
 			return Enumerable.Range(0, n).Select(i => ProfileTests.Build<TournamentUserItem>()).ToList();
 		}
 
-		[Fact]
-		public void LeaderboardFollowsThePollsAndTheEndPaysTheConfirmedPrizeOnce()
+		private static TournamentWindow Board(Action<TournamentWindow> more = null)
 		{
 			Example.Scenes.Register();
 			GameManagerStatics.tournamentId = "a";
 			GameManager.Instance.LoadMachineConfig(1);
-			TournamentWindow w = ProfileTests.Build<TournamentWindow>(t =>
+			return ProfileTests.Build<TournamentWindow>(t =>
 			{
 				t.players = Rows(4);
 				t.top3items = Rows(3);
@@ -168,7 +192,49 @@ namespace Game.Tests
 				t.playersInfo.gameObject.AddComponent<BoxCollider>();
 				t.windows.tournamentWinWindow = ProfileTests.Build<TournamentWinWindow>(d => d.top3items = Rows(3));
 				t.windows.tournamentWinWindow.gameObject.SetActive(false);
+				if (more != null)
+					more(t);
 			});
+		}
+
+		// The machine's left dummy at x 100 and the depth mask's left edge at the given x.
+		private static TournamentWindow BoardBeside(float maskX)
+		{
+			return Board(t =>
+			{
+				t.dummyLeft = new GameObject("dummyLeft").transform;
+				t.dummyLeft.position = new Vector3(100, 0, 0);
+				t.depthMaskLeft.localPosition = new Vector3(maskX, 0, 0);
+				t.prizeItem.transform.parent = t.prizeItems.transform;
+			});
+		}
+
+		[Fact]
+		public void PlayersShowFullyBesideTheDummyAndEveryPrizeCanBeReached()
+		{
+			GameServer.Tournament a = Add("a", 1, 100, 300, Enumerable.Range(1, 13).Select(i => 1000L * (14 - i)).ToArray());
+			a.Points[Me] = 10;
+			TournamentWindow w = BoardBeside(300);
+			Host.Run(2);
+			Assert.Equal(1f, w.WantedAlpha);
+			Assert.False(w.playersInfo.GetComponent<Collider>().enabled);
+			// Dragged to the end, the last of 13 prizes sits where the 11th of the 11 that fit did.
+			RunUntilAnswered(() => w.positionText.text == "My position 1");
+			w.prizeItems.SetSliderToPosition(1);
+			Assert.Equal(-250f, w.prizeItems.GetComponentsInChildren<TournamentUserItem>(true)[12].transform.localPosition.y + w.prizeItems.transform.localPosition.y);
+
+			// A mask edge left of the dummy: the list is half seen and a click opens it.
+			w = BoardBeside(50);
+			Host.Run(2);
+			Assert.Equal(0.5f, w.WantedAlpha);
+			w.playersInfo.SimulateClick();
+			Assert.Equal(1f, w.WantedAlpha);
+		}
+
+		[Fact]
+		public void LeaderboardFollowsThePollsAndTheEndPaysTheConfirmedPrizeOnce()
+		{
+			TournamentWindow w = Board();
 			// The first poll finds no such tournament; the later ones still come.
 			Host.Run(130);
 			RunUntilAnswered(() => RenteNix.Hitter.Instance.requests.Count == 0);
