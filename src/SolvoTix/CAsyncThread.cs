@@ -94,10 +94,12 @@ namespace SolvoTix
 						{
 							// The handler is copied and cleared before the call, so each
 							// subscriber runs once and a handler that subscribes again waits for
-							// the next time the queue is empty.
+							// the next time the queue is empty. It runs as a task, outside the
+							// lock, so a handler that throws is caught as a task is.
 							Action queueEmpty = queueEmptyEventOnce;
 							queueEmptyEventOnce = null;
-							queueEmpty();
+							taskInfo = new TaskInfo(actionInvoker, queueEmpty);
+							break;
 						}
 
 						// Checked before waiting too, so a stop sent while a task ran is not missed.

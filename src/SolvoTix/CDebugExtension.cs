@@ -2,6 +2,7 @@ using System.Reflection;
 using System.Diagnostics;
 
 using UnityEngine;
+using Debug = UnityEngine.Debug;
 
 namespace SolvoTix {
     [DebuggerStepThrough()]
@@ -15,7 +16,7 @@ namespace SolvoTix {
 #if UNITY_ASSERTIONS
             Debug.Assert(pObject != null, $"Parameter is null {pChild.name} {pChild}");
 
-            if (pReflectedType) {
+            if (pReflectedType && pObject != null) {
                 var type = pObject.GetType();
                 var allFields = type.GetFields(fieldFlags);
                 for (int i = 0; i < allFields.Length; i++) {

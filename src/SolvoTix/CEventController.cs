@@ -76,6 +76,8 @@ namespace SolvoTix
 
 		public void StartEventTimer(Action pUserFunc, bool pResetTime = true)
 		{
+			// A countdown still running is replaced, not left to fire as well.
+			StopEventTimer();
 			if (pResetTime)
 			{
 				ResetEventTime();

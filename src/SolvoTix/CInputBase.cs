@@ -248,13 +248,13 @@ namespace SolvoTix
         protected abstract void SetupDefaults(EInputType pType);
 
         /// <summary>
-        /// The settings file name is also used as a directory under streamingAssets, so the file
-        /// ends up at Input.json/Input.json.
+        /// The settings file name is also used as a directory under persistentDataPath, so the file
+        /// ends up at Input.json/Input.json. Streaming assets are read-only on a device.
         /// </summary>
         private string GetPathToConfigFile()
         {
             string pathToFile = null;
-            pathToFile = Path.Combine(Application.streamingAssetsPath, settingsFileName);
+            pathToFile = Path.Combine(Application.persistentDataPath, settingsFileName);
 
             if (!Directory.Exists(pathToFile))
             {
@@ -274,12 +274,21 @@ namespace SolvoTix
             {
                 var content = File.ReadAllText(pathToFile);
 
-                var helper = JsonUtility.FromJson<TSerializer>(content);
+                TSerializer helper = null;
+                try
+                {
+                    helper = JsonUtility.FromJson<TSerializer>(content);
+                }
+                catch (Exception)
+                {
+                    // Text that is not JSON is handled as an empty file below.
+                }
 
                 if (helper == null)
                 {
                     Debug.LogError("Nepodařilo se načíst config");
                     this.SetupDefaults();
+                    this.SaveDefaults();
                     return;
                 }
 

@@ -7,8 +7,7 @@ namespace SolvoTix
 	public sealed class CSettings<TData> where TData : CSettingsWrapper<TData>, new()
 	{
 		/// <summary>
-		/// Lives under streamingAssetsPath, which is read-only on some platforms, so SaveToFile can
-		/// throw there.
+		/// Lives under persistentDataPath: streamingAssetsPath is read-only on some platforms.
 		/// </summary>
 		private readonly string configFileName = "Graphics.json";
 		private TData settingsData = new TData();
@@ -63,7 +62,7 @@ namespace SolvoTix
 
 		private string GetPathToConfigFile()
 		{
-			string urlPath = Path.Combine(Application.streamingAssetsPath, configFileName);
+			string urlPath = Path.Combine(Application.persistentDataPath, configFileName);
 			return urlPath;
 		}
 
@@ -89,7 +88,11 @@ namespace SolvoTix
 				{
 					var json = File.ReadAllText(filepath);
 					TData data = JsonUtility.FromJson<TData>(json);
-					settingsData = data;
+					// An empty file reads as null and gets the defaults, as a missing one.
+					if (data != null)
+						settingsData = data;
+					else
+						InitDefaults();
 				}
 				catch (Exception exc)
 				{

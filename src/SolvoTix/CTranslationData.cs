@@ -122,8 +122,8 @@ namespace SolvoTix
 							}
 						}
 
-						//adding to storage
-                        data.Add(m.Groups["key"].Value, entry);
+						//adding to storage; a key on a second line keeps the later text
+                        data[m.Groups["key"].Value] = entry;
 					}
 					m = null;
 				}

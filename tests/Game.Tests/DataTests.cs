@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using MoreLinq;
 using SolvoTix;
 using UnityEngine;
@@ -76,6 +77,23 @@ namespace Game.Tests
 			label.gameObject.SetActive(true);
 			Assert.Equal("Svět", label.text);
 			Assert.Equal("-", unknown.text);
+		}
+
+		[Fact]
+		public void A_key_on_two_lines_keeps_its_later_text_and_the_lines_after_it_load()
+		{
+			string file = Path.Combine(AppContext.BaseDirectory, "Resources", "Localizations", "twice.txt");
+			File.WriteAllText(file, "\"Base.World\":\"\":\"Earth\"\n\"Base.World\":\"\":\"World\"\n\"Base.More\":\"\":\"More\"\n");
+			try
+			{
+				CTranslationData data = new CTranslationData("twice");
+				Assert.Equal("World", data.GetText("Base.World"));
+				Assert.Equal("More", data.GetText("Base.More"));
+			}
+			finally
+			{
+				File.Delete(file);
+			}
 		}
 
 		[Fact]

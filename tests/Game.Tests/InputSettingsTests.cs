@@ -55,9 +55,10 @@ namespace Game.Tests
 			}
 		}
 
-		private static string InputFile { get { return Path.Combine(Application.streamingAssetsPath, "Input.json", "Input.json"); } }
+		// Both kept in the app's data folder: streaming assets are read-only on the device.
+		private static string InputFile { get { return Path.Combine(Application.persistentDataPath, "Input.json", "Input.json"); } }
 
-		private static string GraphicsFile { get { return Path.Combine(Application.streamingAssetsPath, "Graphics.json"); } }
+		private static string GraphicsFile { get { return Path.Combine(Application.persistentDataPath, "Graphics.json"); } }
 
 		private static GameInput NewInput()
 		{
@@ -93,7 +94,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void A_missing_or_empty_file_gives_the_defaults_written_back()
+		public void A_missing_empty_or_broken_file_gives_the_defaults_written_back()
 		{
 			NewInput();
 			Assert.Contains("Error: Nepodařilo se najít soubor s configem", Logs);
@@ -102,6 +103,14 @@ namespace Game.Tests
 			File.WriteAllText(InputFile, "");
 			GameInput input = NewInput();
 			Assert.Contains("Error: Nepodařilo se načíst config", Logs);
+			Assert.Equal(KeyCode.Space, input.GetKeyCode(GameInput.Jump));
+			Assert.Contains("\"Value\":32", File.ReadAllText(InputFile));
+			input.ChangeButtonKey(GameInput.Jump, KeyCode.Q);
+			input.DiscardSettings();
+			Assert.Equal(KeyCode.Space, input.GetKeyCode(GameInput.Jump));
+
+			File.WriteAllText(InputFile, "{\"Buttons\":[{\"Key\":0,");
+			input = NewInput();
 			Assert.Equal(KeyCode.Space, input.GetKeyCode(GameInput.Jump));
 			Assert.Contains("\"Value\":32", File.ReadAllText(InputFile));
 		}
@@ -195,9 +204,12 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void Discarded_changes_are_not_applied_and_an_unreadable_file_gives_defaults()
+		public void Discarded_changes_are_not_applied_and_an_unreadable_or_empty_file_gives_defaults()
 		{
-			File.WriteAllText(Path.Combine(Directory.CreateDirectory(Application.streamingAssetsPath).FullName, "Graphics.json"), "{bad");
+			File.WriteAllText(GraphicsFile, "");
+			Assert.Equal(CSettingsDataVideoBase.ETextureQuality.Ultra, NewGraphics().SettingsData.Video.Texture);
+
+			File.WriteAllText(GraphicsFile, "{bad");
 			CSettings<GameGraphics> settings = NewGraphics();
 			Assert.Contains(Logs, l => l.StartsWith("Error: "));
 			Assert.Equal(CSettingsDataVideoBase.ETextureQuality.Ultra, settings.SettingsData.Video.Texture);

@@ -113,6 +113,20 @@ namespace Game.Tests
 			Assert.True(Claimable(button));
 		}
 
+		[Fact]
+		public void EventTimer_StartedAgainMidCountdown_RunsOnlyTheNewCallback()
+		{
+			CEventController timer = Create<CEventController>();
+			Set(timer, "timeBetweenEvent", 10L);
+			string fired = "";
+			timer.StartEventTimer(() => fired += "a");
+			Pass(4);
+			timer.StartEventTimer(() => fired += "b");
+			Pass(7);
+			Assert.Equal("b", fired);
+			Assert.False(timer.IsRunning);
+		}
+
 		private static CRealTimeCounter CreateCounter()
 		{
 			GameObject go = new GameObject("Chest");

@@ -41,15 +41,22 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void Worker_LogsAThrowingTask_AndRunsTheNext()
+		public void Worker_LogsAThrowingTaskOrQueueEmptyHandler_AndRunsTheNext()
 		{
 			CThreadController threads = Create<CThreadController>().StartAsyncThread();
-			ManualResetEventSlim done = new ManualResetEventSlim();
+			ManualResetEventSlim done = new ManualResetEventSlim(), emptied = new ManualResetEventSlim();
 			threads.InvokeAsync(() => throw new InvalidOperationException("task failed"));
+			threads.InvokeAsync(() => done.Set());
+			Assert.True(done.Wait(5000));
+
+			done.Reset();
+			threads.asyncThread.QueueEmptyEventOnce += () => { emptied.Set(); throw new InvalidOperationException("handler failed"); };
+			Assert.True(emptied.Wait(5000));
 			threads.InvokeAsync(() => done.Set());
 			Assert.True(done.Wait(5000));
 			threads.StopAsyncThread();
 			Assert.Contains(Logs, l => l.StartsWith("Error: task failed"));
+			Assert.Contains(Logs, l => l.StartsWith("Error: handler failed"));
 		}
 
 		[Fact]
