@@ -5,7 +5,7 @@ namespace RenteNix
 {
 	public class AdBannerCameraMain : MonoBehaviour
 	{
-		private float				numero;
+		private float				viewportHeight;
 		private Camera				camera;
 
 		
@@ -31,10 +31,10 @@ namespace RenteNix
 
 			// Shrinks the viewport from the bottom by the banner height on a 768-unit reference; a
 			// 90 banner gives (768-90)/768 ≈ 0.883 of the screen height.
-			numero = (768f - CSingleton<AdManager>.Instance.BannerSize) / 768f;
+			viewportHeight = (768f - CSingleton<AdManager>.Instance.BannerSize) / 768f;
 
-			// Anchored at the top: y starts at 1-numero, so the band left empty is at the bottom.
-			camera.rect = new Rect(0f, 1f-numero, 1f, numero);
+			// Anchored at the top: y starts at 1-viewportHeight, so the band left empty is at the bottom.
+			camera.rect = new Rect(0f, 1f-viewportHeight, 1f, viewportHeight);
 		}
 		
 		private void OnDestroy()
