@@ -31,7 +31,7 @@ namespace RenteNix {
         protected override void SetHidden() {
         }
 
-        static Dictionary<string, int> aut;
+        static Dictionary<string, int> symbolTiers;
 
         /// <summary>
         /// Tiers symbols: tier 0 keeps base values, tier 1 moves in 0.4 s at 80% odds, tier 2 in
@@ -41,8 +41,8 @@ namespace RenteNix {
             var info = base.GetItemInfo(slotItemInfo);
             if (slotItemInfo.spriteName != null) {
                 // Built once and shared by all instances; unknown names keep the base info.
-                if (aut == null) {
-                    aut = new Dictionary<string, int>(10) {
+                if (symbolTiers == null) {
+                    symbolTiers = new Dictionary<string, int>(10) {
                         { "9", 0 },
                         { "10", 0 },
                         { "J", 0 },
@@ -55,8 +55,8 @@ namespace RenteNix {
                         { "Hunter", 2 }
                     };
                 }
-                if (aut.TryGetValue(slotItemInfo.spriteName, out var val)) {
-                    switch (val) {
+                if (symbolTiers.TryGetValue(slotItemInfo.spriteName, out var tier)) {
+                    switch (tier) {
                         case 0:
                             break;
                         case 1:
