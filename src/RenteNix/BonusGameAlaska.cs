@@ -78,7 +78,7 @@ namespace RenteNix {
                 float delay = animationTime;
 
                 // Called before being cleared below, so it runs at most once per show.
-                OnWindowWactionEnd(); // show hot items only when window is ready;
+                OnWindowActionEnd(); // show hot items only when window is ready;
 
                 LeanTween.moveLocalY(infoArrows, 0f, animationTime).
                     setEase(LeanTweenType.easeInOutQuad).
@@ -96,7 +96,7 @@ namespace RenteNix {
                     setDelay(delay * 2 - 0.25f).
                     setOnComplete(CheckSimulation);
 
-                OnWindowWactionEnd = null;
+                OnWindowActionEnd = null;
             } else {
                 // Hiding plays no tweens and calls the callback straight away.
                 OnEnd?.Invoke();

@@ -24,7 +24,7 @@ namespace RenteNix
 		public int shots = 3;
 
 		protected float slotsOffset;
-		protected Action OnWindowWactionEnd;
+		protected Action OnWindowActionEnd;
 
 		private ItemInfo[] infos;
 		private bool canShoot;
@@ -55,15 +55,15 @@ namespace RenteNix
 		public override void OnShowDone()
 		{
 			base.OnShowDone();
-			OnWindowWactionEnd = StartMoving;
+			OnWindowActionEnd = StartMoving;
 			Show(true, null);
 		}
 
 		// The intro; the base has none.
 		protected virtual void Show(bool show, Action OnEnd)
 		{
-			if (OnWindowWactionEnd != null)
-				OnWindowWactionEnd();
+			if (OnWindowActionEnd != null)
+				OnWindowActionEnd();
 			CheckSimulation();
 			if (OnEnd != null)
 				OnEnd();
