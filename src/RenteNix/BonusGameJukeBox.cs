@@ -106,7 +106,7 @@ public class BonusGameJukeBox : WindowGame
 
         // Example: a bet of 10 with a coefficient of 30 gives winBase 300, so rounding is to 10,
         // max is 100 and medium is 80 (assuming RoundToNumber rounds to the nearest multiple).
-        long winBase             = (long)gm.lastSpinBet * (int)bgi.betCoefficient;
+        long winBase             = (long)gm.lastSpinBet * bgi.betCoefficient;
         long roundOffValue       = winBase > 1000 ? 50 : 10;
         long maxNumbers          = Utils.RoundToNumber (winBase / 3, roundOffValue);
         long mediumNumbers       = Utils.RoundToNumber (winBase / 4, roundOffValue);
