@@ -196,10 +196,10 @@ public class BonusGameMexicoPinball : BonusGamePinball {
     {
         for (int i = 0; i < nachos.Count; i++)
         {
-            Quaternion x = nachos[i].transform.localRotation;
+            Quaternion rotation = nachos[i].transform.localRotation;
             // Subtracts a full turn before adding the frame step, keeping the stored z angle
             // bounded while the nachos spin at 30°/s.
-            if (x.eulerAngles.z >= 360) nachos[i].transform.localRotation = Quaternion.Euler(nachos[i].transform.localRotation.eulerAngles - new Vector3(0,0,360));
+            if (rotation.eulerAngles.z >= 360) nachos[i].transform.localRotation = Quaternion.Euler(nachos[i].transform.localRotation.eulerAngles - new Vector3(0,0,360));
             nachos[i].transform.localRotation = Quaternion.Euler(nachos[i].transform.localRotation.eulerAngles + new Vector3(0, 0, 30 * Time.deltaTime));
         }
     }
