@@ -53,15 +53,15 @@ namespace RenteNix
 					
 					if(statusOk)
 					{
-						bool isHttpError = false;
+						bool isOctetStream = false;
 						if(www.responseHeaders.ContainsKey("CONTENT-TYPE"))
 						{
 							// Only an octet-stream content type keeps statusOk true; any other
 							// type, or a missing header, fails the download.
-							isHttpError = (www.responseHeaders["CONTENT-TYPE"] == "application/octet-stream");
+							isOctetStream = (www.responseHeaders["CONTENT-TYPE"] == "application/octet-stream");
 						}
 						
-						statusOk = isHttpError;
+						statusOk = isOctetStream;
 					}
 				}
 				
