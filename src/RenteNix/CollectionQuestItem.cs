@@ -57,10 +57,10 @@ namespace RenteNix
 		{
 			// Machine numbers here start at 1, while ind starts at 0.
 			machNumber = ind + 1;
-			int num = gm.machinesInfo[machNumber].assetNum;
+			int assetNum = gm.machinesInfo[machNumber].assetNum;
 			// The quest is looked up by the machine's asset number, not by its position in the
 			// list.
-			cq = gm.quests.collectionQuests[num];
+			cq = gm.quests.collectionQuests[assetNum];
 
 			questWindow = qw;
 			
@@ -71,10 +71,10 @@ namespace RenteNix
 
 		private void Refresh()
 		{
-			string z = cq.description;
+			string key = cq.description;
 			// The translation key is the description with its spaces removed.
-			z = z.Replace(" ", string.Empty);
-			description.text = CTranslation.Instance.GetText("Collection." + z);
+			key = key.Replace(" ", string.Empty);
+			description.text = CTranslation.Instance.GetText("Collection." + key);
 
 			MachineInfo mi = gm.machinesInfo[machNumber];
 			machineIcon.SetSprite(mi.homeSpriteName);
@@ -99,7 +99,7 @@ namespace RenteNix
 				infoText.text = Utils.GetNumber(cq.collected, 9) + "/" + Utils.GetNumber(cq.needed, 9);
 			}
 
-			int num = cq.collected;
+			int collected = cq.collected;
 			int ind = 0;
 
 			foreach(var icon in icons)
@@ -107,7 +107,7 @@ namespace RenteNix
 				// The first 'collected' icons show the machine's collection sprite and the rest
 				// show the background. For example, with collected=3 and 9 icons, there are 3
 				// filled and 6 empty.
-				icon.SetSprite(ind >= num ? "CollBg" : "collect_mini" + cq.machineAsset);
+				icon.SetSprite(ind >= collected ? "CollBg" : "collect_mini" + cq.machineAsset);
 				ind++;
 			}
 		}
@@ -130,7 +130,7 @@ namespace RenteNix
 
 		public void ShowWinEffect(Vector3 pos)
 		{
-			GameObject go = (GameObject) Instantiate(CFX_EffectPrefab);
+			GameObject go = Instantiate(CFX_EffectPrefab);
 			go.transform.parent = gameObject.transform;
 			go.transform.rotation = Quaternion.identity;
 			go.transform.Rotate(0, 180f, 0);
