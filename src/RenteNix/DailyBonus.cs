@@ -158,7 +158,7 @@ namespace RenteNix
 			betsInWhell.Clear();
 
 			// Base bet is the old max bet for the level times dailyBonusCoef, floored at 40.
-			long totalbet = (int)gm.GetOldMaxBetForLevel(null) * (long)ConfigGame.dailyBonusCoef;
+			long totalbet = gm.GetOldMaxBetForLevel(null) * (long)ConfigGame.dailyBonusCoef;
 			
 			if(totalbet < 40)
 				totalbet = 40;
@@ -232,9 +232,9 @@ namespace RenteNix
 				// are hidden and cannot be chosen.
 				if(unlockedMachines.Count > 0)
 				{
-					int sprite = unlockedMachines.RandomItemAndRemove();
+					int assetNum = unlockedMachines.RandomItemAndRemove();
 					bonusGamesToChoose.Add(dbg);
-					dbg.SetSprite(true, sprite);
+					dbg.SetSprite(true, assetNum);
 				}
 				else
 				{
@@ -415,7 +415,7 @@ namespace RenteNix
 
 			int fastTurns = 3;
 			float fastTurnTime = loopSoundLength;
-			float currentTime = 0;
+			float slowDownDelay = 0;
 
 			int randomBetIndex = betsInWhell.RandomIndex();
 			// Slot i sits at i*45 degrees, so a clockwise turn of 360 - i*45 brings it under the
@@ -426,8 +426,7 @@ namespace RenteNix
 
 			// Target is the final angle plus three full turns, less 30 degrees; e.g. slot 2 gives
 			// 270-30+1080 = 1320 degrees.
-			currentTime = finalSpinAngle - 30;
-			rotateAngle = currentTime + fastTurns * 360;
+			rotateAngle = finalSpinAngle - 30 + fastTurns * 360;
 			// Spinning one turn per loop clip length means rotateTimeWanted matches the number of
 			// loop clip repetitions.
 			rotateTimeWanted = (rotateAngle / 360.0f) * fastTurnTime;
@@ -442,21 +441,21 @@ namespace RenteNix
 			
 			// Delay before slowing is the time needed for the final partial turn; the slowdown
 			// lasts one end clip, so sound and stop line up.
-			currentTime = rotateTimeWanted - fastTurns*fastTurnTime + 0.01f;
+			slowDownDelay = rotateTimeWanted - fastTurns*fastTurnTime + 0.01f;
 			// Cancels tweens still running on the wheel from an earlier spin before the new speed
 			// tween starts.
 			LeanTween.cancel(wheel);
 			LeanTween.value(wheel, SetRotateSpeed, maxRotateSpeed, 0, endSoundLength)
-				.setDelay(currentTime)
+				.setDelay(slowDownDelay)
 				.setOnComplete(OnWheelEnd);
-			LeanTween.delayedCall(currentTime
+			LeanTween.delayedCall(slowDownDelay
 			                      , PlayEndLoop);
 		}
 
 		void OnWheelEnd()
 		{
 			Vector3 pos = this.wheelArrow.transform.position;
-			pos.y += -120+0;
+			pos.y -= 120;
 
 			ShowWinEffect(pos, null);
 
@@ -543,7 +542,7 @@ namespace RenteNix
 		
 		private void ShowWinEffect(Vector3 pos, Action OnEnd)
 		{					
-			GameObject effectObject = GameObject.Instantiate(CFX_EffectPrefab) as GameObject;
+			GameObject effectObject = GameObject.Instantiate(CFX_EffectPrefab);
 			effectObject.transform.parent = this.gameObject.transform;
 			effectObject.transform.position = pos;
 			effectObject.transform.rotation = Quaternion.identity;
