@@ -262,7 +262,7 @@ namespace RenteNix {
 		}
 
 		void ShowWinEffect(Vector3 pos, Action OnEnd) {
-			GameObject CFX_Effect = Instantiate(CFX_EffectPrefab) as GameObject;
+			GameObject CFX_Effect = Instantiate(CFX_EffectPrefab);
 
 			CFX_Effect.transform.parent = gameObject.transform;
 			CFX_Effect.transform.position = pos;
