@@ -196,7 +196,7 @@ namespace RenteNix
 
 		private bool rewardedVideoStarted;
 		private bool rewardedVideoFailed;
-		private bool rewardedVideoRewarded;
+		private bool rewardedVideoClosed;
         private bool rewardedVideoSuccess;
 
 		bool inited = false;
@@ -260,12 +260,12 @@ namespace RenteNix
 			}
 
             //***********************************************************************************
-            if (rewardedVideoRewarded)
+            if (rewardedVideoClosed)
             {
-                // Closing a video sets the rewarded flag, so the next video is requested after
+                // Closing a video sets the closed flag, so the next video is requested after
                 // every close.
                 Debug.Log("#### RewardedVideoState.rewarded 1");
-                rewardedVideoRewarded = false;
+                rewardedVideoClosed = false;
                 PrepareGoogleRewardedVideo();
                 Debug.Log("#### RewardedVideoState.rewarded 2");
             }
@@ -521,8 +521,8 @@ namespace RenteNix
 		{
 			Debug.Log("#### HandleRewardBasedVideoClosed " + e);
 
-            // Despite its name this flag only triggers loading the next video.
-            rewardedVideoRewarded = true;
+            // This flag only triggers loading the next video.
+            rewardedVideoClosed = true;
 			// really not sure about this ...
 			RewardVideoVisible = false;
 		}
