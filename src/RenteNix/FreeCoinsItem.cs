@@ -43,9 +43,9 @@ namespace RenteNix {
 		/// </summary>
 		private float SecondsToNext { get {
 				if (type == FreeCoins.FreeCoinsEnum.video)
-					return (int)gm.freeCoins.RewardVideoSeconds;
+					return gm.freeCoins.RewardVideoSeconds;
 
-				return (int)fci.secondsToNext;
+				return fci.secondsToNext;
 			} }
 
 		private string itemName;
