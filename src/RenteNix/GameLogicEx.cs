@@ -26,13 +26,13 @@ namespace RenteNix
         }
         /// <summary>
         /// Odds multipliers for the current spin. Changing the weak-symbol values between
-        /// BeginRefreshValues and EndEndRefreshValues makes the weak-symbol tables rebuild once at
+        /// BeginRefreshValues and EndRefreshValues makes the weak-symbol tables rebuild once at
         /// the end.
         /// </summary>
         public class Coefficients : ProbabilityReader, IXmlInfo
         {
             /// <summary>
-            /// Starts true, so the first EndEndRefreshValues always rebuilds the weak-symbol
+            /// Starts true, so the first EndRefreshValues always rebuilds the weak-symbol
             /// tables.
             /// </summary>
             public bool doRefreshWeakSymbols = true;
@@ -153,7 +153,7 @@ namespace RenteNix
             /// Needs GameManager to exist when the flag is set, because there is no null check
             /// here.
             /// </summary>
-            public void EndEndRefreshValues()
+            public void EndRefreshValues()
             {
                 if (doRefreshWeakSymbols)
                     CSingleton<GameManager>.Instance.RefreshWeakSymbolsProbabilities();
@@ -175,8 +175,7 @@ namespace RenteNix
             {
                 if (xel == null)
                     return;
-                XElement prob;
-                prob = xel.Element("probabilites");
+                XElement prob = xel.Element("probabilites");
                 if (prob == null)
                     return;
                 GlobalWin = LoadValue(prob, "globalWin", 100, 0.01f);
@@ -200,15 +199,14 @@ namespace RenteNix
             {
                 if (xel == null)
                     return;
-                XElement prob;
-                prob = xel.Element("probabilites");
+                XElement prob = xel.Element("probabilites");
                 if (prob == null)
                     return;
 
                 var win = LoadValue(prob, "win", -1, 1);
                 if (win > 0)
                 {
-                    DefaultWinProbability = (ObscuredFloat)(win * 0.01f);
+                    DefaultWinProbability = win * 0.01f;
                 }
 
                 prob = null;
@@ -245,7 +243,7 @@ namespace RenteNix
                         CurentLogic = Logics.brainB;
                     return CurentLogic;
                 }
-                return (Logics)logicIndex; ;
+                return (Logics)logicIndex;
             }
 
             private set
@@ -324,7 +322,7 @@ namespace RenteNix
             get
             {
                 // True once any money has been spent on credits.
-                return (float)gm.globalStats.CREDITS_BUY_MONEY > 0;
+                return gm.globalStats.CREDITS_BUY_MONEY > 0;
             }
         }
 
@@ -396,7 +394,7 @@ namespace RenteNix
                 coefficients.WeakCoefficient = 100.0f;
                 coefficients.WeakSymbolsNumber = 4;
             }
-            coefficients.EndEndRefreshValues();
+            coefficients.EndRefreshValues();
         }
 
         public void Load(XElement xel)
