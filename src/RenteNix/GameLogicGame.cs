@@ -17,10 +17,10 @@ namespace RenteNix
         /// </summary>
         private void GoToSinkRefreshValue(int startLevel, int endLevel)
         {
-            var ActualBetRefVal = (int)gm.ActualBet;
+            var experiencePerSpin = (int)gm.ActualBet;
             // Twice the bet. The number of spins needed is counted as if each spin earned 2×bet of
             // experience.
-            ActualBetRefVal += 1 * (int)gm.ActualBet;
+            experiencePerSpin += (int)gm.ActualBet;
             var actualLevelRefVal = (int)gm.ActualLevel;
             if (actualLevelRefVal >= startLevel && actualLevelRefVal <= endLevel)
             {
@@ -34,9 +34,9 @@ namespace RenteNix
                     }
                     sumExperienceNeededForNextLevel += gm.GetLevelExperienceSize(i);
                 }
-                var playerNeededExperience = (float)(sumExperienceNeededForNextLevel - gm.ActualExperience);
+                var playerNeededExperience = sumExperienceNeededForNextLevel - gm.ActualExperience;
                 // For example, 4000 experience still needed at bet 100 gives 4000/200 = 20 spins.
-                int realyNeededSpinsNumber = (int)(playerNeededExperience / ActualBetRefVal);
+                int realyNeededSpinsNumber = (int)(playerNeededExperience / experiencePerSpin);
                 int playerSpinsInThisBet = (int)((long)gm.ActualCredits / (int)gm.ActualBet);
                 // The spins the current credits fund, plus the needed spins. It is larger than the
                 // needed spins whenever the player has at least one bet of credits.
@@ -187,8 +187,8 @@ namespace RenteNix
         /// </summary>
         private void TheHold(int hardest = 25, float minNewOverallWin = 0.5f, float maxNewOveralWin = 2f, float bonusNewOverallWin = 0)
         {
-            var cost = (int)gm.GetOldMaxBetForLevel() * hardest;
-            float playerCreditsWon = (float)gm.ActualCredits - (long)gm.CoinsPurchased + (long)gm.LogicBonusCoins;
+            var cost = gm.GetOldMaxBetForLevel() * hardest;
+            float playerCreditsWon = (float)gm.ActualCredits - gm.CoinsPurchased + gm.LogicBonusCoins;
 
             if (playerCreditsWon < 0)
                 playerCreditsWon = 0;
@@ -214,25 +214,25 @@ namespace RenteNix
             }
             SetCompleteWin(newOverallWin);
             //decrement purchase ratio if not zero
-            if ((long)gm.CoinsPurchased > 0)
+            if (gm.CoinsPurchased > 0)
             {
                 // Purchases are forgotten by 20% of the bet per refresh and never go below 0.
                 gm.CoinsPurchased -= (int)(gm.ActualBet * 0.2f);
-                if ((long)gm.CoinsPurchased < 0)
+                if (gm.CoinsPurchased < 0)
                     gm.CoinsPurchased = 0;
             }
             //if bonus is negative then boost it
-            if ((long)gm.LogicBonusCoins < 0)
+            if (gm.LogicBonusCoins < 0)
             {
                 gm.LogicBonusCoins += (int)(gm.ActualBet * 0.35f);
-                if ((long)gm.LogicBonusCoins > 0)
+                if (gm.LogicBonusCoins > 0)
                     gm.LogicBonusCoins = 0;
             }
             //decrement bonus if positive
-            if ((long)gm.LogicBonusCoins > 0)
+            if (gm.LogicBonusCoins > 0)
             {
                 gm.LogicBonusCoins -= (int)(gm.ActualBet * 0.35f);
-                if ((long)gm.LogicBonusCoins < 0)
+                if (gm.LogicBonusCoins < 0)
                     gm.LogicBonusCoins = 0;
             }
         }
@@ -253,7 +253,7 @@ namespace RenteNix
                     float step = (float)(actualLevelRefVal - startBonusLevel) / (float)(endBonusLevel - startBonusLevel);
                     bonus = 1f - step;
                 }
-                coefficients.BonusGameCoefficientOverride = 1f * bonusCoef * bonus;
+                coefficients.BonusGameCoefficientOverride = bonusCoef * bonus;
             }
         }  
 
@@ -263,9 +263,9 @@ namespace RenteNix
 
             // Neutral baseline. Every refresh starts from these values, so no adjustment carries
             // over from an earlier spin.
-            coefficients.OverallWin = 1 + 0f;
-            coefficients.WeakCoefficient = 1 + 0f;
-            coefficients.WeakSymbolsNumber = 0 + 0;
+            coefficients.OverallWin = 1f;
+            coefficients.WeakCoefficient = 1f;
+            coefficients.WeakSymbolsNumber = 0;
 
             coefficients.GlobalWin = 1.0f;
             coefficients.SpecialSymbol = 1.0f;
@@ -275,7 +275,7 @@ namespace RenteNix
             var curentLogicRefVal = gm.gameLogic.CurentLogic;
             var actualLevelRefVal = (int)gm.ActualLevel;
             var actualCredits = (long)gm.ActualCredits;
-            if ((int)curentLogicRefVal == 0 || curentLogicRefVal == Logics.brainB || curentLogicRefVal == Logics.brainC)
+            if (curentLogicRefVal == Logics.brainA || curentLogicRefVal == Logics.brainB || curentLogicRefVal == Logics.brainC)
             {
                 TheBonusStar(6, 50, 4f, true);
 
