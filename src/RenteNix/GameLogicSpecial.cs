@@ -38,7 +38,7 @@ namespace RenteNix
                     // A tripled base chance for new players who have not yet hit it, outside
                     // tournaments and under 3000 spins. It is capped at 1 and replaces the bet
                     // scaling.
-                    if ((bool)gm.HadMegaWin == false && (bool)gm.TournamentMode == false && spins < 3000)
+                    if ((bool)gm.HadMegaWin == false && gm.TournamentMode == false && spins < 3000)
                     {
                         prob = Mathf.Clamp01(defprob * 3f);
                     }
@@ -52,7 +52,7 @@ namespace RenteNix
                     float defprobMegaWin = gm.probabilities.specialScatter;
                     prob = CalculationScaleProb(defprobMegaWin, 0.1f);
                     prob = CalculationScaleProbProgress(prob, (int)gm.specialGameValue, 0.01f);
-                    if ((bool)gm.HadMegaWinProgress == false && (bool)gm.TournamentMode == false && spins < 3000)
+                    if ((bool)gm.HadMegaWinProgress == false && gm.TournamentMode == false && spins < 3000)
                     {
                         prob = Mathf.Clamp01(defprobMegaWin * 3f);
                     }
@@ -68,9 +68,7 @@ namespace RenteNix
         /// </summary>
         private float CalculationScaleProb(float defProb, float lowerLimitForChanceScatter = 0.35f)
         {
-            float prob = 0;
-            var level = ((int)gm.GetOldMaxBetForLevel((int)gm.ActualLevel));
-            int levelMaxBet = level;
+            int levelMaxBet = gm.GetOldMaxBetForLevel((int)gm.ActualLevel);
             float proportionOfValuePlayerBET_MAXBET = ((int)gm.ActualBet / (float)levelMaxBet) * 90 * 1.4f;
             if (proportionOfValuePlayerBET_MAXBET > 90)
                 proportionOfValuePlayerBET_MAXBET = 90;
@@ -78,18 +76,17 @@ namespace RenteNix
             if (playerBetLvlDependency < lowerLimitForChanceScatter)
                 playerBetLvlDependency = lowerLimitForChanceScatter;
 
-            prob = defProb * playerBetLvlDependency;
-            return prob;
+            return defProb * playerBetLvlDependency;
         }
 
         private float GetCollectionItemProbability()
         {
-            float Prob = (float)gm.quests.collectionQuests[gm.machineInfo.assetNum].probability;
+            float baseProb = (float)gm.quests.collectionQuests[gm.machineInfo.assetNum].probability;
             int spinsNeeded = gm.quests.collectionQuests[gm.machineInfo.assetNum].needed;
             int spinsCollected = gm.quests.collectionQuests[gm.machineInfo.assetNum].collected;
 
            
-            float prob = CalculationScaleProb(Prob, 0.1f);
+            float prob = CalculationScaleProb(baseProb, 0.1f);
             // Reduces to spinsCollected×10, so each collected item moves 10 points along the
             // 0..100 progress scale.
             prob = CalculationScaleProbProgress(prob, (spinsNeeded - (spinsNeeded - spinsCollected)) * 10, 0.01f);
