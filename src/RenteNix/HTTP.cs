@@ -66,15 +66,15 @@ namespace RenteNix
         /// </summary>
         private string GetHitData()
         {
-            var tmp = gm.league.LeaguePoints.ToString();
+            var leaguePoints = gm.league.LeaguePoints.ToString();
             var uid = gm.onlineInfo.UserId;
-            var globalStats = (int) gm.globalStats.GetStat(GlobalStatsConstants.SPINS);
+            var spins = (int) gm.globalStats.GetStat(GlobalStatsConstants.SPINS);
 
             var s = "ver=" + GameManagerStatics.hitVersion +
                     "&uid=" + WWW.EscapeURL(uid) +
-                    "&points=" + WWW.EscapeURL(tmp) +
+                    "&points=" + WWW.EscapeURL(leaguePoints) +
                     "&level=" + WWW.EscapeURL(gm.ActualLevel.ToString()) +
-                    "&spins=" + WWW.EscapeURL(globalStats.ToString()) +
+                    "&spins=" + WWW.EscapeURL(spins.ToString()) +
                     "&name=" + WWW.EscapeURL(gm.PlayerName) +
                     "&os=" + WWW.EscapeURL(SystemInfo.operatingSystem) +
                     "&device=" + WWW.EscapeURL(SystemInfo.deviceModel) +
@@ -86,10 +86,10 @@ namespace RenteNix
             }
             s = s + "&fcbid=" + WWW.EscapeURL(gm.FcbId);
 
-            long allBet = (long) gm.globalStats.GetStat(GlobalStatsLongReloadConstants.BET_ALL_TIME);
+            long allBet = gm.globalStats.GetStat(GlobalStatsLongReloadConstants.BET_ALL_TIME);
             // Average bet per spin, guarded against zero spins; e.g. 12000 bet over 400 spins
             // gives "30.00".
-            var betAvg = globalStats != 0 ? (float) allBet / globalStats : 0;
+            var betAvg = spins != 0 ? (float) allBet / spins : 0;
             var betAvgS = betAvg.ToString("0.00");
             var moneyBought = gm.globalStats.CREDITS_BUY_MONEY.ToString("0.00");
             s = s + "&bavg=" + WWW.EscapeURL(betAvgS) +
@@ -199,7 +199,6 @@ namespace RenteNix
                 return false;
             }
 
-            var o = false;
             var ts = System.DateTime.Now.Subtract(gm.onlineInfo.LastHitTime);
             // Posts when forced, when HitServerTime minutes have passed, or as soon as league
             // points exceed the value sent last.
@@ -225,7 +224,7 @@ namespace RenteNix
                 return true;
             }
 
-            return o;
+            return false;
         }
 
         private struct RetValues
@@ -341,19 +340,19 @@ namespace RenteNix
 
                 if (docElement != null)
                 {
-                    rv.version = (int) docElement.IntValue(0);
+                    rv.version = docElement.IntValue(0);
                 }
 
                 docElement = root.Element("error");
                 if (docElement != null)
                 {
-                    rv.error = (int) docElement.IntValue(0);
+                    rv.error = docElement.IntValue(0);
                 }
 
                 docElement = root.Element("pos");
                 if (docElement != null)
                 {
-                    rv.currPos = (int) docElement.IntValue(0);
+                    rv.currPos = docElement.IntValue(0);
                 }
 
                 docElement = root.Element("sid");
@@ -369,7 +368,7 @@ namespace RenteNix
                     if (leaguePositionElement != null)
                     {
                         // <league><pos> overrides a top-level <pos> because it is read later.
-                        rv.currPos = (int) leaguePositionElement.IntValue(0);
+                        rv.currPos = leaguePositionElement.IntValue(0);
                         leaguePositionElement = null;
                     }
 
@@ -396,7 +395,7 @@ namespace RenteNix
                 var onlineElement = root.Element("online");
                 if (onlineElement != null)
                 {
-                    rv.online = (int) onlineElement.IntValue(0);
+                    rv.online = onlineElement.IntValue(0);
                 }
 
                 var timeStampElement = root.Element("timestamp");
@@ -428,56 +427,56 @@ namespace RenteNix
                 var adU = root.Element("adsUnity");
                 if (adU != null)
                 {
-                    AdManager.Instance.UnityAdsN = (int) adU.IntValue(4);
+                    AdManager.Instance.UnityAdsN = adU.IntValue(4);
                     adU = null;
                 }
 
-                var rv1 = root.Element("vReward");
-                if (rv1 != null)
+                var videoRewardElement = root.Element("vReward");
+                if (videoRewardElement != null)
                 {
-                    gm.freeCoins.RewardVideoDefault = (ObscuredInt)rv1.IntValue(100);
-                    rv1 = null;
+                    gm.freeCoins.RewardVideoDefault = videoRewardElement.IntValue(100);
+                    videoRewardElement = null;
                 }
 
-                var rv2 = root.Element("vSecs");
-                if (rv2 != null)
+                var videoSecondsElement = root.Element("vSecs");
+                if (videoSecondsElement != null)
                 {
-                    gm.freeCoins.RewardVideoSeconds = (ObscuredInt)rv2.IntValue(180);
-                    rv2 = null;
+                    gm.freeCoins.RewardVideoSeconds = videoSecondsElement.IntValue(180);
+                    videoSecondsElement = null;
                 }
 
                 var adML = root.Element("adLevel");
                 if (adML != null)
                 {
-                    AdManager.Instance.AdsMinimalLevel = (int)adML.IntValue(8);
+                    AdManager.Instance.AdsMinimalLevel = adML.IntValue(8);
                     adML = null;
                 }
 
                 var sAN = root.Element("startAppN");
                 if (sAN != null)
                 {
-                    AdManager.Instance.StartAppN = (int) sAN.IntValue(1);
+                    AdManager.Instance.StartAppN = sAN.IntValue(1);
                     sAN = null;
                 }
 
                 var adBML = root.Element("adsBannerMinimalLevel");
                 if (adBML != null)
                 {
-                    AdManager.Instance.AdsBannerMinimalLevel = (int) adBML.IntValue(2);
+                    AdManager.Instance.AdsBannerMinimalLevel = adBML.IntValue(2);
                     adBML = null;
                 }
 
                 var adsB = root.Element("adsBannerOn");
                 if (adsB != null)
                 {
-                    AdManager.Instance.AdsBannerOn = (int) adsB.IntValue(1) == 1;
+                    AdManager.Instance.AdsBannerOn = adsB.IntValue(1) == 1;
                     adsB = null;
                 }
 
                 var crossPromoN = root.Element("crossSellPromoN");
                 if (crossPromoN != null)
                 {
-                    AdManager.Instance.CrossSellPromoN = (int) crossPromoN.IntValue(13);
+                    AdManager.Instance.CrossSellPromoN = crossPromoN.IntValue(13);
                     crossPromoN = null;
                 }
 
