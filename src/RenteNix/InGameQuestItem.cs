@@ -85,9 +85,9 @@ namespace RenteNix
         #endregion
         void Awake()
         {
-            var lcgo = GameObject.Find("loadingController");
-            Assert.IsAssigned(lcgo);
-            loading = lcgo.GetComponent<LoadingController>();
+            var loadingObject = GameObject.Find("loadingController");
+            Assert.IsAssigned(loadingObject);
+            loading = loadingObject.GetComponent<LoadingController>();
             Assert.IsAssigned(loading);
 
             windows = Utils.GetComponentFromObject<Windows>("windows");
@@ -117,12 +117,12 @@ namespace RenteNix
 
             // Init may run before Start and set inGameAssetNum. Otherwise this lookup still sees
             // 0, and mi stays unassigned until a later lookup.
-            foreach (var icpm in gm.machinesInfo)
+            foreach (var machineEntry in gm.machinesInfo)
             {
 
-                if (icpm.Value.assetNum == inGameAssetNum)
+                if (machineEntry.Value.assetNum == inGameAssetNum)
                 {
-                    mi = icpm.Value;
+                    mi = machineEntry.Value;
                     break;
                 }
             }
@@ -220,20 +220,20 @@ namespace RenteNix
         /// </summary>
         public void LoadMachine(bool checkUnlocked = true)
         {
-            MachineInfo oi = null;
-            foreach (var icpm in gm.machinesInfo)
+            MachineInfo questMachine = null;
+            foreach (var machineEntry in gm.machinesInfo)
             {
-                if (icpm.Value.assetNum == inGameAssetNum)
+                if (machineEntry.Value.assetNum == inGameAssetNum)
                 {
-                    oi = icpm.Value;
-                    mi = icpm.Value;
+                    questMachine = machineEntry.Value;
+                    mi = machineEntry.Value;
                     break;
                 }
             }
             bool okToLoad = true;
-            if (oi != null && oi.bundle)
+            if (questMachine != null && questMachine.bundle)
             {
-                okToLoad = gm.bundle.IsMachineDownloaded(oi);
+                okToLoad = gm.bundle.IsMachineDownloaded(questMachine);
             }
             if (!okToLoad)
             {
@@ -243,7 +243,7 @@ namespace RenteNix
                     loadAfterDownload = true;
                 }
                 downloadButton.enabled = false;
-                StartCoroutine(DownloadBundle(oi, loadAfterDownload));
+                StartCoroutine(DownloadBundle(questMachine, loadAfterDownload));
             }
             else
             {
@@ -344,12 +344,12 @@ namespace RenteNix
                     }
                     if (statusOK)
                     {
-                        bool types = false;
+                        bool isOctetStream = false;
                         if (www.responseHeaders.ContainsKey("CONTENT-TYPE"))
                         {
-                            types = (www.responseHeaders["CONTENT-TYPE"] == "application/octet-stream");
+                            isOctetStream = (www.responseHeaders["CONTENT-TYPE"] == "application/octet-stream");
                         }
-                        statusOK = statusOK && types;
+                        statusOK = statusOK && isOctetStream;
                     }
                 }
 
@@ -397,21 +397,20 @@ namespace RenteNix
         }
 
         /// <summary>
-        /// Despite its name, downloadNeeded is true when no download is needed: the machine is not
-        /// a bundle, or its bundle is already downloaded. In that case the download controls are
-        /// hidden.
+        /// isAvailable is true when no download is needed: the machine is not a bundle, or its
+        /// bundle is already downloaded. In that case the download controls are hidden.
         /// </summary>
         public void RefreshInfo()
         {
-            bool downloadNeeded = true;
+            bool isAvailable = true;
 
             if (mi == null)
             {
-                foreach (var icpm in gm.machinesInfo)
+                foreach (var machineEntry in gm.machinesInfo)
                 {
-                    if (icpm.Value.assetNum == inGameAssetNum)
+                    if (machineEntry.Value.assetNum == inGameAssetNum)
                     {
-                        mi = icpm.Value;
+                        mi = machineEntry.Value;
                         break;
                     }
                 }
@@ -420,10 +419,10 @@ namespace RenteNix
 
             if (mi.bundle)
             {
-                downloadNeeded = gm.bundle.IsMachineDownloaded(mi);
+                isAvailable = gm.bundle.IsMachineDownloaded(mi);
             }
 
-            if (downloadNeeded)
+            if (isAvailable)
             {
                 downloadButton.gameObject.SetActive(false);
                 downloadProgress.gameObject.SetActive(false);
@@ -525,11 +524,11 @@ namespace RenteNix
             questWindow = qw;
             if (mi == null)
             {
-                foreach (var icpm in gm.machinesInfo)
+                foreach (var machineEntry in gm.machinesInfo)
                 {
-                    if (icpm.Value.assetNum == inGameQuest.AssetNumber)
+                    if (machineEntry.Value.assetNum == inGameQuest.AssetNumber)
                     {
-                        mi = icpm.Value;
+                        mi = machineEntry.Value;
                         break;
                     }
                 }
@@ -592,7 +591,7 @@ namespace RenteNix
             {
                 timer.gameObject.Deactivate();
                 return;
-            };
+            }
             // Any running countdown is stopped first, so only one TimeSet runs per card.
             if (timeCoroutine == null)
             {
