@@ -35,24 +35,24 @@ namespace RenteNix {
             // The row's position in leaguePositionObject's local space; the row stays visible
             // while this Y is within plus or minus visibleBorder, for example -250 to 250.
             float y = this.leaguePositionObject.transform.InverseTransformPoint(this.transform.position).y;
-            bool flag = y >= -this.visibleBorder && y <= this.visibleBorder;
+            bool visible = y >= -this.visibleBorder && y <= this.visibleBorder;
             // SetActive is called only when visibility changes.
-            if (flag != this.lastActivated)
+            if (visible != this.lastActivated)
             {
-                this.gameObject.SetActive(flag);
-                this.lastActivated = flag;
+                this.gameObject.SetActive(visible);
+                this.lastActivated = visible;
             }
-            return flag;
+            return visible;
         }
 
         private void OnDestroy()
         {
-            this.leaguePositionObject = (GameObject)null;
-            this.positionText = (tk2dTextMesh)null;
-            this.nameText = (tk2dTextMesh)null;
-            this.levelText = (tk2dTextMesh)null;
-            this.pointsText = (tk2dTextMesh)null;
-            this.onlineSprite = (tk2dSprite)null;
+            this.leaguePositionObject = null;
+            this.positionText = null;
+            this.nameText = null;
+            this.levelText = null;
+            this.pointsText = null;
+            this.onlineSprite = null;
         }
 
         private void SetTextsColor(Color color)
@@ -84,12 +84,12 @@ namespace RenteNix {
 
             // The row's own background sprite, if it has one, is hidden on odd rows and shown on
             // even rows.
-            tk2dSprite component = Exts.Get2dSprite(this.gameObject);
+            tk2dSprite background = Exts.Get2dSprite(this.gameObject);
             this.onlineSprite.SetSprite(!online ? "offline" : "online");
             if (highlighted)
             {
-                float num = 1f / 255f;
-                Color color = new Color((float)byte.MaxValue * num, 227f * num, 140f * num, 1f);
+                float toUnit = 1f / 255f;
+                Color color = new Color(255f * toUnit, 227f * toUnit, 140f * toUnit, 1f);
                 this.SetTextsColor(color);
             }
 
@@ -97,17 +97,17 @@ namespace RenteNix {
             {
                 if (!highlighted)
                 {
-                    float num = 1f / 255f;
-                    Color color = new Color((float)byte.MaxValue * num, 227f * num, 140f * num, 1f);
+                    float toUnit = 1f / 255f;
+                    Color color = new Color(255f * toUnit, 227f * toUnit, 140f * toUnit, 1f);
                     this.SetTextsColor(color);
                 }
                 // On odd rows with a background sprite, this dark colour is applied last and
                 // overrides both the highlight colour and the light colour above.
-                if (component != null)
+                if (background != null)
                 {
-                    component.GetComponent<Renderer>().enabled = false;
-                    float num = 1f / 255f;
-                    Color color = new Color(63f * num, 37f * num, 10f * num, 1f);
+                    background.GetComponent<Renderer>().enabled = false;
+                    float toUnit = 1f / 255f;
+                    Color color = new Color(63f * toUnit, 37f * toUnit, 10f * toUnit, 1f);
                     this.SetTextsColor(color);
                 }
             }
@@ -117,11 +117,11 @@ namespace RenteNix {
                 // light colour.
                 if (!highlighted)
                 {
-                    float num = 1f / 255f;
-                    Color color = new Color(225f * num, 227f * num, 140f * num, 1f);
+                    float toUnit = 1f / 255f;
+                    Color color = new Color(225f * toUnit, 227f * toUnit, 140f * toUnit, 1f);
                     this.SetTextsColor(color);
                 }
-                if (component != null) component.GetComponent<Renderer>().enabled = true;
+                if (background != null) background.GetComponent<Renderer>().enabled = true;
             }
         }
     }
