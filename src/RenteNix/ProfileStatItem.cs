@@ -39,20 +39,20 @@ namespace RenteNix
             this.statTitle.text = title;
             this.statValue.text = value;
 
-            tk2dSprite component = Exts.Get2dSprite(this.gameObject);
+            tk2dSprite background = Exts.Get2dSprite(this.gameObject);
             // Odd rows use dark text with the background hidden, and even rows use light text with
             // the background shown, so neighbouring rows look different.
             if (ind % 2 == 1)
             {
-                Exts.SetColor(this.statTitle, (byte)109, (byte)69, (byte)0, 1f);
-                Exts.SetColor(this.statValue, (byte)109, (byte)69, (byte)0, 1f);
-                if (component != null) component.GetComponent<Renderer>().enabled = false;
+                Exts.SetColor(this.statTitle, 109, 69, 0, 1f);
+                Exts.SetColor(this.statValue, 109, 69, 0, 1f);
+                if (background != null) background.GetComponent<Renderer>().enabled = false;
             }
             else
             {
-                Exts.SetColor(this.statTitle, byte.MaxValue, (byte)227, (byte)140, 1f);
-                Exts.SetColor(this.statValue, byte.MaxValue, (byte)227, (byte)140, 1f);
-                if (component != null) component.GetComponent<Renderer>().enabled = true;
+                Exts.SetColor(this.statTitle, 255, 227, 140, 1f);
+                Exts.SetColor(this.statValue, 255, 227, 140, 1f);
+                if (background != null) background.GetComponent<Renderer>().enabled = true;
             }
         }
     }
