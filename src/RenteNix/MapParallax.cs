@@ -38,14 +38,14 @@ namespace RenteNix
             if (this.followTransform == null)
                 return;
 
-            float num = 0.0f;
+            float shift = 0.0f;
             // With time stopped, the shift stays zero and followLastX is left alone, so movement
             // made during the pause is applied on the next running frame.
-            if ((double)Time.deltaTime > 0.0)
+            if (Time.deltaTime > 0f)
             {
                 // Follow moving right by 10 with coefficient 0.2 gives -2, and Translate(left *
                 // -2) moves each child 2 units right.
-                num = (float) ((double) this.followLastX - (double) this.followTransform.position.x) * this.speedCoefficient;
+                shift = (this.followLastX - this.followTransform.position.x) * this.speedCoefficient;
                 this.followLastX = this.followTransform.position.x;
             }
 
@@ -54,19 +54,19 @@ namespace RenteNix
                 case MapParallax.Type.world0:
                     foreach (Transform current in this.transform)
                     {
-                        current.Translate(Vector3.left * num);
+                        current.Translate(Vector3.left * shift);
                     }
                     break;
                 case MapParallax.Type.world1:
                     foreach (Transform current in this.transform)
                     {
-                        current.Translate(Vector3.left * num);
+                        current.Translate(Vector3.left * shift);
                     }
                     break;
                 case MapParallax.Type.world2:
                     // Rotates the whole object instead of shifting children, so the same shift
                     // value is read as degrees.
-                    this.transform.Rotate(Vector3.back * num);
+                    this.transform.Rotate(Vector3.back * shift);
                     break;
             }
         }
