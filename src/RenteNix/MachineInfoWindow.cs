@@ -132,12 +132,12 @@ namespace RenteNix
 
         private void SetPercentsToItem(MachineInfoItem mit, int leagueIndex, League.LeagueInfo al)
         {
-            bool active = al.diamondPercents > 0f;
+            bool active = al.diamondPercents > 0;
             diamondPercents.SetActive(active);
             if (active)
             {
                 // For example, diamondPercents 5 displays "+5%".
-                leagueText.text = string.Format(("+{0}%"), al.diamondPercents);
+                leagueText.text = string.Format("+{0}%", al.diamondPercents);
                 leagueIcon.SetSprite(leagueSprites[leagueIndex]);
                 Vector3 pos = mit.transform.localPosition;
                 // Places the league badge at a fixed offset from the diamond row.
@@ -186,7 +186,7 @@ namespace RenteNix
                 string txt;
                 // For example, bonusGameWanted 0.003 gives 0.3, which falls in the normal band
                 // (above 0.2, at most 0.39).
-                float prob = ((float)(gm.probabilities.bonusGameWanted)) * 100f;
+                float prob = gm.probabilities.bonusGameWanted * 100f;
 
                 if (prob <= 0.2f)
                 {
@@ -205,7 +205,7 @@ namespace RenteNix
 
             int actLeagueIndex;
             KeyValuePair<int, League.LeagueInfo> leagueInfo = gm.league.GetActualLeague(out actLeagueIndex);
-            string leagueTxt = CTranslation.Instance.GetText("Machineinfo.Diamonds", gm.probabilities.GetProbabilityInPercents((float)gm.probabilities.diamonds));
+            string leagueTxt = CTranslation.Instance.GetText("Machineinfo.Diamonds", gm.probabilities.GetProbabilityInPercents(gm.probabilities.diamonds));
             // The diamonds row is always present, so at least two rows (diamonds and paylines) are
             // always filled.
             MachineInfoItem item = InitInfoItem(SpriteColletionType.graphic, "diamant_big", leagueTxt, 0.45f);
