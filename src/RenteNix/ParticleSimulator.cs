@@ -33,8 +33,8 @@ public class ParticleSimulator : MonoBehaviour {
 
     const float casualX = -155;
     const float nonCasualX = 1250;
-    float currentY = -15f;
-    float currentX = -155f;
+    float currentY = botDefaultY;
+    float currentX = casualX;
     [SerializeField]
     private float defaultZ;
     const float botDefaultY = -15f;
@@ -179,10 +179,10 @@ public class ParticleSimulator : MonoBehaviour {
         /// </summary>
         public void ChangeAlpha(GameObject particle)
         {
-            var speedTextMesh = particle.GetComponent<tk2dSprite>();
-            particleColor = speedTextMesh.color;
+            var sprite = particle.GetComponent<tk2dSprite>();
+            particleColor = sprite.color;
             particleColor.a = alpha;
-            speedTextMesh.color = particleColor;
+            sprite.color = particleColor;
         }
 
         public float ReturnVerticalSPace()

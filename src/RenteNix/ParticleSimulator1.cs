@@ -276,8 +276,8 @@ public class ParticleSimulator1 : MonoBehaviour {
         /// </summary>
         public void ChangeAlpha(GameObject particle)
         {
-            var speedTextMesh = particle.GetComponent<tk2dSprite>();
-            speedTextMesh.color = particleColor;
+            var sprite = particle.GetComponent<tk2dSprite>();
+            sprite.color = particleColor;
 
         }
 
