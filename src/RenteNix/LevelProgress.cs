@@ -183,7 +183,7 @@ namespace RenteNix
 
 			for (int i = 0; i < pointsNumber; ++i)
 			{
-				var point = Instantiate(levelPoint) as tk2dSprite;
+				var point = Instantiate(levelPoint);
 				point.name = "point_" + i;
 				point.transform.parent = transform;
 				float t = i * delta + delta;
@@ -226,7 +226,7 @@ namespace RenteNix
 				p.SetSprite("progressPoint_on");
 				if (particleEffect != null)
 				{
-					var go = Instantiate(particleEffect, Vector3.zero, particleEffect.transform.rotation) as GameObject;
+					var go = Instantiate(particleEffect, Vector3.zero, particleEffect.transform.rotation);
 					go.transform.parent = p.transform;
 					go.transform.localPosition = new Vector3(0, 0, 0.1f);
 
@@ -284,7 +284,7 @@ namespace RenteNix
 					p.SetSprite("progressPoint_on");
 					if (particleEffect != null)
 					{
-						var go = Instantiate(particleEffect, Vector3.zero, particleEffect.transform.rotation) as GameObject;
+						var go = Instantiate(particleEffect, Vector3.zero, particleEffect.transform.rotation);
 						go.transform.parent = p.transform;
 						go.transform.localPosition = new Vector3(0, 0, 0.1f);
 					
