@@ -156,9 +156,9 @@ namespace RenteNix
             prevUnlockLevel = prevUnlockLvl;
 
             // A world without a levelProgress prefab simply gets no progress segment on its tiles.
-            if ((bool)world && (bool)world.levelProgress)
+            if (world && world.levelProgress)
             {
-                levelProgress = Instantiate(world.levelProgress) as LevelProgress;
+                levelProgress = Instantiate(world.levelProgress);
                 levelProgress.SetParent(gameObject);
                 levelProgress.transform.localPosition = Vector3.zero;
             }
@@ -227,7 +227,7 @@ namespace RenteNix
             if (iconEffectName != string.Empty && iconEffectPrefab == null)
             {
                 iconEffectPrefab = (GameObject)Resources.Load(iconEffectName);
-                iconEffectInst = (GameObject)Instantiate(iconEffectPrefab);
+                iconEffectInst = Instantiate(iconEffectPrefab);
 
                 iconEffectInst.transform.parent = transform;
                 iconEffectInst.transform.localPosition = iconEffectPrefab.transform.localPosition;
@@ -554,11 +554,11 @@ namespace RenteNix
                                 contentTypeOK = www.responseHeaders["CONTENT-TYPE"] == "application/octet-stream";
                             }
 
-                            statusOK = statusOK ? contentTypeOK : false;
+                            statusOK = contentTypeOK;
                         }
                     }
 
-                    if (www.error == null && statusOK != false)
+                    if (www.error == null && statusOK)
                     {
                         string localFileName = gm.bundle.GetMachineLocalFileName(mi);
 
