@@ -318,7 +318,7 @@ public class ProfileWindow: Window
 
 	public void ShowWinEffect(Vector3 pos, System.Action OnEnd)
 	{
-		GameObject newEffect = Instantiate(CFX_EffectPrefab) as GameObject;
+		GameObject newEffect = Instantiate(CFX_EffectPrefab);
 		newEffect.transform.parent = this.gameObject.transform;
 		newEffect.transform.position = pos;
 		newEffect.transform.rotation = Quaternion.identity;
@@ -344,7 +344,7 @@ public class ProfileWindow: Window
 		}
 		else 
 		{
-			item = Instantiate(statItem) as ProfileStatItem;
+			item = Instantiate(statItem);
 		}
 
 		item.Set(statsCreated, title, value);
@@ -611,7 +611,7 @@ public class ProfileWindow: Window
 			numUp = 0;
 			// The up-list users are counted first because each row's league number depends on the
 			// total count.
-			int lld = 0; foreach(var uz in users) { lld++; }
+			int numUsersUp = 0; foreach(var user in users) { numUsersUp++; }
 			foreach(var x in users)
 			{
 				string playerName = x.ChildStringValue("name");
@@ -620,12 +620,12 @@ public class ProfileWindow: Window
 				int level = x.ChildIntValue("level", 1);
 				bool online = x.ChildIntValue("online", 0) == 1;
 
-				ProfileLeaguePositionItem newitem = GameObject.Instantiate(leaguePosItem) as ProfileLeaguePositionItem;
+				ProfileLeaguePositionItem newitem = GameObject.Instantiate(leaguePosItem);
 				newitem.transform.parent = leaguePosItem.transform.parent;
 				newitem.transform.position = leaguePosItem.transform.position;
 				// Rows above the player are numbered so the last one sits right above the player.
 				// With userPos 10 and three users, they get 7, 8 and 9.
-				int lp = userPos + numUp - lld;
+				int lp = userPos + numUp - numUsersUp;
 				newitem.Set(ccnt, online, lp, playerName, level, points, false);
 				newitem.gameObject.SetLocalPositionY(start - ccnt * yDf);
 				addedItems.Add(newitem);
@@ -662,7 +662,7 @@ public class ProfileWindow: Window
 
 				bool online = x.ChildIntValue("online", 0) == 1;
 				
-				ProfileLeaguePositionItem newitem = GameObject.Instantiate(leaguePosItem) as ProfileLeaguePositionItem;
+				ProfileLeaguePositionItem newitem = GameObject.Instantiate(leaguePosItem);
 				newitem.transform.parent = leaguePosItem.transform.parent;
 				newitem.transform.position = leaguePosItem.transform.position;
 				// Rows below the player count on from userPos + 1. Skipped entries don't advance
