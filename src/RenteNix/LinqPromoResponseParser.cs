@@ -81,9 +81,7 @@ public class LinqPromoResponseParser : CPromoManager.Response.Parser
 
             // The settings element text is kept raw and trimmed; an empty or missing element gives
             // an empty string.
-            string settingsJson = this.XElementChildStringValue(xml, "settings", string.Empty);
-
-            presponse.settingsJson = settingsJson;
+            presponse.settingsJson = this.XElementChildStringValue(xml, "settings", string.Empty);
             return presponse;
 		}
 		catch(Exception)
