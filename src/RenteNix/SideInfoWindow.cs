@@ -157,7 +157,7 @@ namespace RenteNix
 			ingameQuestProgressText.text = Utils.GetNumber(value, 9) + " / " + Utils.GetNumber(inGameQuest.GetEndValue(), 9);
 			// This divides by the end value. Clamp01 keeps the bar in 0..1 when the value is at or
 			// above the end value; it does not guard against an end value of 0.
-			float clip = Mathf.Clamp01((float)value / (float)inGameQuest.GetEndValue());
+			float clip = Mathf.Clamp01((float)value / inGameQuest.GetEndValue());
 			inGameQuestProgressBar.ClipRect = new Rect(0, 0, clip, 1);
 			// symbol sprite
 			switch (inGameQuest.QuestInfo.type)
@@ -382,7 +382,7 @@ namespace RenteNix
 			int value = inGameQuest.Value <= inGameQuest.GetEndValue() ? inGameQuest.Value : inGameQuest.GetEndValue();
 			// process
 			ingameQuestProgressText.text = Utils.GetNumber(value, 9) + " / " + Utils.GetNumber(inGameQuest.GetEndValue(), 9);
-			float clip = Mathf.Clamp01((float)value / (float)inGameQuest.GetEndValue());
+			float clip = Mathf.Clamp01((float)value / inGameQuest.GetEndValue());
 			inGameQuestProgressBar.ClipRect = new Rect(0, 0, clip, 1);
 
 			if (inGameQuest.QuestInfo.type == "SPINS" && !inGameQuest.Showed)
@@ -493,10 +493,10 @@ namespace RenteNix
 			button.enabled = true;
 			// The callback argument is an object, so anything that is not a boxed true counts as
 			// false.
-			bool flag = show is bool && (bool)show;
+			bool shown = show is bool && (bool)show;
 			if (InGameQuest != null)
 			{
-				if (flag)
+				if (shown)
 				{
 					UpdateQuest();
 				}
