@@ -74,7 +74,7 @@ namespace RenteNix
         public void Set(int idx, UserTournamentInfo ti)
         {
             uti = ti;
-            MachineInfo machineInfo = gm.GetMachineInfoByAssetNum((int)ti.automatId);
+            MachineInfo machineInfo = gm.GetMachineInfoByAssetNum(ti.automatId);
             nameText.text = Utils.GetShortenedText(machineInfo.name, 22);
 
             // Odd rows use the dimmer colour and hide their own background, which gives
