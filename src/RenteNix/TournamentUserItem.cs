@@ -65,10 +65,10 @@ namespace RenteNix
                 }
             }
 
-            if ((bool)thisAlphaHelper)
+            if (thisAlphaHelper)
             {
                 float wantedAlpha = 1f;
-                if ((bool)tournamentWindow)
+                if (tournamentWindow)
                 {
                     wantedAlpha = tournamentWindow.WantedAlpha;
                 }
@@ -123,7 +123,7 @@ namespace RenteNix
             scoreTextChanged = true;
             positionText.text = Utils.GetNumber(pos, 9) + ".";
             positionText.Commit();
-            if ((bool)nameText)
+            if (nameText)
             {
                 string text = plName;
                 // A row with a background sprite has less room, so the name gets 14 characters
@@ -139,7 +139,7 @@ namespace RenteNix
                 }
                 nameText.text = text;
             }
-            if (!string.IsNullOrEmpty(spriteName) && (bool)backSprite)
+            if (!string.IsNullOrEmpty(spriteName) && backSprite)
             {
                 backSprite.SetSprite(spriteName);
                 float maxPositionWidth = 60f;
