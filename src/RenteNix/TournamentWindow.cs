@@ -239,7 +239,7 @@ namespace RenteNix
 			float xp = xStart - xOffset;            
             // When the un-offset start is left of dummyLeft, the player list is drawn
             // semi-transparent and opened by a click.
-            alphaMode = xp < dummyLeft.position.x ? true : false;
+            alphaMode = xp < dummyLeft.position.x;
 
 			WantedAlpha = !alphaMode ? 1f : 0.5f;
 
@@ -388,7 +388,7 @@ namespace RenteNix
 
 			// The server's timeLimit becomes the next poll interval, truncated to whole seconds.
 			secondsBetweenHits = (int)posInfo.timeLimit;
-			remainingSecs = (int)posInfo.remaining;
+			remainingSecs = posInfo.remaining;
 			TournamentComplete = posInfo.tournamentComplete;
 			
 			if (TournamentComplete)
@@ -422,16 +422,16 @@ namespace RenteNix
 			prizePoolText.text = CTranslation.Instance.GetText("Tournaments.PrizePool")+": "+ Utils.GetNumberWithSign(posInfo.tournamentWin);
 			
 			positionText.text = CTranslation.Instance.GetText("Tournaments.MyPosition") +" "+ Utils.GetNumber((int)posInfo.actPosition);
-			playersText.text = CTranslation.Instance.GetText("Tournaments.Players") +" "+ Utils.GetNumber((int)posInfo.userCount);
+			playersText.text = CTranslation.Instance.GetText("Tournaments.Players") +" "+ Utils.GetNumber(posInfo.userCount);
 			
-			if ((int)posInfo.userCount > lastPlayersNum)
+			if (posInfo.userCount > lastPlayersNum)
 			{
-				lastPlayersNum = (int)posInfo.userCount;
+				lastPlayersNum = posInfo.userCount;
 				playersIcon.StartEffect(HighlightMode.highlight);
 			}
 			
 			// Counts up to 99999 are written in full; bigger ones use the short big-number text.
-			numPlayers.text = (int)posInfo.userCount <= 99999 ? Utils.GetNumber((int)posInfo.userCount) : Utils.GetBigNumberText((int)posInfo.userCount);
+			numPlayers.text = posInfo.userCount <= 99999 ? Utils.GetNumber(posInfo.userCount) : Utils.GetBigNumberText(posInfo.userCount);
 			
 			RefreshPlayers(posInfo);
 			RefreshTop3Info(posInfo);
@@ -596,7 +596,7 @@ namespace RenteNix
 				
 				// Compared by reference, so only the row built for the player gets the "MyBg"
 				// style.
-				players[i].Refresh(user.uid, user.fcbId, user.name, (int)start, user.points, user != myInfo ? "playerBg" : "MyBg", false);
+				players[i].Refresh(user.uid, user.fcbId, user.name, start, user.points, user != myInfo ? "playerBg" : "MyBg", false);
 			}
 			
 			showPlayers.ClearItems();						
@@ -664,7 +664,7 @@ namespace RenteNix
 				
 				for (int j=1;j<l;j++)
 				{
-					var item = (TournamentUserItem)Instantiate(prizeItem);
+					var item = Instantiate(prizeItem);
 					
 					item.Refresh(null, null, null, (int)a, posInfo.prizes[j], null, false);
 					item.transform.parent = prizeItem.transform.parent;
