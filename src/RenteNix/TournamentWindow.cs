@@ -561,10 +561,10 @@ namespace RenteNix
 			// rival below.
 			int max = userDownLength <= 0 ? 3 : 2;
 			
-			int a = Mathf.Min(max, userUpLength);
+			int upCount = Mathf.Min(max, userUpLength);
 			
 			int i;
-			for(i=userUpLength - a;i<userUpLength;i++)
+			for(i=userUpLength - upCount;i<userUpLength;i++)
 				showPlayers.Add(posInfo.usersUp[i]);
 
 			string fcbId = gm.FcbId;
@@ -574,15 +574,15 @@ namespace RenteNix
 
 			// Rivals below fill the rows left of 4 in total. Example: 2 above plus the player
 			// leaves 1 row below.
-			int c = 4 - showPlayers.Count;
-			int c2 = (c > userDownLength) ? userDownLength : c;
+			int freeRows = 4 - showPlayers.Count;
+			int downCount = (freeRows > userDownLength) ? userDownLength : freeRows;
 
-			for(i=0;i<c2;i++)
+			for(i=0;i<downCount;i++)
 				showPlayers.Add(posInfo.usersDown[i]);
 			
 			// The first shown row's rank is the player's position minus the rivals above. Example:
 			// position 10 with 2 above starts at 8.
-			int start = endPosition - a;
+			int start = endPosition - upCount;
 			
 			for (i = 0; i<players.Count; i++, start++)
 			{
@@ -633,23 +633,23 @@ namespace RenteNix
 		{
 			if (posInfo == null) return;
 			
-			int l = posInfo.prizes.Count;
+			int prizeCount = posInfo.prizes.Count;
 			
-			if (l == 0)
+			if (prizeCount == 0)
             {
 				DestroyPrizeItems();
 				return;//if there are no prizes for this tournament
 			}
 			
-			int a = 1;
+			int place = 1;
 
 			//this part is when some values for positions are chanquing(the price for one of the positions is refreshed)
-			if (l == prizeAddedItems.Count)
+			if (prizeCount == prizeAddedItems.Count)
 			{
-				for (int i=0;i<l;i++)
+				for (int i=0;i<prizeCount;i++)
 				{
-					prizeAddedItems[i].Refresh(null, null, null, (int)a, posInfo.prizes[i], null, false);
-					a++;
+					prizeAddedItems[i].Refresh(null, null, null, place, posInfo.prizes[i], null, false);
+					place++;
 				}				
 			} // if
 			else//check only if not added before
@@ -658,15 +658,15 @@ namespace RenteNix
 				
 				float yStart = 150f;
 				
-				prizeItem.Refresh(null, null, null, (int)a, posInfo.prizes[0], null, false);
+				prizeItem.Refresh(null, null, null, place, posInfo.prizes[0], null, false);
 				prizeAddedItems.Add(prizeItem);
-				a++;
+				place++;
 				
-				for (int j=1;j<l;j++)
+				for (int j=1;j<prizeCount;j++)
 				{
 					var item = Instantiate(prizeItem);
 					
-					item.Refresh(null, null, null, (int)a, posInfo.prizes[j], null, false);
+					item.Refresh(null, null, null, place, posInfo.prizes[j], null, false);
 					item.transform.parent = prizeItem.transform.parent;
 					// Each copy sits yDf lower than the previous one. Example: row 3 (j = 2) is at
 					// y = 150 - 80 = 70.
@@ -674,14 +674,14 @@ namespace RenteNix
 					
 					prizeAddedItems.Add(item);
 					
-					a++;
+					place++;
 				}
 				
 				foreach(TournamentUserItem item in prizeAddedItems)
 					item.Activate();						  
 				
 				// Above 11 prizes the list gets a drag slider.
-				bool wannaSlide = l > 11;
+				bool wannaSlide = prizeCount > 11;
 				if (wannaSlide)
 				{
 					InitSlide();
@@ -696,7 +696,7 @@ namespace RenteNix
 
 			int pos = (int)posInfo.actPosition;
 			// A position outside the prize list earns 0.
-			if (pos > 0 && (pos <= l))
+			if (pos > 0 && (pos <= prizeCount))
 			{
 				prize = posInfo.prizes[pos - 1];
 			}
