@@ -95,10 +95,10 @@ namespace RenteNix
 			XElement xelPrizes = xel.Element("allPrizes");
 			if (xelPrizes != null)
 			{
-				var xusers = xelPrizes.Elements("prize");
-				foreach (XElement xelUser in xusers)
+				var xprizes = xelPrizes.Elements("prize");
+				foreach (XElement xelPrize in xprizes)
 				{
-					long win = xelUser.ChildLongValue("win");
+					long win = xelPrize.ChildLongValue("win");
 					prizes.Add(win);
 				}
 				xelPrizes = null;
