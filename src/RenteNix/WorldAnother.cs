@@ -304,13 +304,13 @@ namespace RenteNix
 
             if (sprite != null)
             {
-                int a = sprite.Collection.GetSpriteIdByName("arrow_disabled");
+                int spriteId = sprite.Collection.GetSpriteIdByName("arrow_disabled");
                 // A returned id of 0 is treated as "not found", so the arrow keeps its sprite in
                 // that case.
-                if (a != 0)
+                if (spriteId != 0)
                 {
                     sprite.gameObject.SetActive(true);
-                    sprite.SetSprite(a);
+                    sprite.SetSprite(spriteId);
                 }
             }
         }
