@@ -239,7 +239,7 @@ namespace RenteNix
 			float xp = xStart - xOffset;            
             // When the un-offset start is left of dummyLeft, the player list is drawn
             // semi-transparent and opened by a click.
-            alphaMode = xp < dummyLeft.position.x ? true : false;
+            alphaMode = xp < dummyLeft.position.x;
 
 			WantedAlpha = !alphaMode ? 1f : 0.5f;
 
@@ -388,7 +388,7 @@ namespace RenteNix
 
 			// The server's timeLimit becomes the next poll interval, truncated to whole seconds.
 			secondsBetweenHits = (int)posInfo.timeLimit;
-			remainingSecs = (int)posInfo.remaining;
+			remainingSecs = posInfo.remaining;
 			TournamentComplete = posInfo.tournamentComplete;
 			
 			if (TournamentComplete)
@@ -422,16 +422,16 @@ namespace RenteNix
 			prizePoolText.text = CTranslation.Instance.GetText("Tournaments.PrizePool")+": "+ Utils.GetNumberWithSign(posInfo.tournamentWin);
 			
 			positionText.text = CTranslation.Instance.GetText("Tournaments.MyPosition") +" "+ Utils.GetNumber((int)posInfo.actPosition);
-			playersText.text = CTranslation.Instance.GetText("Tournaments.Players") +" "+ Utils.GetNumber((int)posInfo.userCount);
+			playersText.text = CTranslation.Instance.GetText("Tournaments.Players") +" "+ Utils.GetNumber(posInfo.userCount);
 			
-			if ((int)posInfo.userCount > lastPlayersNum)
+			if (posInfo.userCount > lastPlayersNum)
 			{
-				lastPlayersNum = (int)posInfo.userCount;
+				lastPlayersNum = posInfo.userCount;
 				playersIcon.StartEffect(HighlightMode.highlight);
 			}
 			
 			// Counts up to 99999 are written in full; bigger ones use the short big-number text.
-			numPlayers.text = (int)posInfo.userCount <= 99999 ? Utils.GetNumber((int)posInfo.userCount) : Utils.GetBigNumberText((int)posInfo.userCount);
+			numPlayers.text = posInfo.userCount <= 99999 ? Utils.GetNumber(posInfo.userCount) : Utils.GetBigNumberText(posInfo.userCount);
 			
 			RefreshPlayers(posInfo);
 			RefreshTop3Info(posInfo);
@@ -561,10 +561,10 @@ namespace RenteNix
 			// rival below.
 			int max = userDownLength <= 0 ? 3 : 2;
 			
-			int a = Mathf.Min(max, userUpLength);
+			int upCount = Mathf.Min(max, userUpLength);
 			
 			int i;
-			for(i=userUpLength - a;i<userUpLength;i++)
+			for(i=userUpLength - upCount;i<userUpLength;i++)
 				showPlayers.Add(posInfo.usersUp[i]);
 
 			string fcbId = gm.FcbId;
@@ -574,15 +574,15 @@ namespace RenteNix
 
 			// Rivals below fill the rows left of 4 in total. Example: 2 above plus the player
 			// leaves 1 row below.
-			int c = 4 - showPlayers.Count;
-			int c2 = (c > userDownLength) ? userDownLength : c;
+			int freeRows = 4 - showPlayers.Count;
+			int downCount = (freeRows > userDownLength) ? userDownLength : freeRows;
 
-			for(i=0;i<c2;i++)
+			for(i=0;i<downCount;i++)
 				showPlayers.Add(posInfo.usersDown[i]);
 			
 			// The first shown row's rank is the player's position minus the rivals above. Example:
 			// position 10 with 2 above starts at 8.
-			int start = endPosition - a;
+			int start = endPosition - upCount;
 			
 			for (i = 0; i<players.Count; i++, start++)
 			{
@@ -596,7 +596,7 @@ namespace RenteNix
 				
 				// Compared by reference, so only the row built for the player gets the "MyBg"
 				// style.
-				players[i].Refresh(user.uid, user.fcbId, user.name, (int)start, user.points, user != myInfo ? "playerBg" : "MyBg", false);
+				players[i].Refresh(user.uid, user.fcbId, user.name, start, user.points, user != myInfo ? "playerBg" : "MyBg", false);
 			}
 			
 			showPlayers.ClearItems();						
@@ -633,23 +633,23 @@ namespace RenteNix
 		{
 			if (posInfo == null) return;
 			
-			int l = posInfo.prizes.Count;
+			int prizeCount = posInfo.prizes.Count;
 			
-			if (l == 0)
+			if (prizeCount == 0)
             {
 				DestroyPrizeItems();
 				return;//if there are no prizes for this tournament
 			}
 			
-			int a = 1;
+			int place = 1;
 
 			//this part is when some values for positions are chanquing(the price for one of the positions is refreshed)
-			if (l == prizeAddedItems.Count)
+			if (prizeCount == prizeAddedItems.Count)
 			{
-				for (int i=0;i<l;i++)
+				for (int i=0;i<prizeCount;i++)
 				{
-					prizeAddedItems[i].Refresh(null, null, null, (int)a, posInfo.prizes[i], null, false);
-					a++;
+					prizeAddedItems[i].Refresh(null, null, null, place, posInfo.prizes[i], null, false);
+					place++;
 				}				
 			} // if
 			else//check only if not added before
@@ -658,15 +658,15 @@ namespace RenteNix
 				
 				float yStart = 150f;
 				
-				prizeItem.Refresh(null, null, null, (int)a, posInfo.prizes[0], null, false);
+				prizeItem.Refresh(null, null, null, place, posInfo.prizes[0], null, false);
 				prizeAddedItems.Add(prizeItem);
-				a++;
+				place++;
 				
-				for (int j=1;j<l;j++)
+				for (int j=1;j<prizeCount;j++)
 				{
-					var item = (TournamentUserItem)Instantiate(prizeItem);
+					var item = Instantiate(prizeItem);
 					
-					item.Refresh(null, null, null, (int)a, posInfo.prizes[j], null, false);
+					item.Refresh(null, null, null, place, posInfo.prizes[j], null, false);
 					item.transform.parent = prizeItem.transform.parent;
 					// Each copy sits yDf lower than the previous one. Example: row 3 (j = 2) is at
 					// y = 150 - 80 = 70.
@@ -674,14 +674,14 @@ namespace RenteNix
 					
 					prizeAddedItems.Add(item);
 					
-					a++;
+					place++;
 				}
 				
 				foreach(TournamentUserItem item in prizeAddedItems)
 					item.Activate();						  
 				
 				// Above 11 prizes the list gets a drag slider.
-				bool wannaSlide = l > 11;
+				bool wannaSlide = prizeCount > 11;
 				if (wannaSlide)
 				{
 					InitSlide();
@@ -696,7 +696,7 @@ namespace RenteNix
 
 			int pos = (int)posInfo.actPosition;
 			// A position outside the prize list earns 0.
-			if (pos > 0 && (pos <= l))
+			if (pos > 0 && (pos <= prizeCount))
 			{
 				prize = posInfo.prizes[pos - 1];
 			}
