@@ -185,7 +185,7 @@ namespace SolvoTix
 				this.menusDb.Add(spawnedMenu.GetMenuId(), spawnedMenu);
 				// A non-null result from Init means the menu starts open. It is recorded in array
 				// order, and that order sets its place in openedMenus.
-				if ((bool)spawnedMenu.Init(this))
+				if (spawnedMenu.Init(this))
 				{
 					this.openedMenus.Add(spawnedMenu);
 				}
@@ -200,7 +200,7 @@ namespace SolvoTix
 				}
 				this.menusDb.Add(this.menus[a].GetMenuId(), this.menus[a]);
 				CMenuBase menu = this.menus[a].Init(this);
-				if ((bool)menu)
+				if (menu)
 				{
 					this.openedMenus.Add(menu);
 				}
@@ -218,7 +218,7 @@ namespace SolvoTix
 				spawnedPopup.GetComponent<RectTransform>().anchoredPosition = this.popupPrefabs[a].GetComponent<RectTransform>().anchoredPosition;
 				this.popupsDb.Add(spawnedPopup.GetMenuId(), spawnedPopup);
 				// Pop-ups that start open are queued.
-				if ((bool)spawnedPopup.Init(this))
+				if (spawnedPopup.Init(this))
 				{
 					this.queuedPopups.Add(spawnedPopup);
 				}
@@ -232,7 +232,7 @@ namespace SolvoTix
 					continue;
 				}
 				this.popupsDb.Add(this.popups[a].GetMenuId(), this.popups[a]);
-				if ((bool)this.popups[a].Init(this))
+				if (this.popups[a].Init(this))
 				{
 					this.queuedPopups.Add(this.popups[a]);
 				}
