@@ -60,9 +60,7 @@ namespace SolvoTix
 
 		private static string StackTrace()
 		{
-			var stackTrace = "Null reference in " + StackTraceUtility.ExtractStackTrace();
-
-			return stackTrace;
+			return "Null reference in " + StackTraceUtility.ExtractStackTrace();
 		}
 	}
 }
