@@ -253,14 +253,13 @@ namespace SolvoTix
         /// </summary>
         private string GetPathToConfigFile()
         {
-            string pathToFile = null;
-            pathToFile = Path.Combine(Application.persistentDataPath, settingsFileName);
+            string directory = Path.Combine(Application.persistentDataPath, settingsFileName);
 
-            if (!Directory.Exists(pathToFile))
+            if (!Directory.Exists(directory))
             {
-                Directory.CreateDirectory(pathToFile);
+                Directory.CreateDirectory(directory);
             }
-            return Path.Combine(pathToFile, settingsFileName);
+            return Path.Combine(directory, settingsFileName);
         }
 
         /// <summary>
@@ -343,8 +342,7 @@ namespace SolvoTix
         /// </summary>
         protected virtual TSerializer GetCurrentHelper()
         {
-            TSerializer helper;
-            helper = new TSerializer()
+            TSerializer helper = new TSerializer()
             {
                 Buttons = new CInputDataSerializer.SButtonSerializer[this.inputData.Buttons.Count],
                 Axis = new CInputDataSerializer.SAxisSerializer[this.inputData.Axis.Count],
