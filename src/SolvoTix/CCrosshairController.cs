@@ -87,15 +87,15 @@ namespace SolvoTix
         public void EnableCrosshair(int pCrosshairId)
         {
             this.Init();
-            CCrosshairBase br;
-            if (this.crosshairsDb.TryGetValue(pCrosshairId, out br))
+            CCrosshairBase crosshair;
+            if (this.crosshairsDb.TryGetValue(pCrosshairId, out crosshair))
             {
                 if (this.CurrentActive)
                 {
                     this.CurrentActive.SetActivaState(false);
                 }
                 
-                this.CurrentActive = br;
+                this.CurrentActive = crosshair;
                 this.CurrentActive.SetActivaState(true);
             }
             else if (this.CurrentActive)
@@ -108,10 +108,10 @@ namespace SolvoTix
 
         public float? GetCrosshairSpread(int pCrosshairId)
         {
-            CCrosshairBase br;
-            if (this.crosshairsDb.TryGetValue(pCrosshairId, out br))
+            CCrosshairBase crosshair;
+            if (this.crosshairsDb.TryGetValue(pCrosshairId, out crosshair))
             {
-                return br.GetSpread();
+                return crosshair.GetSpread();
             }
 
             return null;
