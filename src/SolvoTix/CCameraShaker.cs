@@ -100,10 +100,10 @@ namespace SolvoTix
         public IEnumerator Shake(float pDuration = 1.0f, float pShakeSpeed = 20.0f, float pMagnitude = 0.3f)
         {
             CShaker shaker = new CShaker();
-            IEnumerator i = DoShake(pDuration, pShakeSpeed, pMagnitude, shaker);
-            shaker.enumerator = i;
-            StartCoroutine(i);
-            return i;
+            IEnumerator shake = DoShake(pDuration, pShakeSpeed, pMagnitude, shaker);
+            shaker.enumerator = shake;
+            StartCoroutine(shake);
+            return shake;
         }
 
         public void StopShaker(IEnumerator pShaker)
