@@ -141,19 +141,19 @@ namespace SolvoTix {
             Right = 2,
         };
 
-        private ETriagnePosition ProcessTriangleFirstpass(Vector3 pIndex1, Vector3 pIndex2, Vector3 pIndex3,
+        private ETriagnePosition ProcessTriangleFirstpass(Vector3 pVert1, Vector3 pVert2, Vector3 pVert3,
         Plane pPlane, bool pAddToList) {
-            var index1 = pPlane.GetSide(pIndex1);
-            var index2 = pPlane.GetSide(pIndex2);
-            var index3 = pPlane.GetSide(pIndex3);
+            var outside1 = pPlane.GetSide(pVert1);
+            var outside2 = pPlane.GetSide(pVert2);
+            var outside3 = pPlane.GetSide(pVert3);
 
             // GetSide is true on the positive side, the side the normal points to, which counts as
             // outside the box.
-            if (index1 && index2 && index3) {
+            if (outside1 && outside2 && outside3) {
                 return ETriagnePosition.Right;
-            } else if (!index1 && !index2 && !index3) {
+            } else if (!outside1 && !outside2 && !outside3) {
                 if (pAddToList) {
-                    AddTriangle(pIndex1, pIndex2, pIndex3);
+                    AddTriangle(pVert1, pVert2, pVert3);
                 }
 
                 return ETriagnePosition.Left;
@@ -211,23 +211,23 @@ namespace SolvoTix {
             var vert2 = borderVerts[pVert2];
             var vert3 = borderVerts[pVert3];
 
-            var index1 = pPlane.GetDistanceToPoint(vert1) > Tolerance;
-            var index2 = pPlane.GetDistanceToPoint(vert2) > Tolerance;
-            var index3 = pPlane.GetDistanceToPoint(vert3) > Tolerance;
+            var outside1 = pPlane.GetDistanceToPoint(vert1) > Tolerance;
+            var outside2 = pPlane.GetDistanceToPoint(vert2) > Tolerance;
+            var outside3 = pPlane.GetDistanceToPoint(vert3) > Tolerance;
 
-            if (index1 && index2 && index3) {
+            if (outside1 && outside2 && outside3) {
                 return false;
             }
 
             // The first vertex on the outside is clipped against this plane; a second one outside
             // is moved in the same call. The others follow in the triangle's order, so its winding
             // is kept.
-            if (index1) {
-                CheckBorderTriangle(pVert1, index2, pVert2, index3, pVert3, pPlane);
-            } else if (index2) {
-                CheckBorderTriangle(pVert2, index3, pVert3, index1, pVert1, pPlane);
-            } else if (index3) {
-                CheckBorderTriangle(pVert3, index1, pVert1, index2, pVert2, pPlane);
+            if (outside1) {
+                CheckBorderTriangle(pVert1, outside2, pVert2, outside3, pVert3, pPlane);
+            } else if (outside2) {
+                CheckBorderTriangle(pVert2, outside3, pVert3, outside1, pVert1, pPlane);
+            } else if (outside3) {
+                CheckBorderTriangle(pVert3, outside1, pVert1, outside2, pVert2, pPlane);
             }
 
             // The triangle is emitted only after the last plane, when every plane has had the
