@@ -286,11 +286,11 @@ namespace SolvoTix {
 
             // Fraction along A to B where the signed distance reaches 0. For example, distA = 1
             // and distB = -3 gives 0.25. It divides by zero if both distances are equal.
-            var totalDist = distA / (distA - distB);
+            var fraction = distA / (distA - distB);
 
             var nDir = pPointB - pPointA;
 
-            return pPointA + (totalDist * nDir);
+            return pPointA + (fraction * nDir);
         }
 
         ~CDecalMeshCutter() {
