@@ -205,7 +205,7 @@ namespace SolvoTix {
 
             // The build file lists one language code per line. Null is returned if it is absent,
             // not an empty list.
-            TextAsset txtAsset = Resources.Load<TextAsset>("Localizations/build") as TextAsset;
+            TextAsset txtAsset = Resources.Load<TextAsset>("Localizations/build");
 
             if (txtAsset == null)
             {

@@ -39,7 +39,7 @@ namespace SolvoTix
 
         public void Load(string lang) {
             currentLang = lang;
-            TextAsset txtAsset = Resources.Load<TextAsset>("Localizations/" + lang) as TextAsset;
+            TextAsset txtAsset = Resources.Load<TextAsset>("Localizations/" + lang);
             //undetermined localization, by default, english
             if (txtAsset == null) {
                 // A missing resource leaves the previous data and font in place.
@@ -80,9 +80,9 @@ namespace SolvoTix
 					//and read possible localization language settings from a first line,
 					//like Font:TargetFont
 					if (!foundSettings) {
-						var m2 = regSettings.Match(line);
-						if (m2.Success) {
-							currentFont = m2.Groups["fontName"].Value;
+						var settingsMatch = regSettings.Match(line);
+						if (settingsMatch.Success) {
+							currentFont = settingsMatch.Groups["fontName"].Value;
 							foundSettings = true;
 							continue;
 						}
