@@ -334,10 +334,10 @@ namespace SolvoTix
 
         public void OnDrag(BaseEventData pData)
         {
-            UnityEngine.EventSystems.PointerEventData d = pData as UnityEngine.EventSystems.PointerEventData;
-            if (d != null)
+            var actualData = pData as PointerEventData;
+            if (actualData != null)
             {
-                actualPosNew = d.position;
+                actualPosNew = actualData.position;
             }
             else
             {
