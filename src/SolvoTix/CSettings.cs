@@ -62,8 +62,7 @@ namespace SolvoTix
 
 		private string GetPathToConfigFile()
 		{
-			string urlPath = Path.Combine(Application.persistentDataPath, configFileName);
-			return urlPath;
+			return Path.Combine(Application.persistentDataPath, configFileName);
 		}
 
 		public void InitDefaults(CSettingsDataBase pDataSet)
