@@ -141,8 +141,7 @@ namespace SolvoTix
 		{
 			get
 			{
-				string imagePath = Path.Combine(Application.persistentDataPath, "promoAppImage.png");
-				return imagePath;
+				return Path.Combine(Application.persistentDataPath, "promoAppImage.png");
 			}
 		}
 
@@ -483,10 +482,10 @@ namespace SolvoTix
 			{
 				try
 				{
-					var txt = new Texture2D(740, 330, TextureFormat.RGB24, false);
+					var texture = new Texture2D(740, 330, TextureFormat.RGB24, false);
 					var bytes = File.ReadAllBytes(imageFilePath);
-					txt.LoadImage(bytes);
-					return txt;
+					texture.LoadImage(bytes);
+					return texture;
 				}
 				catch
 				{
