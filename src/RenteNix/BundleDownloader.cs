@@ -67,7 +67,7 @@ namespace RenteNix
 				
 				// The file is written only when there is no transport error and the header checks
 				// passed; a write exception leaves downloadOk false.
-				if(www.error == null && statusOk != false)
+				if(www.error == null && statusOk)
 				{
 					try
 					{

@@ -361,7 +361,7 @@ namespace RenteNix {
 		}
 
 		void ShowWinEffect(Vector3 pos, float zDiff = -2.0f) {
-			GameObject CFX_Effect = Instantiate(CFX_EffectPrefab) as GameObject;
+			GameObject CFX_Effect = Instantiate(CFX_EffectPrefab);
 
 			CFX_Effect.transform.parent = gameObject.transform;
 			CFX_Effect.transform.rotation = Quaternion.identity;

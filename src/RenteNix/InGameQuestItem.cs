@@ -730,7 +730,7 @@ namespace RenteNix
 
         public void ShowWinEffect(Vector3 pos)
         {
-            GameObject fx = Instantiate(CFX_EffectPrefab) as GameObject;
+            GameObject fx = Instantiate(CFX_EffectPrefab);
             fx.transform.parent = gameObject.transform;
             fx.transform.rotation = Quaternion.identity;
             fx.transform.Rotate(0, 180, 0);

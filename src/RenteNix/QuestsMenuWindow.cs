@@ -224,7 +224,7 @@ namespace RenteNix
 
                 for (int i = 0; i < size; i++)
                 {
-                    RoyalQuestItem item = Instantiate(royalQuestPrefab) as RoyalQuestItem;
+                    RoyalQuestItem item = Instantiate(royalQuestPrefab);
                     
                     item.transform.parent = royalItems.transform;
                     item.transform.localPosition = new Vector3(-30, yStartPosition - i * yOffset, -0.2f);
@@ -260,7 +260,7 @@ namespace RenteNix
 
                 for (int i = 0; i < size; i++)
                 {
-                    InGameQuestItem item = Instantiate(inGameQuestPrefab) as InGameQuestItem;
+                    InGameQuestItem item = Instantiate(inGameQuestPrefab);
                     
                     item.transform.parent = inGameItems.transform;
                     item.transform.localPosition = new Vector3(-30, yStartPosition - i * yOffset, -0.2f);
@@ -296,7 +296,7 @@ namespace RenteNix
                 for (int i = 0; i < size; i++)
                 {
                     if (i == inGameQuests.Count)
-                        inGameQuests.Add(Instantiate(inGameQuestPrefab) as InGameQuestItem);
+                        inGameQuests.Add(Instantiate(inGameQuestPrefab));
                     inGameQuests[i].transform.parent = inGameItems.transform;
                     inGameQuests[i].transform.localPosition = new Vector3(-30, yStartPosition - i * yOffset, -0.2f);
                     inGameQuests[i].name = inGameQuests[i].Init(this, i);
@@ -331,7 +331,7 @@ namespace RenteNix
                 for (int i = 0; i < size; i++)
                 {
 
-                    CollectionQuestItem item = Instantiate(collectQuestPrefab) as CollectionQuestItem;
+                    CollectionQuestItem item = Instantiate(collectQuestPrefab);
                     item.transform.parent = collectionItems.transform;
                     item.transform.localPosition = new Vector3(-30, yStartPosition - i * yOffset, -0.2f);
 

@@ -311,7 +311,7 @@ namespace RenteNix
 
         void ShowWinEffect(Vector3 pos, System.Action OnEnd)
         {
-            var particle = GameObject.Instantiate(CFX_EffectPrefab) as GameObject;
+            var particle = GameObject.Instantiate(CFX_EffectPrefab);
             // Parented to the window so the effect goes away with it.
             particle.transform.parent = gameObject.transform;
             particle.transform.position = pos;
