@@ -74,7 +74,7 @@ namespace RenteNix
 
 		public void ShowWinEffect(Vector3 pos)
 		{
-			GameObject go = (GameObject)Instantiate(CFX_EffectPrefab);
+			GameObject go = Instantiate(CFX_EffectPrefab);
 			go.transform.parent = transform;
 			pos.z -= 2f;
 			go.transform.position = pos;

@@ -160,7 +160,7 @@ namespace RenteNix
 
         public void ShowWinEffect(Vector3 pos)
         {
-            GameObject particles = (GameObject)GameObject.Instantiate(CFX_EffectPrefab);
+            GameObject particles = GameObject.Instantiate(CFX_EffectPrefab);
             particles.transform.parent = gameObject.transform;
             particles.transform.position = pos;
             particles.transform.rotation = Quaternion.identity;
